@@ -1,0 +1,155 @@
+namespace DalneRia
+{
+    using DalneRia.Controllers;
+    using DalneRia.Models;
+    using System;
+    using System.Collections.Generic;
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
+    using Newtonsoft.Json;
+
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MultiUserSignOn : ContentPage
+    {
+        /// <summary>
+        /// Entry screen for choosing a company or location. Multi-location users pick a location of
+        /// their own account; other users sign in again as the chosen company.
+        /// </summary>
+        public MultiUserSignOn()
+        {
+            try
+            {
+                InitializeComponent();
+                
+                BindingContext = this;
+
+                // Starts the overlay spinner; the XAML binds both its visibility and IsRunning to
+                // IsBusy through BindingContext = this.
+                IsBusy = true;
+
+                if (App.webUser.MultiLocation)
+                {
+                    // Fire-and-forget async call: the constructor returns before the data arrives,
+                    // and a failure inside surfaces on the synchronization context rather than
+                    // here.
+                    LoadLocations();
+                }
+                else
+                {
+                    LoadData();
+                }
+                listCompanys.ItemSelected += ListView_ItemSelected;
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public async void LoadLocations()
+        {
+            try
+            {
+
+                dynamic smm = await Controllers.Company.GetLocations(App.webUser.ID);
+
+                if (smm != null)
+                {
+                    RootObject hmm = JsonConvert.DeserializeObject<RootObject>(smm);
+                    // With exactly one location the list is skipped and that location is taken
+                    // directly. An empty "Table" array reaches index 0 here and throws.
+                    if (hmm.companys.Count > 1)
+                    {
+                        listCompanys.ItemsSource = hmm.companys;
+                    }
+                    else
+                    {
+                        App.webUser.LocationID = hmm.companys[0].ID;
+                        DalneRia.Classes.Utility.LoadPartys();
+
+
+                        Xamarin.Forms.Application.Current.MainPage = new MasterDetailPage1();
+
+                    }
+
+                    // Only cleared when the response is non-null; a null response leaves the
+                    // spinner running.
+                    IsBusy = false;
+
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+        public async void LoadData()
+        {
+            try
+            {
+
+                dynamic smm = await Controllers.Company.GetByUserID(App.webUser.AppUserID, App.webUser.ID);
+
+                if (smm != null)
+                {
+                    RootObject hmm = JsonConvert.DeserializeObject<RootObject>(smm);
+
+                    listCompanys.ItemsSource = hmm.companys;
+                    IsBusy = false;
+
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public class RootObject
+        {
+            /// <summary>
+            /// The service wraps the rows in a "Table" array, so this name must match that key.
+            /// </summary>
+            [JsonProperty("Table")]
+            public List<Models.Company> companys { get; set; }
+        }
+
+        async void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            var r = e.SelectedItem as Models.Company;
+
+            if (r == null)
+                return;
+            int ID = r.ID;
+
+            if (App.webUser.MultiLocation)
+            {
+                App.webUser.LocationID = ID;
+            }
+            else
+            {
+                dynamic smm = await Controllers.WebUser.SignOnMultiUser(App.webUser.AppUserID, ID);
+
+                if (smm != null)
+                {
+                    // Replaces the whole user object, so fields of the previous session are not
+                    // carried over.
+                    App.webUser = new Models.WebUser();
+                    App.webUser.SignOnDateTime = DateTime.Now;
+                    App.webUser.State = smm;
+                }
+            }
+
+
+
+            // Runs for both paths, after LocationID or the new sign-on state is set.
+            DalneRia.Classes.Utility.LoadPartys();
+
+
+            Xamarin.Forms.Application.Current.MainPage = new MasterDetailPage1();
+
+
+
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using DalneRia.Controllers;
+using DalneRia.Models;
+using System;
+using System.Linq;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DalneRia.Pages
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class Order : ContentPage
+	{
+        public OrderRootObject orderList;
+        public OrderItemRootObject orderItemList;
+        public PilotRootObject pilotList;
+        public AccountRootObject accountList;
+        public AccountItemRootObject accountItemList;
+        public Models.Order order;
+        public OrderItem orderItem;
+        public Pilot pilot;
+        public Account account;
+        public AccountItem accountItem;
+
+        public Order (int Id)
+		{
+            InitializeComponent ();
+            BindingContext = new Models.Order() { IsBusy = true };
+            IsBusy = true;
+            LoadData(Id);
+        }
+
+        /// <summary>
+        /// async void, so an exception rethrown here cannot be awaited by the constructor; if the
+        /// result is null the placeholder keeps the loading overlay showing.
+        /// </summary>
+        private async void LoadData(int Id)
+        {
+            try
+            {
+               var result = await Controllers.Order.GetById(Id.ToString(), App.webUser.ID);
+
+                if (result != null)
+                {
+                    // The same response text is deserialized once per root type, so one payload
+                    // carries orders, items, pilots, accounts and payments side by side.
+                    orderList = Newtonsoft.Json.JsonConvert.DeserializeObject<OrderRootObject>(result);
+                    orderItemList = Newtonsoft.Json.JsonConvert.DeserializeObject<OrderItemRootObject>(result);
+                    pilotList = Newtonsoft.Json.JsonConvert.DeserializeObject<PilotRootObject>(result);
+                    accountList = Newtonsoft.Json.JsonConvert.DeserializeObject<AccountRootObject>(result);
+                    accountItemList = Newtonsoft.Json.JsonConvert.DeserializeObject<AccountItemRootObject>(result);
+
+                    if (orderList != null)
+                    {
+                        // Only the first order, pilot and account are used; an empty array throws
+                        // here.
+                        order = orderList.orders[0];
+                        order.OrderItems = orderItemList.orderItems;
+                        order.Pilot = pilotList.pilots[0];
+                        order.Account = accountList.accounts[0];
+                        order.AccountItems = accountItemList.accountItems;
+                        order.IsBusy = false;
+                        listOrderItems.ItemsSource = order.OrderItems;
+                        listAccountItems.ItemsSource = order.AccountItems;
+                        // BindingContext is swapped from the placeholder to the loaded order,
+                        // whose IsBusy is already false, which hides the loading overlay bound to
+                        // IsBusy.
+                        BindingContext = order;
+                        IsBusy = false;
+
+                    }
+                }
+
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+    }
+}

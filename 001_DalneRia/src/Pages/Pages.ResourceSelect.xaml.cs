@@ -1,0 +1,123 @@
+using DalneRia.Controllers;
+using DalneRia.DAL.Repos;
+using DalneRia.Domain;
+using DalneRia.Helpers;
+using DalneRia.Models;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DalneRia.Pages {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ResourceSelect : ContentPage {
+        public Pilot pilot;
+        public Resource resource;
+        public bool IsLoaded;
+        public bool isRoot;
+
+        public ResourceSelect() {
+            InitializeComponent();
+            // Binding to the page itself lets the loading overlay follow IsBusy.
+            BindingContext = this;
+            IsBusy = true;
+            LoadForm();
+            LoadData();
+        }
+
+        private void LoadForm() {
+            // For app type 2 with no aircraft label text, the aircraft row is hidden and only
+            // instructors can be picked.
+            if (App.webUser.AppTypeID == 2 && App.ResourceDesc == "")
+            {
+                lblAircraft.IsVisible = false;
+                grdAircraft.IsVisible = false;
+
+            } else {
+                lblAircraft.Text = App.ResourceDesc;
+            }
+
+            lblInstructor.Text = App.InstructorDesc;
+        }
+
+        public async void LoadData() {
+            try {
+                var myResponse = App.webUser.MultiLocation ? await Schedule.GetPartysByLocationID(App.webUser.LocationID.ToString(), App.webUser.PartyID.ToString(), App.webUser.ID) : await Schedule.GetPartys(App.webUser.PartyID.ToString(), App.webUser.ID);
+                if (myResponse != null) {
+                    // The pickers read the lists cached on App, not myResponse, and are filled
+                    // only when those lists are flagged as loaded.
+                    if (App.IsPartysLoaded) {
+                        listInstructors.ItemsSource = (IList)App.pilotList.pilots;
+                        listResources.ItemsSource = (IList)App.resourceList.resources;
+                    }
+                    IsBusy = false;
+                    IsLoaded = true;
+                }
+
+                // Handlers are attached only after the pickers are filled, so a selection change
+                // raised while setting ItemsSource does not pop the page.
+                listResources.SelectedIndexChanged += listResources_SelectedIndexChanged;
+                listInstructors.SelectedIndexChanged += listInstructors_SelectedIndexChanged;
+            } catch (Exception ex) {
+                throw ex;
+            }
+        }
+
+        /// <summary>
+        /// The party type is 1 for an instructor and 2 for an aircraft; these keys persist in
+        /// Application.Properties.
+        /// </summary>
+        private void SetDefaultPartyID(int partyId, int partyTypeId, string desc) {
+            App.Current.Properties["partyId"] = partyId;
+            App.Current.Properties["partyTypeId"] = partyTypeId;
+            App.Current.Properties["desc"] = desc;
+        }
+
+        void listResources_SelectedIndexChanged(object sender, EventArgs e) {
+            try {
+                Resource r = (Resource)listResources.SelectedItem;
+
+                if (r == null)
+                    return;
+
+                // The switch must be on before a choice is made, because picking one navigates
+                // away at once.
+                if (defaultPartyId.IsToggled) {
+                    SetDefaultPartyID(Convert.ToInt32(r.ID), 2, r.TailNumber);
+                }
+
+                App.WeeklyPartyID = Convert.ToInt32(r.ID);
+                App.WeeklyPartyTypeID = 2;//Aircraft Type
+                App.WeeklyPartyDesc = r.TailNumber;
+
+                var test = (NavigationPage)Parent;
+                // This flag makes the schedule page reload for the new party after this page pops.
+                App.RefreshSelf = true;
+
+                Navigation.PopAsync();
+            } catch (Exception ex) {
+                DisplayAlert("Error", ex.Message, "OK");
+            }
+        }
+
+        void listInstructors_SelectedIndexChanged(object sender, EventArgs e) {
+            Pilot p = (Pilot)listInstructors.SelectedItem;
+
+            if (p == null)
+                return;
+
+            if (defaultPartyId.IsToggled) {
+                SetDefaultPartyID(Convert.ToInt32(p.ID), 1, p.LastName + ", " + p.FirstName);
+            }
+
+            App.WeeklyPartyID = Convert.ToInt32(p.ID);
+            App.WeeklyPartyTypeID = 1; // Instructor Type
+            App.WeeklyPartyDesc = p.LastName + ", " + p.FirstName;
+
+            App.RefreshSelf = true;
+
+            Navigation.PopAsync();
+        }
+    }
+}

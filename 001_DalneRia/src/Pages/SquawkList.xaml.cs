@@ -1,0 +1,72 @@
+using Newtonsoft.Json;
+using DalneRia.Controllers;
+using DalneRia.Models;
+using System;
+using System.Collections.Generic;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DalneRia.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SquawkList : ContentPage
+    {
+        public class RootObject
+        {
+            /// <summary>
+            /// This maps the response's "Table" array onto the squawks list.
+            /// </summary>
+            [JsonProperty("Table")]
+            public List<Squawk> squawks { get; set; }
+        }
+        public SquawkList(int planeId)
+        {
+            try
+            {
+                InitializeComponent();
+                //This is needed for the {Binding IsBusy} bindings so that
+                //the activity indicator spins and then the list is shown
+                this.BindingContext = this;
+                base.IsBusy = true;
+                GetSquawks(planeId);
+            }
+            catch(Exception e)
+            {
+                throw e;
+            }
+        }
+        /// <summary>
+        /// The constructor calls this without awaiting it, so the page is shown while the list is
+        /// still loading and the indicator keeps spinning until then.
+        /// </summary>
+        public async void GetSquawks(int planeId)
+        {
+            try
+            { 
+                var mresult = await Resource.GetSquawks(planeId, App.webUser.ID);
+                List<Squawk> mrequestlist = new List<Squawk>();
+                // When the response is null, the list stays empty and IsBusy stays true, so the
+                // loading indicator keeps showing.
+                if (mresult != null)
+                {
+                    RootObject mjsonresponse = JsonConvert.DeserializeObject<RootObject>(mresult);
+                    foreach (Squawk item in mjsonresponse.squawks)
+                    {
+                        // Only the date and description are copied, which are the two fields the
+                        // list cells bind to.
+                        Squawk mrequest = new Squawk();
+                        mrequest.SquawkDate = item.SquawkDate;
+                        mrequest.Description = item.Description;
+                        mrequestlist.Add(mrequest);
+                    }
+                    listSquawks.ItemsSource = mrequestlist;
+                    base.IsBusy = false;
+                }
+            }
+            catch(Exception e)
+            {
+                throw e;
+            }
+        }
+    }
+}

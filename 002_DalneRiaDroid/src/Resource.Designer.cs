@@ -1,0 +1,10 @@
+#pragma warning disable 1591
+
+namespace DalneRia.Droid {
+	[System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.1.0.5")]
+	public partial class Resource {
+		static Resource() {
+			Android.Runtime.ResourceIdManager.UpdateIdValues();
+		}
+	}
+}
