@@ -80,7 +80,7 @@ namespace DalneRia
                 }
                 else
                 {
-                    var item = e.SelectedItem as MasterDetailPage1MenuItem;
+                    var item = e.SelectedItem as Classes.ListViewMenuItem;
 
                     // Clearing SelectedItem below raises this event again with null, and this
                     // return ignores that call.

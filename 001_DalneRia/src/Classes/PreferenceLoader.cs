@@ -1,12 +1,6 @@
 using DalneRia.Models;
-using DalneRia.Views;
 using DalneRia.Controllers;
 using Xamarin.Forms;
-using DalneRia.Views.Common;
-using DalneRia.Views.Schedule;
-using DalneRia.Views.RedirectPages;
-using DalneRia.DataAccess;
-using DalneRia.Views.GettingStarted;
 
 namespace DalneRia.Classes
 {
@@ -102,7 +96,8 @@ namespace DalneRia.Classes
         eReportDispatch = 19,
         eReportCurriculum = 20,
         eReportMisc = 21,
-        eReportMaintenance = 22
+        eReportMaintenance = 22,
+        eDepositPendingOrder = 23
     }
 
 

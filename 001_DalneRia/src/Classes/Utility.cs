@@ -34,11 +34,11 @@ namespace DalneRia.Classes
                 // other users are fetched by party alone.
                 if (App.webUser.MultiLocation)
                 {
-                    objSource = await Schedule.GetPartysByLocationID(App.webUser.LocationID.ToString(), App.webUser.PartyID.ToString(), App.webUser.ID);
+                    objSource = await Controllers.Schedule.GetPartysByLocationID(App.webUser.LocationID.ToString(), App.webUser.PartyID.ToString(), App.webUser.ID);
                 }
                 else
                 {
-                    objSource = await Schedule.GetPartys(App.webUser.PartyID.ToString(), App.webUser.ID);
+                    objSource = await Controllers.Schedule.GetPartys(App.webUser.PartyID.ToString(), App.webUser.ID);
                 }
 
                 // A null result leaves the previous lists and IsPartysLoaded unchanged.

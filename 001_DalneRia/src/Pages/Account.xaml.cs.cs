@@ -35,7 +35,7 @@ namespace DalneRia.Pages
             IsBusy = true;
             // Staff and users allowed to take deposits must pick a pilot first, so PartyID stays 0
             // and no account loads yet. Other users see only their own account.
-            if (App.webUser.IsFrontDeskOrAbove() || App.webUser.CheckPermission(UserPermission.eDepositPendingOrder))
+            if (App.webUser.IsFrontDeskOrAbove() || App.webUser.CheckPermission((int)Classes.enumPermissions.eDepositPendingOrder))
             {
                 PartyID = 0;
                 lblPilot.IsVisible = true;
@@ -77,7 +77,7 @@ namespace DalneRia.Pages
                     IsBusy = false;
                     return;
                 }
-                var pilotList = await Controllers.Pilot.GetPilotsBySearchString(txtSearch.Text, App.webUser.ID);
+                dynamic pilotList = await Controllers.Pilot.GetPilotsBySearchString(txtSearch.Text, App.webUser.ID);
                 if (pilotList != null)
                 {
                     RootObject accountListTemp = JsonConvert.DeserializeObject<RootObject>(pilotList);
@@ -120,7 +120,7 @@ namespace DalneRia.Pages
         {
             try
             {
-                var accountListAll = await Controllers.Account.GetAccountAccountItems(PartyID.ToString(), App.webUser.ID);
+                dynamic accountListAll = await Controllers.Account.GetAccountAccountItems(PartyID.ToString(), App.webUser.ID);
                 if (accountListAll != null)
                 {
                     accountList = JsonConvert.DeserializeObject<AccountRootObject>(accountListAll);

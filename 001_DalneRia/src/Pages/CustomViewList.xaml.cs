@@ -39,7 +39,7 @@ namespace DalneRia.Pages
         {
             try
             {
-                var v = await Pilot.GetCustomViews((int)App.webUser.PartyID, App.webUser.ID);
+                dynamic v = await Controllers.Pilot.GetCustomViews((int)App.webUser.PartyID, App.webUser.ID);
                 List<CustomView> customView = new List<CustomView>();
                 if (v != null)
                 {

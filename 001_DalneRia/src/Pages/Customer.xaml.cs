@@ -24,7 +24,7 @@ namespace DalneRia.Pages
                 InitializeComponent();
                 // A placeholder Pilot context with IsBusy set drives the busy indicator until
                 // LoadData swaps in the customer.
-                BindingContext = new Pilot
+                BindingContext = new Models.Pilot
                 {
                     IsBusy = true
                 };
@@ -43,7 +43,7 @@ namespace DalneRia.Pages
         {
             try
             {
-                var search = await Controllers.Customer.GetCustomer(id, App.webUser.ID);
+                dynamic search = await Controllers.Customer.GetCustomer(id, App.webUser.ID);
                 if (search != null)
                 {
                     // The same JSON response is read three times, once per root type, to pull the

@@ -49,7 +49,7 @@ namespace DalneRia.Pages
         {
             try
             {
-                var e = await Controllers.Customer.GetCustomersBySearchString(txtSearch.Text, App.webUser.ID);
+                dynamic e = await Controllers.Customer.GetCustomersBySearchString(txtSearch.Text, App.webUser.ID);
                 if (e != null)
                 {
                     // Expects a JSON object whose "Table" array holds the customers.

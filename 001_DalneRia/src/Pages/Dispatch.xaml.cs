@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using DalneRia.Library;
 using DalneRia.Models;
 
 namespace DalneRia.Pages

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using DalneRia.Common;
 using DalneRia.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

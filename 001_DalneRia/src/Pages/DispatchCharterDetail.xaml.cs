@@ -1,12 +1,10 @@
 using DalneRia;
 using DalneRia.Models;
-using DalneRia.Properties;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using DalneRia.DTO;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using System.Net.Http.Headers;

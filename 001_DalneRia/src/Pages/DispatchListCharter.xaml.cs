@@ -22,7 +22,7 @@ namespace DalneRia.Pages
                 base.IsBusy = true;
                 // LoadData is not awaited here, so the pull-to-refresh spinner is cleared as soon
                 // as the request starts, not when the list arrives.
-                this.listDispatch.RefreshCommand = new Command(delegate {
+                this.listDispatch.RefreshCommand = new Command(() => {
                     this.LoadData();
                     this.listDispatch.IsRefreshing = false;
                 });

@@ -44,7 +44,7 @@ namespace DalneRia.Pages
         {
             try
             {
-                var strJson = await Controllers.Company.GetHomePage(App.webUser.CompanyID, (int)App.webUser.PartyID,App.webUser.ID);
+                dynamic strJson = await Controllers.Company.GetHomePage(App.webUser.CompanyID, (int)App.webUser.PartyID,App.webUser.ID);
                 if (strJson != null)
                 {
                     // Convert the home page data into a Comapny Object

@@ -116,7 +116,7 @@ namespace DalneRia.Pages
                 }                  
 
 
-                var json = await Controllers.Pilot.GetPilotsBySearchString(txtSearch.Text, App.webUser.ID);
+                dynamic json = await Controllers.Pilot.GetPilotsBySearchString(txtSearch.Text, App.webUser.ID);
                 var modelList = new List<Models.Pilot>();
 
                 if (json != null)
@@ -168,7 +168,7 @@ namespace DalneRia.Pages
         {
             try
             {
-                var json = await Controllers.Logbook.GetLogbookAll(PilotID, App.webUser.ID);
+                dynamic json = await Controllers.Logbook.GetLogbookAll(PilotID, App.webUser.ID);
                 var modelList = new List<Models.Logbook>();
 
                 if (json != null)

@@ -39,7 +39,7 @@ namespace DalneRia.Pages
         {
             try
             {
-                var json = await Controllers.Message.GetMessage(id, App.webUser.ID);
+                dynamic json = await Controllers.Message.GetMessage(id, App.webUser.ID);
                 if (json != null)
                 {
                     RootObject result = Newtonsoft.Json.JsonConvert.DeserializeObject<RootObject>(json);

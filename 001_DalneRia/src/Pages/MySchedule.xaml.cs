@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using DalneRia.Controllers;
-using DalneRia.ModelView;
 using DalneRia.Models;
 using DalneRia.Classes;
 
@@ -110,7 +109,7 @@ namespace DalneRia.Pages
                     IsBusy = false;
                     return;
                 }
-                var items = await Controllers.Pilot.GetPilotsBySearchString(this.txtSearch.Text, App.webUser.ID);
+                dynamic items = await Controllers.Pilot.GetPilotsBySearchString(this.txtSearch.Text, App.webUser.ID);
                 var itemsResult = items;
                 if (itemsResult != null)
                 {
@@ -136,7 +135,7 @@ namespace DalneRia.Pages
 		{
 			try
 			{
-				var items = await Controllers.Schedule.GetSchedules(PartyID.ToString(), App.webUser.ID);
+				dynamic items = await Controllers.Schedule.GetSchedules(PartyID.ToString(), App.webUser.ID);
 				var activityList = new List<Activity> ();
 				var itemsResult = items;
 				if (itemsResult != null)

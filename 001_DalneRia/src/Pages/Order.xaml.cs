@@ -17,8 +17,8 @@ namespace DalneRia.Pages
         public AccountItemRootObject accountItemList;
         public Models.Order order;
         public OrderItem orderItem;
-        public Pilot pilot;
-        public Account account;
+        public Models.Pilot pilot;
+        public Models.Account account;
         public AccountItem accountItem;
 
         public Order (int Id)
@@ -37,7 +37,7 @@ namespace DalneRia.Pages
         {
             try
             {
-               var result = await Controllers.Order.GetById(Id.ToString(), App.webUser.ID);
+               dynamic result = await Controllers.Order.GetById(Id.ToString(), App.webUser.ID);
 
                 if (result != null)
                 {

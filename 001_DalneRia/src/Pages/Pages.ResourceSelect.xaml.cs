@@ -1,7 +1,4 @@
 using DalneRia.Controllers;
-using DalneRia.DAL.Repos;
-using DalneRia.Domain;
-using DalneRia.Helpers;
 using DalneRia.Models;
 using System;
 using System.Collections;
@@ -12,8 +9,8 @@ using Xamarin.Forms.Xaml;
 namespace DalneRia.Pages {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResourceSelect : ContentPage {
-        public Pilot pilot;
-        public Resource resource;
+        public Models.Pilot pilot;
+        public Models.Resource resource;
         public bool IsLoaded;
         public bool isRoot;
 
@@ -43,7 +40,7 @@ namespace DalneRia.Pages {
 
         public async void LoadData() {
             try {
-                var myResponse = App.webUser.MultiLocation ? await Schedule.GetPartysByLocationID(App.webUser.LocationID.ToString(), App.webUser.PartyID.ToString(), App.webUser.ID) : await Schedule.GetPartys(App.webUser.PartyID.ToString(), App.webUser.ID);
+                var myResponse = App.webUser.MultiLocation ? await Controllers.Schedule.GetPartysByLocationID(App.webUser.LocationID.ToString(), App.webUser.PartyID.ToString(), App.webUser.ID) : await Controllers.Schedule.GetPartys(App.webUser.PartyID.ToString(), App.webUser.ID);
                 if (myResponse != null) {
                     // The pickers read the lists cached on App, not myResponse, and are filled
                     // only when those lists are flagged as loaded.
@@ -76,7 +73,7 @@ namespace DalneRia.Pages {
 
         void listResources_SelectedIndexChanged(object sender, EventArgs e) {
             try {
-                Resource r = (Resource)listResources.SelectedItem;
+                Models.Resource r = (Models.Resource)listResources.SelectedItem;
 
                 if (r == null)
                     return;
@@ -102,7 +99,7 @@ namespace DalneRia.Pages {
         }
 
         void listInstructors_SelectedIndexChanged(object sender, EventArgs e) {
-            Pilot p = (Pilot)listInstructors.SelectedItem;
+            Models.Pilot p = (Models.Pilot)listInstructors.SelectedItem;
 
             if (p == null)
                 return;

@@ -4,20 +4,17 @@ using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
 using DalneRia.Models;
 
-using static DalneRia.Functions.Globals;
-using static DalneRia.Fragments.Common;
 using static DalneRia.Models.Pilot;
 using static DalneRia.Controllers.Pilot;
 using static DalneRia.Models.User;
 using static DalneRia.Models.Party;
-using static DalneRia.Pages.TabBar;
 
 namespace DalneRia.Pages
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PilotReadOnly : ContentPage
     {
-        public Pilot pilot;
+        public Models.Pilot pilot;
         public User user;
         public Party party;
         public PilotRootObject pilotList;
@@ -76,7 +73,7 @@ namespace DalneRia.Pages
 
                 // Placeholder context with IsBusy set, so the bound loading overlay shows until
                 // LoadData swaps in the fetched pilot.
-                BindingContext = new Pilot() { IsBusy = true };
+                BindingContext = new Models.Pilot() { IsBusy = true };
 
                 // Not awaited: the constructor returns before the data arrives.
                 LoadData(id);
@@ -91,7 +88,7 @@ namespace DalneRia.Pages
         {
             try
             {
-                var responseBody = await GetPilot(id, App.webUser.ID);
+                dynamic responseBody = await GetPilot(id, App.webUser.ID);
 
                 // On a null response the placeholder stays bound and the loading overlay stays up.
                 if (responseBody != null)

@@ -31,7 +31,7 @@ namespace DalneRia.Pages
         {
             try
             {
-                var response = await Controllers.Resource.GetResources(App.webUser.ID);
+                dynamic response = await Controllers.Resource.GetResources(App.webUser.ID);
                 List<Models.Resource> resources = new List<Models.Resource>();
                 if (response != null)
                 {

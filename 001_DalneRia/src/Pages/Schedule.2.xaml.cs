@@ -51,7 +51,7 @@ namespace DalneRia.Pages
                     dpEndDate.Date = DateTime.Now;
                 }
 
-                var content = await DalneRia.Controllers.Schedule.GetSchedule(Id.ToString(), App.webUser.ID);
+                dynamic content = await DalneRia.Controllers.Schedule.GetSchedule(Id.ToString(), App.webUser.ID);
 
                 if (content != null)
                 {

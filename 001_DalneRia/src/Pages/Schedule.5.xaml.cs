@@ -3,12 +3,9 @@ namespace DalneRia.Pages
 	using System;
 	using Newtonsoft.Json;
 	using DalneRia.Classes;
-	using DalneRia.Interface;
-	using DalneRia.Model;
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class Schedule : ContentPage
 	{
 		private StackLayout lblMessage;

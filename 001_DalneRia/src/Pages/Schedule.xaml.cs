@@ -17,8 +17,8 @@ namespace DalneRia.Pages
         public DispatchRootObject dispatchList;
         public List<string> listTimes = new List<string>();
         public Models.Schedule schedule;
-        public Dispatch dispatch;
-        public List<Resource> resourceList;
+        public Models.Dispatch dispatch;
+        public List<Models.Resource> resourceList;
         public List<Models.Pilot> pilotList;
         public List<ScheduleFunction> scheduleFunctionList;
         public List<Cancellation> cancellationList;
@@ -76,7 +76,7 @@ namespace DalneRia.Pages
             id = Id;
             // Front desk and above, managers and instructors may book for any pilot, so the pilot
             // search grid is shown; everyone else is always booked as themselves.
-            if (App.webUser.IsFrontDeskOrAbove() || App.webUser.CheckPermission(dbPermissions.Manage) || App.webUser.Instructor == 1)
+            if (App.webUser.IsFrontDeskOrAbove() || App.webUser.CheckPermission(1) || App.webUser.Instructor == 1)
             {
                 GridPilot.IsVisible = true;
             }

@@ -99,7 +99,7 @@ namespace DalneRia.Pages
         {
 
             int scheduleid = 0;
-            if (App.webUser.AppTypeID == (int)UserAppTypeEnumr.ChiefPilot || App.webUser.AppTypeID == (int)UserAppTypeEnumr.Pilot)
+            if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eFlightSchool || App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eResource)
             {
                 Device.BeginInvokeOnMainThread(() => {
                     var page = new Schedule(data);
@@ -125,7 +125,7 @@ namespace DalneRia.Pages
         }
         private void addSchedule_Clicked()
         {
-            if (App.webUser.AppTypeID == (int)UserAppTypeEnumr.Coordinator)
+            if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eCharter)
             {
                 var page = new ScheduleCharter(-1);
                 page.Title = "Add Schedule";

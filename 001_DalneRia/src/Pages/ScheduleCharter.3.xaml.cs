@@ -1,5 +1,4 @@
 using DalneRia.Models;
-using DalneRia.Utilities;
 using System;
 using System.Linq;
 using Xamarin.Forms;

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DalneRia.Pages
 {
-        [XamlCompilation(XamlCompilationOptions.Compile)]
         public partial class ScheduleCharter : ContentPage
     {
         /// <summary>

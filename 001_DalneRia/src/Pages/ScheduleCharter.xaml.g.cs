@@ -1,7 +1,6 @@
 namespace DalneRia.Pages
 {
     using System.Collections.Generic;
-    using System.Web.Services.Protocols;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
     

@@ -43,7 +43,7 @@ namespace DalneRia.Pages
         {
             try
             { 
-                var mresult = await Resource.GetSquawks(planeId, App.webUser.ID);
+                dynamic mresult = await Controllers.Resource.GetSquawks(planeId, App.webUser.ID);
                 List<Squawk> mrequestlist = new List<Squawk>();
                 // When the response is null, the list stays empty and IsBusy stays true, so the
                 // loading indicator keeps showing.
