@@ -44,9 +44,8 @@ namespace DalneRia
         {
             // The key is spelled "calender" and must match wherever the chosen calendar is saved;
             // an empty value means none was chosen, so nothing syncs.
-            if (Application.Current.Properties.ContainsKey("calender") && Application.Current.Properties["calender"].ToString() != "")
+            if (webUser != null && Application.Current.Properties.ContainsKey("calender") && Application.Current.Properties["calender"].ToString() != "")
             {
-                // Assumes webUser was set at sign-in before the app went to the background.
                 SyncCalendar.Sync((int)webUser.PartyID);
             }
         }

@@ -38,6 +38,7 @@ namespace DalneRia {
             App.webUser = new Models.WebUser();
             try {
                 BindingContext = this;
+                IsBusy = true;
                 dynamic signOnResult = await Controllers.WebUser.SignOn(LoginId.Text, Password.Text);
                 if (signOnResult != null) {
                     App.webUser.SignOnDateTime = DateTime.Now;
@@ -68,6 +69,7 @@ namespace DalneRia {
                 IsBusy = false;
             }
             catch (Exception ex) {
+                IsBusy = false;
                 await DisplayAlert("Error", ex.Message, "OK");
             }
         }

@@ -14,6 +14,9 @@ namespace DalneRia
         public MasterDetailPage1Master()
         {
             InitializeComponent();
+            App.ResourceDesc = App.webUser.ResourceDescriptor;
+            App.InstructorDesc = App.webUser.InstructorDescriptor;
+            App.ClientDesc = App.webUser.ClientDescriptor;
             ListView = MenuItemsListView;
             ListView.ItemsSource = new ObservableCollection<ListViewMenuItem>
             {

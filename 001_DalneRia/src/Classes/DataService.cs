@@ -12,6 +12,11 @@ namespace DalneRia.Classes
     public class DataService
     {
         /// <summary>
+        /// The REST base address: the DALNERIA_API setting, else the production server.
+        /// </summary>
+        static Uri BaseAddress => new Uri(Environment.GetEnvironmentVariable("DALNERIA_API") ?? "https://www.app-host.example/mobileapi/");
+
+        /// <summary>
         /// Returns the JSON as an untyped object, or null when the body is empty or the response is
         /// null.
         /// </summary>
@@ -19,7 +24,7 @@ namespace DalneRia.Classes
         {
             try
             {
-                var baseAddress = new Uri("https://www.app-host.example/mobileapi/");
+                var baseAddress = BaseAddress;
 
                 var httpClient = new HttpClient { BaseAddress = baseAddress };
 
@@ -60,7 +65,7 @@ namespace DalneRia.Classes
         {
             try
             {
-                var baseAddress = new Uri("https://www.app-host.example/mobileapi/");
+                var baseAddress = BaseAddress;
 
                 var httpClient = new HttpClient { BaseAddress = baseAddress };
 
@@ -90,7 +95,7 @@ namespace DalneRia.Classes
         {
             try
             {
-                var baseAddress = new Uri("https://www.app-host.example/mobileapi/");
+                var baseAddress = BaseAddress;
 
                 var httpClient = new HttpClient { BaseAddress = baseAddress };
 
