@@ -23,7 +23,7 @@ namespace DalneRia.Pages
                     dpStartDate.Date = DateTime.Now;
                     dpEndDate.Date = DateTime.Now;
                 }
-                dynResult = await Schedule.GetSchedule(Id.ToString(), App.webUser.ID);
+                dynResult = await Controllers.Schedule.GetSchedule(Id.ToString(), App.webUser.ID);
                 if (dynResult != null)
                 {
                     // The same JSON payload is read three times, once per root type, so each list

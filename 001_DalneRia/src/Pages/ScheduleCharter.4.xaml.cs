@@ -50,8 +50,7 @@ namespace DalneRia.Pages
                 HasUnevenRows = true,
                 IsPullToRefreshEnabled = true
             };
-            var customerTemplate = new CustomerTemplate { root = this };
-            listCustomers.ItemTemplate = new DataTemplate(customerTemplate.LoadDataTemplate);
+            listCustomers.ItemTemplate = CreateCustomerItemTemplate();
             detailStack.Children.Add(listCustomers);
 
             // Dates

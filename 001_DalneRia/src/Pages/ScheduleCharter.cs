@@ -16,11 +16,11 @@ namespace DalneRia.Pages
         public CustomerRootObject customerList;
         public DispatchRootObject dispatchList;
         public List<Resource> resourceList;
-        public List<Pilot> pilotList;
+        public List<Models.Pilot> pilotList;
         public List<ScheduleFunction> scheduleFunctionList;
         public List<Cancellation> cancellationList;
-        public Schedule schedule;
-        public Dispatch dispatch;
+        public Models.Schedule schedule;
+        public Models.Dispatch dispatch;
 
         public int SchedulerPartyID { get; set; }
         public string SchedulerDescriptor { get; set; }
@@ -85,7 +85,7 @@ namespace DalneRia.Pages
             SchedulerPartyID = 0;
             GridCustomer.IsVisible = true;
             // A placeholder context marked busy is bound before any data is loaded.
-            this.BindingContext = new Schedule { IsBusy = true };
+            this.BindingContext = new Models.Schedule { IsBusy = true };
             // An ID of zero or less means a new booking. On a new booking the cancellation,
             // dispatch and delete controls are hidden because they only apply to a saved one.
             if (Id > 0) { blnAddNew = false; }
@@ -204,7 +204,7 @@ namespace DalneRia.Pages
                     return;
                 }
 
-                var data = await Controllers.Customer.GetCustomersBySearchString(txtSearch.Text, App.webUser.ID);
+                dynamic data = await Controllers.Customer.GetCustomersBySearchString(txtSearch.Text, App.webUser.ID);
                 // schedule.IsBusy is cleared only when data comes back. If data is null, the flag
                 // stays set and later searches are skipped.
                 if (data != null)
@@ -262,7 +262,7 @@ namespace DalneRia.Pages
         {
             try
             {
-                var item = e.SelectedItem as Customer;
+                var item = e.SelectedItem as Models.Customer;
                 if (item == null)
                     return;
                 // Suppression covers the Text assignment that follows, so setting the box to the

@@ -7,6 +7,36 @@ namespace DalneRia.Pages
     
     public partial class ScheduleCharter : Xamarin.Forms.ContentPage
     {
+        private Xamarin.Forms.StackLayout lblMessage;
+        private Xamarin.Forms.ScrollView svSchedule;
+        private Xamarin.Forms.Grid GridCustomer;
+        private Xamarin.Forms.Label lblCustomer;
+        private Xamarin.Forms.Entry txtSearch;
+        private Xamarin.Forms.ListView listCustomers;
+        private Xamarin.Forms.DatePicker dpStartDate;
+        private Xamarin.Forms.DatePicker dpEndDate;
+        private Xamarin.Forms.Label lblAircraft;
+        private Xamarin.Forms.Grid grdAircraft;
+        private Xamarin.Forms.Picker lstAircraft;
+        private Xamarin.Forms.Image imgAircraft;
+        private Xamarin.Forms.Picker ddlStartTime;
+        private Xamarin.Forms.Picker ddlEndTime;
+        private Xamarin.Forms.Label lblPIC;
+        private Xamarin.Forms.Picker lstPilot1;
+        private Xamarin.Forms.Image imgPilot1;
+        private Xamarin.Forms.Picker lstPilot2;
+        private Xamarin.Forms.Image imgPilot2;
+        private Xamarin.Forms.Picker ddlStartTime2;
+        private Xamarin.Forms.Picker ddlEndTime2;
+        private Xamarin.Forms.Picker ddlScheduleType;
+        private Xamarin.Forms.Image imgScheduleType;
+        private Xamarin.Forms.Entry EstDuration;
+        private Xamarin.Forms.Label lblCancellationReason;
+        private Xamarin.Forms.Picker ddlCancellationReason;
+        private Xamarin.Forms.Image imgCancellationReason;
+        private Xamarin.Forms.Button btnSave;
+        private Xamarin.Forms.Button btnDispatch;
+        private Xamarin.Forms.Button btnDelete;
         
         private void __InitComponentRuntime() {
             Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(ScheduleCharter));
