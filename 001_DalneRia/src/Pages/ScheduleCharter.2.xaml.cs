@@ -91,11 +91,11 @@ namespace DalneRia.Pages
                         schedule.WebUserID = App.webUser.ID;
                         if  (schedule.ScheduleTypeID == 7)
                             blnEvent = true;
-                        // New bookings start with zeroed scheduler, duration, function,
-                        // confirmation and status, whatever the server returned in those fields.
+                        // New bookings take the scheduler passed in by the opening page (0 if none)
+                        // and start with zeroed duration, function, confirmation and status.
                         if (blnAddNew)
                         {
-                            schedule.SchedulerPartyID = 0;
+                            schedule.SchedulerPartyID = SchedulerPartyID;
                             schedule.EstDuration = 0;
                             schedule.ScheduleFunctionID = 0;
                             schedule.Confirmed = 0;
@@ -126,7 +126,7 @@ namespace DalneRia.Pages
                             {
                                 // Instructors cannot change the type of a booking whose current
                                 // function they are not allowed to schedule.
-                                if (schedule.SelectedScheduledFunction.InstructorsCanSchedule == 0)
+                                if (schedule.SelectedScheduledFunction != null && schedule.SelectedScheduledFunction.InstructorsCanSchedule == 0)
                                     ddlScheduleType.IsEnabled = false;
                             }
                         }

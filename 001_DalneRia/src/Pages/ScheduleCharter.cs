@@ -23,7 +23,7 @@ namespace DalneRia.Pages
         public Models.Dispatch dispatch;
 
         public int SchedulerPartyID { get; set; }
-        public string SchedulerDescriptor { get; set; }
+        public string SchedulerDescriptor { get { return txtSearch.Text; } set { txtSearch.Text = value; } }
         public bool SurpressEvent { get; set; }
 
         public List<string> listTimes = new List<string>();
