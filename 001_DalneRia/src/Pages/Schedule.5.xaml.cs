@@ -45,16 +45,16 @@ namespace DalneRia.Pages
 			// The date pickers are created here, so this call must run before their limits are set
 			// below.
 			this.InitializeComponent();
-			this.BindingContext = new ScheduleViewModel();
+			this.BindingContext = new Models.Schedule();
 
 			try
 			{
 				this.dpStartDate.MinimumDate = DateTime.Now;
 				// Both pickers allow today up to the configured number of days ahead; a range of
 				// 14 gives today through today plus 14 days.
-				this.dpStartDate.MaximumDate = DateTime.Now.AddDays(AppState.Configs[(int)Configs.scheduleDateRange]);
+				this.dpStartDate.MaximumDate = DateTime.Now.AddDays(App.webUser.MaxFutureScheduleDays);
 				this.dpEndDate.MinimumDate = DateTime.Now;
-				this.dpEndDate.MaximumDate = DateTime.Now.AddDays(AppState.Configs[(int)Configs.scheduleDateRange]);
+				this.dpEndDate.MaximumDate = DateTime.Now.AddDays(App.webUser.MaxFutureScheduleDays);
 			}
 			catch(Exception ex)
 			{
@@ -114,11 +114,7 @@ namespace DalneRia.Pages
 			this.listPilots.Style = FindStyle("PilotListView");
 			this.listPilots.HasUnevenRows = true;
 			this.listPilots.IsPullToRefreshEnabled = true;
-			var pilotTemplateLoader = new PilotTemplate();
-			pilotTemplateLoader.root = this;
-			var pilotTemplate = new DataTemplate(pilotTemplateLoader.LoadDataTemplate);
-			pilotTemplateLoader.parentValues = new object[] { pilotTemplate, this.listPilots, detailStack, this.svSchedule, rootStack, pageLayout, this };
-			this.listPilots.ItemTemplate = pilotTemplate;
+			this.listPilots.ItemTemplate = CreatePilotTemplate();
 			detailStack.Children.Add(this.listPilots);
 
 			// Date range

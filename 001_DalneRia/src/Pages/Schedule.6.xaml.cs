@@ -31,7 +31,7 @@ namespace DalneRia.Pages
 			/// the pilots under that key.
 			/// </summary>
 			[JsonProperty("Table")]
-			public List<Pilot> pilots { get; set; }
+			public List<Models.Pilot> pilots { get; set; }
 		}
 	}
 }
