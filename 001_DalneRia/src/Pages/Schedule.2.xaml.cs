@@ -188,8 +188,8 @@ namespace DalneRia.Pages
                             }
                     }
 
-                    // Functions the user may not schedule are removed from the shared list itself,
-                    // so the change stays for later use of scheduleFunctionList. The i-- after
+                    // Functions the user may not schedule are removed from the page's copy of the
+                    // list, so the shared App list keeps them. The i-- after
                     // RemoveAt keeps the next item from being skipped. Front desk users and above
                     // keep every entry.
                     if (ddlScheduleType.IsEnabled && scheduleFunctionList.Count > 0)

@@ -141,14 +141,14 @@ namespace DalneRia.Pages
                 }
                 else if (schedule.PilotList.Count > 0)
                 {
-                    if ((schedule.SelectedInstructor == null || schedule.SchedulerPartyID == 0) && schedule.ScheduleTypeID != -2)
+                    if ((schedule.SelectedInstructor == null || schedule.SchedulerPartyID == 0) && (schedule.SelectedScheduledFunction == null || schedule.SelectedScheduledFunction.ID != -2))
                     {
                         lblMessage.Children.Add(new Label { Text = "You must Schedule " + strAorAn + " " + strInstructorLabel + " with " + strAorAn + " " + strPilotLabel, Style = (Style)Xamarin.Forms.Application.Current.Resources["labelError"] });
                         blnValid = false;
                         if (!blnFocus) { blnFocus = true; }
                     }
                 }
-                else if ((schedule.SelectedResource == null || schedule.SchedulerPartyID == 0) && schedule.ScheduleTypeID != -2)
+                else if ((schedule.SelectedResource == null || schedule.SchedulerPartyID == 0) && (schedule.SelectedScheduledFunction == null || schedule.SelectedScheduledFunction.ID != -2))
                 {
                     lblMessage.Children.Add(new Label { Text = "You must Schedule " + strAorAn + " " + strResourceLabel + " with " + strAorAn + " " + strPilotLabel, Style = (Style)Xamarin.Forms.Application.Current.Resources["labelError"] });
                     blnValid = false;

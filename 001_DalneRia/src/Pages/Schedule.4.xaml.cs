@@ -160,7 +160,7 @@ namespace DalneRia.Pages
             {
                 activity.Make = schedule.SelectedResource.Make;
                 activity.Model = schedule.SelectedResource.Model;
-                activity.TailNumber = schedule.SelectedResource.Model;
+                activity.TailNumber = schedule.SelectedResource.TailNumber;
             }
 
             if (schedule.SelectedInstructor != null)

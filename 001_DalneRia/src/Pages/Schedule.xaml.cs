@@ -315,9 +315,9 @@ namespace DalneRia.Pages
                 // they stay null for this page.
                 if (App.IsPartysLoaded)
                 {
-                    resourceList = App.resourceList.resources;
-                    pilotList = App.pilotList.pilots;
-                    scheduleFunctionList = App.scheduleFunctionList.scheduleFunctions;
+                    resourceList = new List<Models.Resource>(App.resourceList.resources);
+                    pilotList = new List<Models.Pilot>(App.pilotList.pilots);
+                    scheduleFunctionList = new List<ScheduleFunction>(App.scheduleFunctionList.scheduleFunctions);
                     cancellationList = App.cancellationList.cancellations;
                 }
             }
