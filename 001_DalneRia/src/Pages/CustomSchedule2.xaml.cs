@@ -33,6 +33,9 @@ namespace DalneRia.Pages
             var gestureRecognizer = new TapGestureRecognizer();
             gestureRecognizer.Tapped += (s, e) => { Date_Clicked(); };
             imgSelectDate.GestureRecognizers.Add(gestureRecognizer);
+            gestureRecognizer = new TapGestureRecognizer();
+            gestureRecognizer.Tapped += (s, e) => { addSchedule_Clicked(); };
+            imgAdd.GestureRecognizers.Add(gestureRecognizer);
 
             scheduleDate.DateSelected += scheduleDate_DateSelected;
             colDates = new ObservableCollection<ScheduleDate>();

@@ -48,6 +48,10 @@ namespace DalneRia.Pages
 
             imgSelectDate.GestureRecognizers.Add(tap);
 
+            tap = new TapGestureRecognizer();
+            tap.Tapped += (s, e) => { addSchedule_Clicked(); };
+            imgAdd.GestureRecognizers.Add(tap);
+
             // wire-up the event here (not XAML), or else you'll get double reaction
             scheduleDate.DateSelected += scheduleDate_DateSelected;
 

@@ -35,6 +35,10 @@ namespace DalneRia.Pages
 			};
 			imgSelectDate.GestureRecognizers.Add(imgSelectDateTap);
 
+			var imgAddTap = new TapGestureRecognizer();
+			imgAddTap.Tapped += (s, e) => { addSchedule_Clicked(); };
+			imgAdd.GestureRecognizers.Add(imgAddTap);
+
 			scheduleDate.DateSelected += scheduleDate_DateSelected;
 
 			colDates = new ObservableCollection<ScheduleDate>();

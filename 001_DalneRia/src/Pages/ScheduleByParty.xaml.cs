@@ -20,6 +20,9 @@ namespace DalneRia.Pages
                 Date_Clicked();
             };
             imgSelectDate.GestureRecognizers.Add(imgSelectDateTapGestureRecognizer);
+            var imgAddTapGestureRecognizer = new TapGestureRecognizer();
+            imgAddTapGestureRecognizer.Tapped += (s, e) => { addSchedule_Clicked(); };
+            imgAdd.GestureRecognizers.Add(imgAddTapGestureRecognizer);
 
             scheduleDate.DateSelected += scheduleDate_DateSelected;
             colDates = new ObservableCollection<ScheduleDate>();

@@ -42,6 +42,10 @@ namespace DalneRia.Pages
 
 			imgSelectDate.GestureRecognizers.Add(gestureRecognizer);
 
+			gestureRecognizer = new TapGestureRecognizer();
+			gestureRecognizer.Tapped += (s, e) => { addSchedule_Clicked(); };
+			imgAdd.GestureRecognizers.Add(gestureRecognizer);
+
 			scheduleDate.DateSelected += scheduleDate_DateSelected;
 			
 			colDates = new ObservableCollection<ScheduleDate>();
