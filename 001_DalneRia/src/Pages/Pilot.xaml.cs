@@ -146,15 +146,15 @@ namespace DalneRia.Pages
 
                 // check for edit profile access
                 // instructors must be able to view and edit pilot profiles
-                if (!App.webUser.CheckPermission(Convert.ToInt16(EnumPermissions.eEditPilot)) &&
-                    !App.webUser.CheckPermission(Convert.ToInt16(EnumPermissions.eViewPilot)) &&
+                if (!App.webUser.CheckPermission(Convert.ToInt16(Classes.enumPermissions.eEditPilot)) &&
+                    !App.webUser.CheckPermission(Convert.ToInt16(Classes.enumPermissions.eViewPilot)) &&
                     !editSecurity &&
                     (App.webUser.PilotID != Convert.ToInt32(pilot.ID)))
                     throw new Exception("Unathorized Access...");
 
 
                 // check for student / sport limited access to license data
-                if (!App.webUser.CheckPermission(Convert.ToInt16(EnumPermissions.eEditPilot)) &&
+                if (!App.webUser.CheckPermission(Convert.ToInt16(Classes.enumPermissions.eEditPilot)) &&
                     App.webUser.ValidateSolo != 0 &&
                     !editSecurity)
                 {
@@ -180,7 +180,7 @@ namespace DalneRia.Pages
 
                 // Protect tabular data
                 // this properly only responds to self.
-                if (!App.webUser.CheckPermission(Convert.ToInt16(EnumPermissions.eEditPilot)) &&
+                if (!App.webUser.CheckPermission(Convert.ToInt16(Classes.enumPermissions.eEditPilot)) &&
                     (App.webUser.PilotID != Convert.ToInt32(pilot.ID)))
                 {
                     // Without eEditPilot, save is allowed only on the user's own record; view-only
@@ -259,7 +259,7 @@ namespace DalneRia.Pages
             {
                 // LoadData is async void, so an exception thrown here is not returned to the
                 // constructor's try block; it surfaces on the UI context.
-                var pilotData = await Controllers.Pilot.GetPilot(id, App.webUser.ID);
+                dynamic pilotData = await Controllers.Pilot.GetPilot(id, App.webUser.ID);
                 if (pilotData != null)
                 {
                     // deserialize the pilot data into their propper objects
@@ -366,9 +366,8 @@ namespace DalneRia.Pages
                     pilot.MedicalClass = medClass;
                     pilot.PilotRatingID = pilotRatings;
 
-                    // The result of SavePilot is not awaited or checked, so the success alert
-                    // appears whether or not the save worked.
-                    Controllers.Pilot.SavePilot(pilot);
+                    // A failed save throws before the success alert.
+                    await Controllers.Pilot.SavePilot(pilot);
                     await DisplayAlert("Success", "Saved Pilot Record", "OK");
                 }
             }
