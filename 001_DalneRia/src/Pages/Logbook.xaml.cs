@@ -65,7 +65,7 @@ namespace DalneRia.Pages
             {
                 if (id > 0)
                 {
-                    var response = await DalneRia.Controllers.Logbook.GetLogbook(id, App.webUser.ID);
+                    dynamic response = await DalneRia.Controllers.Logbook.GetLogbook(id, App.webUser.ID);
                     if (response != null)
                     {
                         // The same response text is read twice, once as logbook data and once as
@@ -164,7 +164,7 @@ namespace DalneRia.Pages
                     // Total time is taken as typed, not summed from the fields above.
                     logbook.TotalTime = Convert.ToDecimal(txtTotalTime.Text);
 
-                    DalneRia.Controllers.Logbook.SaveLogbook(logbook);
+                    await DalneRia.Controllers.Logbook.SaveLogbook(logbook);
                     // Tells the previous page to reload once this one is popped.
                     App.RefreshSelf = true;
                     logbook.IsBusy = false;
