@@ -15,7 +15,7 @@ namespace DalneRia.Pages
         public ScheduleRootObject scheduleList;
         public CustomerRootObject customerList;
         public DispatchRootObject dispatchList;
-        public List<Resource> resourceList;
+        public List<Models.Resource> resourceList;
         public List<Models.Pilot> pilotList;
         public List<ScheduleFunction> scheduleFunctionList;
         public List<Cancellation> cancellationList;
