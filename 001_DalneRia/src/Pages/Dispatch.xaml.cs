@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 
+using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -274,7 +275,7 @@ namespace DalneRia.Pages
                     result = false;
                 }
 
-                // Check For Ground Time
+                // Check For Instructor Flight Time
                 if (Closed.IsToggled == true && lstInstructors.SelectedItem != null)
                 {
                     // Only the literal strings "0", "0.0" and "0.00" count as zero. Other forms,
@@ -284,7 +285,7 @@ namespace DalneRia.Pages
                         // Instructor Time Is Required
                         lblMessage.Children.Add(new Label
                         {
-                            Text = "You have not entered in the Instructors Ground Time.",
+                            Text = "You have not entered in the Instructors Flight Time.",
                             Style = (Style)Application.Current.Resources["labelError"],
                         });
                         result = false;
@@ -336,6 +337,99 @@ namespace DalneRia.Pages
             catch (Exception ex)
             {
                 DisplayAlert("Error", ex.Message, "OK");
+            }
+        }
+
+        // Load Data From Schedule
+        public async void LoadDataFromSchedule(int id)
+        {
+            try
+            {
+                ShowData(await Controllers.Dispatch.GetDispatchFromSchedule(id.ToString(), App.webUser.ID));
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Error", ex.Message, "OK");
+            }
+        }
+
+        // Load Data
+        public async void LoadData(int id)
+        {
+            try
+            {
+                ShowData(await Controllers.Dispatch.GetDispatch(id.ToString(), App.webUser.ID));
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Error", ex.Message, "OK");
+            }
+        }
+
+        // Bind the first dispatch of the reply; dispatch is assigned before the binding fills the
+        // entries, whose TextChanged handlers read it.
+        private void ShowData(object json)
+        {
+            if (json != null)
+            {
+                dispatchList = JsonConvert.DeserializeObject<DispatchRootObject>((string)json);
+                dispatch = dispatchList.dispatches[0];
+                dispatch.SelectedInstructor = App.pilotList.pilots.Find(p => p.ID == dispatch.InstructorID.ToString());
+                imgInstructor.IsVisible = dispatch.SelectedInstructor != null;
+                BindingContext = dispatch;
+            }
+        }
+
+        // Save
+        private async void btnSave_Clicked(object sender, EventArgs e)
+        {
+            try
+            {
+                if (IsValid())
+                {
+                    btnSave.IsEnabled = false;
+                    btnDelete.IsEnabled = false;
+                    IsBusy = true;
+                    dispatch.ID = Id;
+                    dispatch.InstructorID = dispatch.SelectedInstructor == null ? 0 : Convert.ToInt32(dispatch.SelectedInstructor.ID);
+                    dispatch.UpdateDateTime = DateTime.Now.ToString();
+                    dispatch.UpdatePartyID = (int)App.webUser.PartyID;
+                    dispatch.WebUserID = App.webUser.ID;
+                    await Controllers.Dispatch.Save(dispatch);
+                    App.RefreshSelf = true;
+                    IsBusy = false;
+                    await DisplayAlert("Success", "Saved Record", "OK");
+                    await Navigation.PopAsync();
+                }
+            }
+            catch (Exception ex)
+            {
+                btnSave.IsEnabled = true;
+                btnDelete.IsEnabled = true;
+                IsBusy = false;
+                await DisplayAlert("Error", ex.Message, "OK");
+            }
+        }
+
+        // Delete
+        private async void btnDelete_Clicked(object sender, EventArgs e)
+        {
+            try
+            {
+                if (await DisplayAlert("Confirm", "Delete Record", "OK", "Cancel"))
+                {
+                    IsBusy = true;
+                    await Controllers.Dispatch.DeleteDispatch(Id, App.webUser.CompanyID, App.webUser.ID);
+                    App.RefreshSelf = true;
+                    IsBusy = false;
+                    await DisplayAlert("Success", "Deleted Record", "OK");
+                    await Navigation.PopAsync();
+                }
+            }
+            catch (Exception ex)
+            {
+                IsBusy = false;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
 
