@@ -84,7 +84,7 @@ namespace DalneRia.Pages
                 // Searches with whatever is in the entry at the moment of the call; the list is
                 // filled only when the controller returns JSON, and a null reply leaves the old
                 // list and its visibility as they are.
-                var jsonAirports = await Controllers.Airport.GetAirportsBySearchString(txtFrom.Text, App.webUser.ID);
+                dynamic jsonAirports = await Controllers.Airport.GetAirportsBySearchString(txtFrom.Text, App.webUser.ID);
                 
                 if (jsonAirports != null)
                 {
@@ -113,7 +113,7 @@ namespace DalneRia.Pages
             try
             {
                 // Same flow as the From search, driven by the To entry and filling the To list.
-                var jsonAirports = await Controllers.Airport.GetAirportsBySearchString(txtTo.Text, App.webUser.ID);
+                dynamic jsonAirports = await Controllers.Airport.GetAirportsBySearchString(txtTo.Text, App.webUser.ID);
                 
                 if (jsonAirports != null)
                 {

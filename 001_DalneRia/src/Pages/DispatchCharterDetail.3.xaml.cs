@@ -37,11 +37,13 @@ namespace DalneRia.Pages
                     // ToShortDateString and Convert.ToDateTime both use the current culture, so
                     // the string parses back.
                     dispatch.DateOut = Convert.ToDateTime(dispatch.DispatchDate).ToShortDateString() + " " + txtOut.Text;
-                    if (dispatchCharter.dispatchList.dispatches.Count > 0)
+                    i = dispatchCharter.dispatchList.dispatches.IndexOf(dispatch);
+                    if (i != 0 && dispatchCharter.dispatchList.dispatches.Count > 0)
                     {
-                        i = dispatchCharter.dispatchList.dispatches.Count - 1;
-                        // If this leg's out time is earlier than the last leg's, it is taken as
-                        // the next day. For example, a last leg out at 23:10 and this one at 00:40
+                        // The previous leg is the one before this leg, or the last leg for a new one.
+                        i = (i < 0 ? dispatchCharter.dispatchList.dispatches.Count : i) - 1;
+                        // If this leg's out time is earlier than the previous leg's, it is taken as
+                        // the next day. For example, a previous leg out at 23:10 and this one at 00:40
                         // moves this one to the following date.
                         if (Convert.ToDateTime(dispatch.DateOut) < Convert.ToDateTime(dispatchCharter.dispatchList.dispatches[i].DateOut))
                         {
@@ -185,7 +187,7 @@ namespace DalneRia.Pages
 
                         }
                     }
-                    slActivityIndicator.IsVisible = true;
+                    slActivityIndicator.IsVisible = false;
                     dispatchCharter.dispatchHeader.IsDirty = true;
                     Navigation.PopAsync();
                 }

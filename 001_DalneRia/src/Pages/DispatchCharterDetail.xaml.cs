@@ -14,10 +14,10 @@ namespace DalneRia.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DispatchCharterDetail : ContentPage
     {
-        public Dispatch dispatch;
+        public Models.Dispatch dispatch;
         public bool SurpressEvent { get; set; }
 
-        public DispatchCharterDetail(Dispatch obj)
+        public DispatchCharterDetail(Models.Dispatch obj)
         {
             try
             {
@@ -40,6 +40,8 @@ namespace DalneRia.Pages
                 this.txtTo.TextChanged += txtTo_TextChanged;
                 this.listFrom.ItemSelected += listFrom_ItemSelected;
                 this.listTo.ItemSelected += listTo_ItemSelected;
+                this.listFrom.ItemTemplate = FromAirportTemplate;
+                this.listTo.ItemTemplate = ToAirportTemplate;
                 this.txtBeginHobbs.Focused += txtBeginHobbs_Focused;
                 this.txtEndHobbs.Focused += txtEndHobbs_Focused;
                 this.txtEndHobbs.Unfocused += txtEndHobbs_Unfocused;
