@@ -11,6 +11,22 @@ namespace DalneRia.Droid {
             }
         }
         
+        public partial class Layout {
+            
+            // aapt resource value: 0x7f0c0000
+            public const int fluenttabs = 2131492864;
+            
+            // aapt resource value: 0x7f0c0001
+            public const int fluenttoolbar = 2131492865;
+            
+            static Layout() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Layout() {
+            }
+        }
+        
         public partial class Xml {
             
             // aapt resource value: 0x7f110000
