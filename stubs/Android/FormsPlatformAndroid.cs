@@ -52,6 +52,7 @@ namespace Xamarin.Forms.Platform.Android
     public interface IVisualElementRenderer : IDisposable
     {
         VisualElement Element { get; }
+        global::Android.Views.View View { get; }
         void SetElement(VisualElement element);
     }
 
@@ -64,6 +65,7 @@ namespace Xamarin.Forms.Platform.Android
         public TView Element { get; private set; }
         public TNativeView Control { get; private set; }
         VisualElement IVisualElementRenderer.Element => Element;
+        global::Android.Views.View IVisualElementRenderer.View => Control;
 
         public void SetElement(VisualElement element)
         {
