@@ -131,7 +131,7 @@ namespace DalneRia.Device
                 case "context": { var (name, more) = Split(rest); var (index, text) = Split(more); Context(Input<ListView>(name), Parse(index, int.Parse), text); break; }
                 case "refresh": Refresh(Input<ListView>(rest)); break;
                 case "menu": Menu(rest); break;
-                case "web": throw new CommandException("web: the WebView stand-in is not there yet.");
+                case "web": Web(Parse(rest, int.Parse)); break;
                 case "answer": if (platform.Answer(rest) is string problem) throw new CommandException(problem); break;
                 case "back": Back(); break;
                 case "sleep": platform.Sleep(); break;
@@ -189,6 +189,7 @@ namespace DalneRia.Device
         {
             var element = Named(target, visibleOnly: true)
                 ?? OnScreen().OfType<ToolbarItem>().FirstOrDefault(t => t.Text == target)
+                ?? OnScreen().OfType<ToolbarItem>().FirstOrDefault(t => string.IsNullOrEmpty(t.Text) && (t.IconImageSource as FileImageSource)?.File == target)
                 ?? OnScreen().Where(Visible).FirstOrDefault(e => e is Button b && b.Text == target)
                 ?? OnScreen().Where(Visible).FirstOrDefault(e => e is Label l && l.Text == target && TapTarget(l) != null)
                 ?? throw new CommandException($"Nothing named or labelled \"{target}\" to tap.");
@@ -275,6 +276,15 @@ namespace DalneRia.Device
             var action = ListCell(list, index).ContextActions.FirstOrDefault(a => string.Equals(a.Text, text, StringComparison.OrdinalIgnoreCase))
                 ?? throw new CommandException($"Row {index} of {list.StyleId} has no action \"{text}\".");
             ((IMenuItemController)action).Activate();
+        }
+
+        /// <summary>A click on the INDEXth clickable element of the shown WebView.</summary>
+        void Web(int index)
+        {
+            var web = OnScreen().Where(Visible).OfType<VisualElement>().Select(v => platform.GetRenderer(v)?.View)
+                .OfType<Android.Webkit.WebView>().FirstOrDefault() ?? throw new CommandException("There is no web view on the screen.");
+            if (index < 0 || index >= web.Clickables.Count) throw new CommandException($"The web view has no clickable {index}; it has {web.Clickables.Count}.");
+            web.Click(index);
         }
 
         /// <summary>Pull to refresh.</summary>

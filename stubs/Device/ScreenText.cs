@@ -26,7 +26,7 @@ namespace DalneRia.Device
                 text.AppendLine($"== {(string.IsNullOrEmpty(page.Title) ? "" : page.Title + " ")}[{page.GetType().Name}]{menu} ==");
                 var toolbar = pages.TakeWhile(p => p != page).Where(IsContainer).Append(page).SelectMany(p => p.ToolbarItems).ToList();
                 if (toolbar.Count > 0)
-                    text.AppendLine("toolbar: " + string.Join(" ", toolbar.Select(t => $"[{t.Text}]" + (t.IsEnabled ? "" : " disabled"))));
+                    text.AppendLine("toolbar: " + string.Join(" ", toolbar.Select(t => $"[{(string.IsNullOrEmpty(t.Text) ? (t.IconImageSource as FileImageSource)?.File : t.Text)}]" + (t.IsEnabled ? "" : " disabled"))));
                 if (page is ContentPage content && content.Content != null) Describe(content.Content, text);
             }
             foreach (var dialog in platform.Dialogs)
@@ -61,6 +61,11 @@ namespace DalneRia.Device
                 case ListView list:
                     Rows(list, text);
                     return;
+                case View web when Web(web) is Android.Webkit.WebView page:
+                    var clickables = page.Clickables;
+                    for (int i = 0; i < clickables.Count; i++) text.AppendLine($"  [{i}] {Squeeze(clickables[i].TextContent)}");
+                    if (clickables.Count == 0 && page.Document?.Body != null) text.AppendLine("  " + Quote(Squeeze(page.Document.Body.TextContent)));
+                    return;
                 case CollectionView collection:
                     var items = Items(collection);
                     for (int i = 0; i < items.Count; i++)
@@ -92,10 +97,15 @@ namespace DalneRia.Device
             WebView w => w.Source is UrlWebViewSource u ? u.Url : w.Source != null ? "html" : "",
             ListView l => $"{((ITemplatedItemsView<Cell>)l).TemplatedItems.Count} rows" + (l.IsRefreshing ? " refreshing" : ""),
             CollectionView c => $"{Items(c).Count} items",
-            // Other named views (such as the app's HybridWebView) get a line with their name and
-            // type: see Describe. The WebView stand-in will list its clickable elements here.
+            // A view shown by the WebView stand-in (the app's HybridWebView): the page title, its
+            // clickable elements follow (see Describe). Other named views get name and type only.
+            View v when Web(v) is Android.Webkit.WebView w => Quote(w.Document?.Title) + (w.Error == null ? "" : " error=" + Quote(w.Error)),
             _ => null,
         };
+
+        static Android.Webkit.WebView Web(View view) => HeadlessPlatform.Current?.GetRenderer(view)?.View as Android.Webkit.WebView;
+
+        static string Squeeze(string s) => string.Join(" ", (s ?? "").Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
 
         static string Source(ImageSource source) => source switch
         {
