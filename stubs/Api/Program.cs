@@ -34,6 +34,7 @@ namespace DalneRia.Api
             builder.WebHost.UseUrls(string.IsNullOrEmpty(url) ? DefaultUrl : url);
             builder.Services.AddSingleton(store);
             var app = builder.Build();
+            Pages.Map(app, store);
             app.Run(ctx => Routes.Handle(ctx, store));
             return app;
         }
