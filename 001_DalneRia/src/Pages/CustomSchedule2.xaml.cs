@@ -28,8 +28,10 @@ namespace DalneRia.Pages
         {
             InitializeComponent();
             Title = "Custom Schedule";
-            // Starts with the user's default custom view.
+            // Starts with the user's default custom view; CustomViewList picks another through
+            // App.CustomViewID, read when this page shows again.
             customViewId = App.webUser.DefaultCustomViewID;
+            App.CustomViewID = customViewId;
             var gestureRecognizer = new TapGestureRecognizer();
             gestureRecognizer.Tapped += (s, e) => { Date_Clicked(); };
             imgSelectDate.GestureRecognizers.Add(gestureRecognizer);
@@ -219,6 +221,7 @@ namespace DalneRia.Pages
             if (App.RefreshSelf)
             {
                 IsBusy = true;
+                customViewId = App.CustomViewID;
                 hybridWebView.Uri = "https://www.flightportal.example/v4.5/Flight.NET/public/customschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy") + "&CustomViewID=" + this.customViewId;
                 hybridWebView.Refresh();
                 App.RefreshSelf = false;

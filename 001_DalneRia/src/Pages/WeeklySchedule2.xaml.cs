@@ -218,9 +218,8 @@ namespace DalneRia.Pages
 							partyId = Convert.ToInt32(App.pilotList.pilots.Find(x => x.ID == resourceId.ToString()).PartyID);
 						}
 
-						// Replace swaps every occurrence of the id text, including digits that sit
-						// inside other fields of the string.
-						data = data.Replace(resourceId.ToString(), partyId.ToString());
+						d[1] = partyId.ToString();
+						data = string.Join("|", d);
 
 
 						var controleToPass = new Schedule(data);
@@ -256,7 +255,8 @@ namespace DalneRia.Pages
 							partyId = Convert.ToInt32(App.pilotList.pilots.Find(x => x.ID == resourceId.ToString()).PartyID);
 						}
 
-						data = data.Replace(resourceId.ToString(), partyId.ToString());
+						d[1] = partyId.ToString();
+						data = string.Join("|", d);
 
 						var controleToPass = new ScheduleCharter(data);
 						controleToPass.Title = "Add Schedule";
