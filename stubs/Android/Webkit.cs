@@ -76,7 +76,9 @@ namespace Android.Webkit
                 var uri = new Uri(url);
                 var web = Environment.GetEnvironmentVariable("DALNERIA_WEB");
                 var target = string.IsNullOrEmpty(web) ? uri : new Uri(web.TrimEnd('/') + uri.PathAndQuery);
-                html = await Http.GetStringAsync(target);
+                // As a browser does, an error status still shows the page the server sent.
+                using var response = await Http.GetAsync(target);
+                html = await response.Content.ReadAsStringAsync();
                 Error = null;
             }
             catch (Exception e) when (e is HttpRequestException || e is UriFormatException || e is TaskCanceledException || e is ArgumentException)

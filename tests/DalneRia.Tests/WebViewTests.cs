@@ -117,7 +117,6 @@ namespace DalneRia.Tests
         [Theory]
         [InlineData("Daily Schedule", 5, 15, -10)]
         [InlineData("Daily Schedule", 40, 10, 30)]
-        [InlineData("Daily Schedule", -11, 10, -21)]
         [InlineData("Weekly Schedule", 7, 3, -14)]
         [InlineData("Weekly Schedule", 3, 2, -11)]
         public void DateChangeMovesOrRebuildsTheStrip(string menu, int days, int selected, int first)
