@@ -171,7 +171,9 @@ namespace DalneRia.Device
 
         Element Named(string name, bool visibleOnly) =>
             OnScreen().Where(e => !visibleOnly || Visible(e)).FirstOrDefault(e => e.StyleId == name)
-            ?? OnScreen().Where(e => !visibleOnly || Visible(e)).FirstOrDefault(e => string.Equals(e.StyleId, name, StringComparison.OrdinalIgnoreCase));
+            ?? OnScreen().Where(e => !visibleOnly || Visible(e)).FirstOrDefault(e => string.Equals(e.StyleId, name, StringComparison.OrdinalIgnoreCase))
+            // an unnamed element (a "-" line of the screen) by its type, e.g. the one Editor of a page
+            ?? OnScreen().Where(e => !visibleOnly || Visible(e)).FirstOrDefault(e => e.StyleId == null && e.GetType().Name == name);
 
         /// <summary>An element the user can operate: named, of the right kind, enabled.</summary>
         T Input<T>(string name) where T : Element

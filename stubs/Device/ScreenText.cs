@@ -26,7 +26,7 @@ namespace DalneRia.Device
                 text.AppendLine($"== {(string.IsNullOrEmpty(page.Title) ? "" : page.Title + " ")}[{page.GetType().Name}]{menu} ==");
                 var toolbar = pages.TakeWhile(p => p != page).Where(IsContainer).Append(page).SelectMany(p => p.ToolbarItems).ToList();
                 if (toolbar.Count > 0)
-                    text.AppendLine("toolbar: " + string.Join(" ", toolbar.Select(t => $"[{t.Text}]" + (t.IsEnabled ? "" : " disabled"))));
+                    text.AppendLine("toolbar: " + string.Join(" ", toolbar.Select(t => $"[{(string.IsNullOrEmpty(t.Text) ? t.StyleId : t.Text)}]" + (t.IsEnabled ? "" : " disabled"))));
                 if (page is ContentPage content && content.Content != null) Describe(content.Content, text);
             }
             foreach (var dialog in platform.Dialogs)
