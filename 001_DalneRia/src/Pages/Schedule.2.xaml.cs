@@ -384,9 +384,9 @@ namespace DalneRia.Pages
 
                 if(App.webUser.RequireCancelReason == 1)
                 {
-                    // Either a missing selection or a CancellationID of 0 counts as no reason
+                    // Either a missing selection or a reason with an ID of 0 counts as no reason
                     // given.
-                    if(schedule.SelectedCancellation == null || schedule.CancellationID == 0)
+                    if(schedule.SelectedCancellation == null || schedule.SelectedCancellation.ID == 0)
                     {
                         lblMessage.Children.Add(new Label { Text = "You must select a Cancellation Reason", Style = (Style)Xamarin.Forms.Application.Current.Resources["labelError"] });
                         isValid = false;

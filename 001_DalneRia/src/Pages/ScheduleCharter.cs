@@ -295,7 +295,7 @@ namespace DalneRia.Pages
                 {
                     // Both checks must pass: an object must be selected and its ID must be
                     // nonzero.
-                    if (schedule.SelectedCancellation == null || schedule.CancellationID == 0)
+                    if (schedule.SelectedCancellation == null || schedule.SelectedCancellation.ID == 0)
                     {
                         lblMessage.Children.Add(new Label() { Text = "You must select a Cancellation Reason", Style = (Style)Xamarin.Forms.Application.Current.Resources["labelError"] });
                         blnValid = false;
