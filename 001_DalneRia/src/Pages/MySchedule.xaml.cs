@@ -202,15 +202,12 @@ namespace DalneRia.Pages
                                                 activity.ScheduleFunctionDescription = root.activitys[i].ScheduleFunctionDescription;
                                             }
                                         }
-                                        // This test runs after any advance above, so i + 2 is
-                                        // counted from the new index. If the first partner was
-                                        // absorbed, this looks at the row two places beyond it,
-                                        // not the one right after it.
-                                        if ((i + 2) < root.activitys.Count)
+                                        // This test runs after any advance above, so the row
+                                        // right after the absorbed partner is the second one.
+                                        if ((i + 1) < root.activitys.Count)
                                         {
-                                            if (activity.StartDateTime == root.activitys[(i + 2)].StartDateTime && activity.EndDateTime == root.activitys[(i + 2)].EndDateTime && root.activitys[(i + 2)].Deleted == 0)
+                                            if (activity.StartDateTime == root.activitys[(i + 1)].StartDateTime && activity.EndDateTime == root.activitys[(i + 1)].EndDateTime && root.activitys[(i + 1)].Deleted == 0)
                                             {
-                                                i = i + 1;
                                                 i = i + 1;
                                                 activity.InstructorID = root.activitys[i].InstructorID;
                                                 activity.InstructorName = root.activitys[i].InstructorName;
