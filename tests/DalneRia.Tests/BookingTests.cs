@@ -1,0 +1,203 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using DalneRia.Device;
+using Newtonsoft.Json.Linq;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DalneRia.Tests
+{
+    /// <summary>Jobs 6 to 8: My Schedule, the Schedule page and the charter page, and the rules they rest on.</summary>
+    public class BookingTests : IClassFixture<Harness>
+    {
+        readonly Harness harness;
+        public BookingTests(Harness harness) { this.harness = harness; }
+
+        static string Day(int days) => DateTime.Today.AddDays(days).ToString("yyyy-MM-dd");
+
+        /// <summary>Signs on, past the pilot's message, with the sign-on row's fields changed ("Name=value;...").</summary>
+        Phone SignOn(string login, string fields = "")
+        {
+            var phone = harness.SignOn(login);
+            if (phone.CurrentPage is Pages.Message) { phone.Run("tap btnDismiss"); phone.Run("answer OK"); }
+            foreach (var f in fields.Split(';', StringSplitOptions.RemoveEmptyEntries))
+                phone.OnLoop(() => App.webUser.State = Regex.Replace(App.webUser.State, $" {f.Split('=')[0]}='[^']*'", $" {f.Split('=')[0]}='{f.Split('=')[1]}'"));
+            return phone;
+        }
+
+        JObject[] Rows(int scheduleId) => harness.Store.T("Schedule").Where(r => (int)r["ScheduleID"] == scheduleId).ToArray();
+
+        static void Run(Phone phone, string commands) { foreach (var c in commands.Split(';')) phone.Run(c); }
+
+        [Fact]
+        public void MyScheduleListsOpensAddsAndSwipeDeletes()
+        {
+            using (var phone = SignOn("pilot"))
+            {
+                var list = phone.Run("menu My Schedule");
+                Assert.Contains("9:00 AM - 11:00 AM | N101DR Dalnair DT-4 | Instructor, Ivan | Dual Instruction {Delete}", list);
+                Assert.Equal(3, phone.Find<ListView>("listActivitys").ItemsSource.Cast<object>().Count());   // 1001, 1004, 1006: a row each
+                Assert.Contains("== Edit Schedule [Schedule] ==", phone.Run("row listActivitys 0"));
+                Assert.Equal("N101DR", ((Models.Resource)phone.Find<Picker>("lstAircraft").SelectedItem).TailNumber);
+                phone.Run("back");
+                Assert.Contains("== Add Schedule [Schedule] ==", phone.Run("tap btnAdd"));
+                phone.Run("back");
+                phone.Run("context listActivitys 2 Delete");
+                Assert.DoesNotContain("8:00 AM - 9:00 AM", phone.Run("answer OK"));
+                Assert.All(Rows(1006), r => Assert.Equal(1, (int)r["Deleted"]));
+            }
+            using (var phone = SignOn("staff"))
+            {
+                phone.Run("menu My Schedule");
+                Assert.False(phone.Find<ListView>("listActivitys").IsVisible);
+                phone.Run("type txtSearch Stu");
+                Assert.Contains("2:00 PM - 4:00 PM | N102DR Dalnair DT-6 IFR | Solo Rental", phone.Run("row listPilots 0"));
+                phone.Run("tap btnAdd");
+                Assert.Equal("Student, Sam", phone.Find<Entry>("txtSearch").Text);
+                Assert.Equal(14, ((Pages.Schedule)phone.CurrentPage).SchedulerPartyID);
+            }
+        }
+
+        [Fact]
+        public void ScheduleBooksEditsAndCancels()
+        {
+            using var phone = SignOn("pilot", "RequireCancelReason=1");
+            phone.Run("menu My Schedule");
+            Run(phone, $"tap btnAdd;date dpStartDate {Day(5)};pick lstAircraft N102DR Dalnair DT-6 IFR;pick ddlStartTime 10:00AM;" +
+                "pick lstInstructors Teacher, Irene;pick ddlScheduleType Solo Rental;type EstDuration 1.5;type Editor Pattern work");
+            var list = phone.Run("tap btnSave");
+            Assert.Contains("alert \"Success\": \"Saved Record\"", list);
+            Assert.Contains("10:00 AM - 11:00 AM | N102DR Dalnair DT-6 IFR | Teacher, Irene | Solo Rental", list);
+            var id = (int)harness.Store.T("Schedule").Last()["ScheduleID"];
+            Assert.Equal(new[] { 102, 13 }, Rows(id).Select(r => (int)r["ScheduledPartyID"]));
+            Assert.All(Rows(id), r => Assert.Equal(("Pattern work", 1.5m, 2, 11), ((string)r["Notes"], (decimal)r["EstDuration"], (int)r["ScheduleFunctionID"], (int)r["SchedulerPartyID"])));
+
+            phone.Run("answer OK");
+            var row = phone.Find<ListView>("listActivitys").ItemsSource.Cast<Models.Activity>().ToList().FindIndex(a => a.ID == id);
+            Run(phone, $"row listActivitys {row};pick ddlEndTime 12:00PM;pick ddlEndTime2 12:00PM;tap btnSave;answer OK");
+            Assert.All(Rows(id), r => Assert.Equal(DateTime.Today.AddDays(5).AddHours(12), (DateTime)r["EndDateTime"]));
+
+            Run(phone, $"row listActivitys {row};tap btnDelete");
+            Assert.Contains("You must select a Cancellation Reason", phone.Run("answer OK"));
+            Run(phone, "pick ddlCancellationReason Weather;tap btnDelete");
+            Assert.Contains("\"Deleted Record\"", phone.Run("answer OK"));
+            Assert.All(Rows(id), r => Assert.Equal((1, 1), ((int)r["Deleted"], (int)r["CancellationID"])));
+        }
+
+        [Fact]
+        public void StaffBooksForASearchedPilot()
+        {
+            using var phone = SignOn("staff");
+            phone.Run("menu My Schedule");
+            Run(phone, $"tap btnAdd;type txtSearch Stu;row listPilots 0;date dpStartDate {Day(6)};pick lstAircraft N101DR Dalnair DT-4;pick ddlStartTime 1:00PM");
+            Assert.Contains("\"Saved Record\"", phone.Run("tap btnSave"));
+            var saved = harness.Store.T("Schedule").Last();
+            Assert.Equal((14, "Student, Sam", 101), ((int)saved["SchedulerPartyID"], (string)saved["SchedulerDescriptor"], (int)saved["ScheduledPartyID"]));
+        }
+
+        [Fact]
+        public void ScheduleCharterBooksEditsAndCancels()
+        {
+            using var phone = SignOn("charter");
+            phone.Run("menu My Schedule");
+            Run(phone, $"tap btnAdd;type txtSearch Trav;row listCustomers 0;date dpStartDate {Day(7)};pick lstAircraft N205RA Riacraft Jet 3;" +
+                "pick ddlStartTime 9:00AM;pick lstPilot1 Captain, Carl;pick lstPilot2 Officer, Fiona;pick ddlScheduleType Charter Flight");
+            Assert.Contains("\"Saved Record\"", phone.Run("tap btnSave"));
+            var id = (int)harness.Store.T("Schedule").Last()["ScheduleID"];
+            Assert.Equal(new[] { (105, 8), (21, 9), (22, 10) }, Rows(id).Select(r => ((int)r["ScheduledPartyID"], (int)r["ScheduleTypeID"])));
+            Assert.All(Rows(id), r => Assert.Equal(202, (int)r["SchedulerPartyID"]));
+
+            // one row per booking, also for aircraft + PIC + SIC
+            Run(phone, "answer OK;type txtSearch Cap");
+            var list = phone.Run("row listPilots 0");
+            Assert.Equal(3, phone.Find<ListView>("listActivitys").ItemsSource.Cast<object>().Count());
+            Assert.Contains("9:00 AM - 11:00 AM | N205RA Riacraft Jet 3", list);
+
+            Run(phone, "row listActivitys 2;tap imgPilot2;type Editor Three pax;tap btnSave;answer OK");
+            Assert.Equal(new[] { (105, "Three pax"), (21, "Three pax") }, Rows(id).Select(r => ((int)r["ScheduledPartyID"], (string)r["Notes"])));
+
+            Run(phone, "row listActivitys 2;tap btnDelete");
+            Assert.Contains("You must select a Cancellation Reason", phone.Run("answer OK"));
+            Run(phone, "pick ddlCancellationReason Weather;tap btnDelete;answer OK");
+            Assert.All(Rows(id), r => Assert.Equal((1, 5), ((int)r["Deleted"], (int)r["CancellationID"])));
+        }
+
+        [Theory]
+        [InlineData("pilot", "", 48, "12:30AM", "12:00AM")]     // company: every 30 minutes, on the half hour
+        [InlineData("pilot", "ScheduleInterval=15;ScheduleOnHalfHour=0", 96, "12:00AM", "11:45PM")]
+        [InlineData("pilot", "BeginScheduleType=1;ScheduleInterval=15;ScheduleOnHalfHour=0", 12, "12:00AM", "10:00PM")]
+        [InlineData("charter", "BeginScheduleType=2", 12, "12:30AM", "10:30PM")]
+        [InlineData("charter", "ScheduleInterval=20;ScheduleOnHalfHour=0", 72, "12:00AM", "11:40PM")]
+        public void TimeListsFollowBeginScheduleTypeAndInterval(string login, string fields, int count, string first, string last)
+        {
+            using var phone = SignOn(login, fields);
+            phone.Run("menu My Schedule");
+            phone.Run("tap btnAdd");
+            foreach (var name in new[] { "ddlStartTime", "ddlEndTime2" })
+            {
+                var items = phone.Find<Picker>(name).Items;
+                Assert.Equal((count, first, last), (items.Count, items[0], items[items.Count - 1]));
+            }
+        }
+
+        [Theory]
+        [InlineData("", "", "You must Schedule a(n) Pilot with either a(n) Instructor or Aircraft")]
+        [InlineData("", "pick lstAircraft 0", "You must enter Aircraft Start and End Times")]
+        [InlineData("", "pick lstInstructors 0", "You must enter Instructor Start and End Times")]
+        [InlineData("", "pick ddlScheduleType Staff Meeting", "You can not Schedule Staff Meetings with the Mobile App.")]
+        [InlineData("", "pick lstInstructors 0;pick ddlStartTime2 9:00AM;pick ddlScheduleType Maintenance", "You can not Schedule a Instructor with Maintenance Scheduling.")]
+        [InlineData("RequireEstHours=1", "pick lstAircraft 0;pick ddlStartTime 6:00AM", "You must enter in Estimated Flight Hours")]
+        [InlineData("RequireScheduleFunctionID=1", "pick lstAircraft 0;pick ddlStartTime 6:00AM", "You must enter Schedule Type")]
+        public void IsValidStopsTheSaveWithItsMessage(string fields, string commands, string message)
+        {
+            using var phone = SignOn("pilot", fields);
+            var count = harness.Store.T("Schedule").Count;
+            phone.Run("menu My Schedule");
+            phone.Run("tap btnAdd");
+            if (commands != "") Run(phone, commands);
+            var screen = phone.Run("tap btnSave");
+            Assert.Contains($"- Label \"{message}\"", screen);
+            Assert.IsType<Pages.Schedule>(phone.CurrentPage);
+            Assert.Equal(count, harness.Store.T("Schedule").Count);
+        }
+
+        [Theory]
+        [InlineData("pilot", false)]
+        [InlineData("instructor", true)]
+        [InlineData("staff", true)]
+        public void SecureFormPrunesFunctionsOfNonStaffOnThePagesOwnList(string login, bool checkride)
+        {
+            using var phone = SignOn(login);
+            phone.Run("menu My Schedule");
+            phone.Run("tap btnAdd");
+            Assert.Equal(checkride, phone.Find<Picker>("ddlScheduleType").Items.Contains("Checkride"));
+            Assert.Contains(App.scheduleFunctionList.scheduleFunctions, f => f.Description == "Checkride");
+        }
+
+        [Theory]
+        [InlineData("103", null, 0, "12:30", "13:30", -100)]   // the aircraft's booking 1011 (12:00-13:00)
+        [InlineData("103", null, 0, "13:00", "14:00", 1)]      // touching is no overlap
+        [InlineData("102", null, 0, "12:30", "13:30", 1)]      // another aircraft
+        [InlineData(null, "12", 0, "10:30", "11:30", -100)]    // the instructor's booking 1001 (9:00-11:00)
+        [InlineData("101", null, 1, "15:00", "16:00", 1)]      // 1010 there is deleted
+        public async Task TheServerRefusesAnOverlapOfTheSameAircraftOrInstructor(string plane, string instructor, int days, string from, string to, int expected)
+        {
+            var webId = new Models.WebUser { State = (string)await Controllers.WebUser.SignOn("staff", "staff") }.ID;
+            string At(string t) => DateTime.Today.AddDays(days).ToString("M/d/yyyy") + " " + t;
+            var schedule = new Models.Schedule
+            {
+                ID = -1, ScheduleID = -1, SchedulerPartyID = 14, WebUserID = webId, Notes = "",
+                SelectedResource = plane == null ? null : new Models.Resource { PartyID = plane },
+                SelectedInstructor = instructor == null ? null : new Models.Pilot { PartyID = instructor },
+                StartDateTime = At(from), EndDateTime = At(to), StartDateTime2 = At(from), EndDateTime2 = At(to),
+            };
+            var count = harness.Store.T("Schedule").Count(r => (int)r["Deleted"] == 0);
+            var result = int.Parse(await Controllers.Schedule.SaveSchedule(schedule));
+            Assert.Equal(expected, result > 0 ? 1 : result);   // 1: saved, with the new id
+            Assert.Equal(count + (result > 0 ? 1 : 0), harness.Store.T("Schedule").Count(r => (int)r["Deleted"] == 0));
+            if (result > 0) await Controllers.Schedule.DeleteSchedule(result, false, webId);
+        }
+    }
+}
