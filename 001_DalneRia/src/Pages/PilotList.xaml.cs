@@ -102,9 +102,11 @@ namespace DalneRia.Pages
                     // Pick mode assumes this page's parent is a NavigationPage. With any other
                     // parent the cast throws.
                     var navPage = (NavigationPage)this.Parent;
-                    if ((navPage.Navigation.NavigationStack[0]).GetType() == typeof(DispatchInstructor))
+                    // DispatchInstructor is pushed (from DispatchList or Schedule), so it sits just below this page.
+                    var below = navPage.Navigation.NavigationStack[navPage.Navigation.NavigationStack.Count - 2];
+                    if (below.GetType() == typeof(DispatchInstructor))
                     {
-                        var newPage = (DispatchInstructor)navPage.Navigation.NavigationStack[0];
+                        var newPage = (DispatchInstructor)below;
 
                         // DispatchInstructor is keyed by the pilot ID, while MySchedule and
                         // Schedule take PartyID. The two values are not interchangeable.
@@ -120,7 +122,7 @@ namespace DalneRia.Pages
                     }
                     else
                     {
-                        // When the root of the stack is neither DispatchInstructor nor MySchedule,
+                        // When the page below is not DispatchInstructor and the root is not MySchedule,
                         // the Schedule page is assumed to sit at index 1. If it is not there, this
                         // cast throws.
                         var newPage = (Schedule)navPage.Navigation.NavigationStack[1];
