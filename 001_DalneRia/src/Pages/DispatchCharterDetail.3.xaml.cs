@@ -102,10 +102,11 @@ namespace DalneRia.Pages
                     dispatch.SelectedInstructor = null;
                     dispatch.SelectedInstructor2 = null;
                     App.RefreshSelf = true;
-                    // A negative ID marks a new leg. The last leg's landing, cycle and APU values
-                    // move onto it and are zeroed there, so only the newest leg carries them. A
+                    // A leg not yet in the trip is new (a new leg reopened before the trip is saved
+                    // is in it already, its ID still negative). The last leg's landing, cycle and APU
+                    // values move onto it and are zeroed there, so only the newest leg carries them. A
                     // new leg in an empty trip keeps zeros.
-                    if (dispatch.ID < 0 && dispatchCharter.dispatchList.dispatches.Count > 0)
+                    if (!dispatchCharter.dispatchList.dispatches.Contains(dispatch) && dispatchCharter.dispatchList.dispatches.Count > 0)
                     {
                         i = dispatchCharter.dispatchList.dispatches.Count - 1;
                         dispatch.BeginLandings = dispatchCharter.dispatchList.dispatches[i].BeginLandings;
@@ -129,8 +130,8 @@ namespace DalneRia.Pages
                         dispatch.EndAPU = dispatchCharter.dispatchList.dispatches[i].EndAPU;
                         dispatchCharter.dispatchList.dispatches[i].EndAPU = 0;
                     }
-                    // Legs with a positive ID are not added again. ID zero or below is appended.
-                    if (!(dispatch.ID > 0)) { dispatchCharter.dispatchList.dispatches.Add(dispatch); }
+                    // Legs already in the trip are not added again; a new leg is appended.
+                    if (!dispatchCharter.dispatchList.dispatches.Contains(dispatch)) { dispatchCharter.dispatchList.dispatches.Add(dispatch); }
                     // Marks the trip header so its changes are saved.
                     dispatchCharter.dispatchHeader.IsDirty = true;
                     slActivityIndicator.IsVisible = false;
