@@ -120,7 +120,7 @@ namespace DalneRia.Device
             switch (verb)
             {
                 case "": case "screen": break;
-                case "type": { var (name, text) = Split(rest); Input<InputView>(name).Text = text; break; }
+                case "type": { var (name, text) = Split(rest); var input = Input<InputView>(name); Focus(input); input.Text = text; break; }
                 case "enter": Enter(Input<View>(rest)); break;
                 case "tap": Tap(rest); break;
                 case "toggle": Toggle(Input<View>(rest)); break;
@@ -184,6 +184,20 @@ namespace DalneRia.Device
         }
 
         // --- the commands ---
+
+        static readonly BindablePropertyKey IsFocusedKey = (BindablePropertyKey)typeof(VisualElement)
+            .GetField("IsFocusedPropertyKey", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+        VisualElement focused;
+
+        /// <summary>A finger in a field before typing: the field on the screen that had the focus
+        /// loses it (Unfocused), this one gains it (Focused).</summary>
+        void Focus(VisualElement element)
+        {
+            if (focused == element) return;
+            if (focused != null && OnScreen().Contains(focused)) ((IElementController)focused).SetValueFromRenderer(IsFocusedKey, false);
+            focused = element;
+            ((IElementController)element).SetValueFromRenderer(IsFocusedKey, true);
+        }
 
         void Tap(string target)
         {
