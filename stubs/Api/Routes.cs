@@ -962,8 +962,8 @@ namespace DalneRia.Api
             var leg = new JObject
             {
                 ["ID"] = -1, ["DispatchHeaderID"] = -1, ["CompanyID"] = s.CompanyID, ["ScheduleID"] = Int(sched, "ScheduleID"), ["PlaneID"] = Int(planeRow, "ID"),
-                ["InstructorID"] = Int(pic, "ID"), ["InstructorID2"] = Int(sic, "ID"), ["DateOut"] = Str(sched, "StartDateTime") ?? Now(),
-                ["BeginHobbs"] = Dec(planeRow, "CurrentHobbs") ?? 0, ["BeginTach1"] = Dec(planeRow, "Tach1") ?? 0, ["BeginLandings"] = Int(planeRow, "Landings") ?? 0,
+                ["InstructorID"] = Int(pic, "ID"), ["InstructorID2"] = Int(sic, "ID"), ["DispatchDate"] = h["DispatchDate"], ["DateOut"] = Str(sched, "StartDateTime") ?? Now(),
+                ["BeginHobbs"] = Dec(planeRow, "CurrentHobbs") ?? 0, ["BeginTach1"] = Dec(planeRow, "Tach1") ?? 0, ["BeginTach2"] = Dec(planeRow, "Tach2") ?? 0, ["BeginLandings"] = Int(planeRow, "Landings") ?? 0,
                 ["BeginCycles"] = Int(planeRow, "Cycles") ?? 0, ["Landings"] = 0, ["Cycles"] = 0, ["FuelBegin"] = 0m, ["FuelUsed"] = 0m, ["GallonsAdded"] = 0m, ["Closed"] = 0,
             };
             return HeaderFull(h, new List<JObject> { leg });
