@@ -41,7 +41,7 @@ namespace Android.OS
 
 namespace Android.Content
 {
-    public abstract class Context : Java.Lang.Object { }
+    public abstract partial class Context : Java.Lang.Object { }
 }
 
 namespace Android.Content.PM
