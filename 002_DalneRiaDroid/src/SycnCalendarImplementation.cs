@@ -7,10 +7,10 @@ using DalneRia.Classes;
 using Android.Database;
 using Android.Provider;
 using Java.Util;
-using Java.Text;
 using DalneRia.Models;
-using Android.Icu.Text;
 using AndroidX.Core.App;
+
+[assembly: Xamarin.Forms.Dependency(typeof(DalneRia.Droid.SycnCalendarImplementation))]
 
 namespace DalneRia.Droid
 {
@@ -210,16 +210,30 @@ namespace DalneRia.Droid
                 // Events with no description are skipped.
                 if (eventDesc != null && eventDesc.Contains("zensalio-"))
                 {
-                    this.DeleteEvent(curEvents.GetInt(0));
+                    MainActivity.Instance.ContentResolver.Delete(CalendarContract.Events.ContentUri, string.Format("_id={0}", curEvents.GetInt(0)), null);
                 }
             }
 
             return true;
         }
 
+        /// <summary>
+        /// Deletes the event of one booking: callers pass its schedule id, which ends the
+        /// event's description.
+        /// </summary>
         public bool DeleteEvent(int id)
         {
-            MainActivity.Instance.ContentResolver.Delete(CalendarContract.Events.ContentUri, string.Format("_id={0}", id), null);
+            GetEvents();
+
+            for (int i = 0; i < curEvents.Count; i++)
+            {
+                curEvents.MoveToPosition(i);
+
+                if (curEvents.GetString(2) != null && curEvents.GetString(2).EndsWith("zensalio-" + id))
+                {
+                    MainActivity.Instance.ContentResolver.Delete(CalendarContract.Events.ContentUri, string.Format("_id={0}", curEvents.GetInt(0)), null);
+                }
+            }
 
             return true;
         }
