@@ -135,6 +135,8 @@ namespace DalneRia.Pages
                             // A calendar id must be stored and non-empty before any sync runs.
                             if (Xamarin.Forms.Application.Current.Properties["calender"].ToString() != "")
                             {
+                                DependencyService.Get<ISyncCalendar>().GetCalendars();
+                                DependencyService.Get<ISyncCalendar>().SetCalendar(Xamarin.Forms.Application.Current.Properties["calender"].ToString());
                                 Classes.SyncCalendar.Sync((int)App.webUser.PartyID);
                             }
                         }

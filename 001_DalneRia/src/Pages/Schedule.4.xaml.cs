@@ -174,6 +174,8 @@ namespace DalneRia.Pages
             }
 
             activity.Notes = schedule.Notes;
+            // An edited booking's earlier event is replaced.
+            DependencyService.Get<ISyncCalendar>().DeleteEvent((int)schedule.ID);
             DependencyService.Get<ISyncCalendar>().AddEvent(activity);
         }
 
