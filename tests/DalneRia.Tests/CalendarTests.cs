@@ -1,0 +1,143 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using DalneRia.Classes;
+using DalneRia.Device;
+using DalneRia.Stubs;
+using Newtonsoft.Json.Linq;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DalneRia.Tests
+{
+    /// <summary>Each test starts from a new device (calendars.json) and no saved Properties.</summary>
+    public sealed class CalendarTests : IClassFixture<Harness>, IDisposable
+    {
+        readonly Harness harness;
+
+        public CalendarTests(Harness harness)
+        {
+            this.harness = harness;
+            File.Delete(harness.PropertiesFile);
+            File.Delete(DeviceData.Location);
+        }
+
+        public void Dispose() => File.Delete(DeviceData.Location);
+
+        static JObject[] Events(int calendar) => DeviceData.Read()["events"].Children<JObject>()
+            .Where(e => (int)e["calendar_id"] == calendar).OrderBy(e => (long)e["dtstart"]).ToArray();
+
+        static string[] Tags(int calendar) => Events(calendar).Select(e => ((string)e["description"] ?? "").Split('\n').Last()).ToArray();
+
+        Phone SignOn()
+        {
+            var phone = harness.SignOn("pilot");
+            if (phone.CurrentPage is Pages.Message) { phone.Run("tap btnDismiss"); phone.Run("answer OK"); }
+            return phone;
+        }
+
+        /// <summary>Signs on, allows access, picks the calendar, keeps synced and syncs.</summary>
+        Phone Synced(string calendar)
+        {
+            var phone = SignOn();
+            phone.Run("menu Sync Calendar");
+            phone.Run("answer Allow");
+            phone.Run("tap btnInitialize");
+            phone.Run("pick calendars " + calendar);
+            phone.Run("toggle swKeepSynced");
+            phone.Run("tap btnSync");
+            phone.Run("answer OK");
+            return phone;
+        }
+
+        [Fact]
+        public void SyncWritesTheBookingsIntoTheChosenCalendarAndKeepsThem()
+        {
+            var phone = SignOn();
+            phone.Run("menu Sync Calendar");
+            var screen = phone.Run("answer Deny");
+            Assert.Contains("btnInitialize Button", screen);
+            Assert.DoesNotContain("calendars Picker", screen);
+            Assert.Equal(new[] { "Check-up" }, Tags(1));
+            phone.Dispose();
+
+            phone = Synced("Personal");
+            phone.Run("tap btnSync");
+            phone.Run("answer OK");
+            Assert.Equal(new[] { "zensalio-1001", "zensalio-1004", "zensalio-1006", "Check-up" }, Tags(1));
+            var e = Events(1)[0];
+            Assert.Equal("Scheduled-->N101DR Dalnair DT-4 Instructor, Ivan", (string)e["title"]);
+            Assert.Contains("Notes:  Steep turns and stalls\n", (string)e["description"]);
+            Assert.Equal(new DateTimeOffset(DateTime.Today.AddHours(9), TimeSpan.Zero).ToUnixTimeMilliseconds() / 60000, (long)e["dtstart"] / 60000);
+            Assert.Equal(2 * 60, ((long)e["dtend"] - (long)e["dtstart"]) / 60000);
+
+            // a restart: Home syncs into the chosen calendar again, as does a resume
+            phone.Run("quit");
+            var before = Events(1).Max(x => (long)x["_id"]);
+            phone = SignOn();
+            Assert.Equal(new[] { "zensalio-1001", "zensalio-1004", "zensalio-1006", "Check-up" }, Tags(1));
+            Assert.Empty(Events(0));
+            phone.Run("sleep");
+            phone.Run("resume");
+            Assert.All(Events(1).SkipLast(1), x => Assert.True((long)x["_id"] > before + 3));
+
+            phone.Run("menu My Schedule");
+            phone.Run("context listActivitys 2 Delete");
+            phone.Run("answer OK");
+            phone.Run("answer OK");
+            Assert.Equal(new[] { "zensalio-1001", "zensalio-1004", "Check-up" }, Tags(1));
+
+            phone.Run("menu Sync Calendar");
+            phone.Run("toggle swKeepSynced");
+            phone.Run("tap btnSync");
+            phone.Run("answer OK");
+            Assert.Equal("", phone.OnLoop(() => phone.App.Properties["calender"]));
+            phone.Dispose();
+        }
+
+        [Theory]
+        [InlineData("11:00", 1)]
+        [InlineData("10:00", 2)]
+        public void RowsOfABookingWithTheSameTimesFoldIntoOneEvent(string instructorEnd, int events)
+        {
+            var row = harness.Store.ById("Schedule", 1002);
+            var end = (string)row["EndDateTime"];
+            row["EndDateTime"] = end.Replace("11:00", instructorEnd);
+            try
+            {
+                using var phone = Synced("Work");
+                var mine = Events(2).Where(e => ((string)e["description"] ?? "").EndsWith("zensalio-1001")).ToArray();
+                Assert.Equal(events, mine.Length);
+                Assert.Equal(events == 1, ((string)mine[0]["title"]).EndsWith("N101DR Dalnair DT-4 Instructor, Ivan"));
+            }
+            finally { row["EndDateTime"] = end; }
+        }
+
+        [Fact]
+        public void GetDateTimeMSReadsTheFieldsAsUtcWithJavaMonths()
+        {
+            var sync = new DalneRia.Droid.SycnCalendarImplementation();
+            var ms = (long)sync.GetType().GetMethod("GetDateTimeMS", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(sync, new object[] { 2026, 12, 31, 23, 45 });
+            Assert.InRange(ms - new DateTimeOffset(2026, 12, 31, 23, 45, 0, TimeSpan.Zero).ToUnixTimeMilliseconds(), 0, 59999);
+        }
+
+        [Fact]
+        public void DeletesOnlyTheAppsOwnEventsOfTheChosenCalendar()
+        {
+            using var phone = Synced("Work");
+            var data = DeviceData.Read();
+            ((JArray)data["events"]).Add(new JObject { ["_id"] = 99, ["calendar_id"] = 1, ["description"] = "zensalio-1004", ["dtstart"] = 0 });
+            DeviceData.Write(data);
+            var sync = phone.OnLoop(() => DependencyService.Get<ISyncCalendar>());
+
+            phone.OnLoop(() => sync.DeleteEvent(1004));
+            Assert.Contains("zensalio-1001", Tags(2));
+            Assert.DoesNotContain("zensalio-1004", Tags(2));
+            phone.OnLoop(() => sync.DeleteEvents());
+            Assert.Equal(new[] { "" }, Tags(2));
+            Assert.Equal(new[] { "zensalio-1004", "Check-up" }, Tags(1));
+        }
+    }
+}
