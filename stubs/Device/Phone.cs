@@ -116,7 +116,7 @@ namespace DalneRia.Device
         {
             var (verb, rest) = Split(command);
             if (platform.Dialogs.Count > 0 && !"answer sleep resume screen quit".Split(' ').Contains(verb))
-                throw new CommandException($"An {platform.Dialogs[platform.Dialogs.Count - 1].Kind} is showing: answer it first.");
+                throw new CommandException($"The {platform.Dialogs[platform.Dialogs.Count - 1].Kind} showing must be answered first.");
             switch (verb)
             {
                 case "": case "screen": break;
