@@ -53,6 +53,7 @@ namespace DalneRia.Tests
         {
             Server.StopAsync().Wait();
             File.Delete(PropertiesFile);
+            File.Delete(Path.ChangeExtension(PropertiesFile, ".device.json"));
         }
     }
 }
