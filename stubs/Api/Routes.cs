@@ -431,11 +431,18 @@ namespace DalneRia.Api
             if (!self && !s.IsStaff && !(s.Instructor == 1 && Setting("InstructorsCanEditPilots") == 1)) return Number(-1600);
             Update(p, b, "ID", "PartyID", "CompanyID", "PartyTypeID", "Instructor", "PilotImage", "Balance", "AccountID", "PilotName",
                 "InstructorName", "StudentName", "Login", "Password", "Deleted", "User");
-            if (b["User"] is JObject u && T("User").FirstOrDefault(x => Int(x, "PartyID") == Int(p, "PartyID")) is JObject user)
+            var user = T("User").FirstOrDefault(x => Int(x, "PartyID") == Int(p, "PartyID"));
+            if (b["User"] is JObject u)
             {
-                if (!string.IsNullOrWhiteSpace(Str(u, "Login"))) user["Login"] = Str(u, "Login").Trim();
-                if (!string.IsNullOrEmpty(Str(u, "Password"))) user["Password"] = Str(u, "Password");
-                if (Str(u, "EmailAddress") is string mail) user["EmailAddress"] = mail;
+                // A pilot with no sign-on gets a User row once a sign-on is given.
+                if (user == null && !string.IsNullOrWhiteSpace(Str(u, "Login")))
+                    T("User").Add(user = new JObject { ["ID"] = db.NextId("User"), ["CompanyID"] = s.CompanyID, ["PartyID"] = Int(p, "PartyID") });
+                if (user != null)
+                {
+                    if (!string.IsNullOrWhiteSpace(Str(u, "Login"))) user["Login"] = Str(u, "Login").Trim();
+                    if (!string.IsNullOrEmpty(Str(u, "Password"))) user["Password"] = Str(u, "Password");
+                    if (Str(u, "EmailAddress") is string mail) user["EmailAddress"] = mail;
+                }
             }
             return Number(Int(p, "ID") ?? 0);
         }

@@ -27,6 +27,8 @@ namespace DalneRia.Tests
             Assert.Contains("\"555-0312\"", screen);
             Assert.Equal(("Lina Traveller", "lina", "lina"),
                 (phone.Find<Entry>("txtFullName").Text, phone.Find<Entry>("txtSignOn").Text, phone.Find<Entry>("txtPassword").Text));
+            phone.Run("back");
+            Assert.Contains("== Traveller, Lina [Customer] ==", phone.Run("row listCustomers 0"));   // the row already selected
         }
 
         [Fact]
@@ -55,6 +57,7 @@ namespace DalneRia.Tests
             Assert.Contains("\"$500.00\"", screen);
             Assert.Contains("[0] 1 | " + DateTime.Today.AddDays(-1).ToShortDateString() + " | Flight N101DR | $304.50 | Payments | $304.50", screen);
             Assert.Contains("listAccountItems ListView 3 rows", screen);
+            Assert.Contains("[Account] ==", phone.Run("row listAccountItems 2"));   // the deposit has no order
             var order = phone.Run("row listAccountItems 0");
             Assert.Contains("== 1 [Order] ==", order);
             Assert.Contains("[0] Aircraft rental | N101DR Dalnair DT-4 | Unit Price | Units | Total | 145.00 | 2.1 | 304.50", order);

@@ -164,16 +164,17 @@ namespace DalneRia.Tests
         }
 
         [Theory]
-        [InlineData("pilot", false)]
-        [InlineData("instructor", true)]
-        [InlineData("staff", true)]
-        public void SecureFormPrunesFunctionsOfNonStaffOnThePagesOwnList(string login, bool checkride)
+        [InlineData("pilot", "Checkride", false)]
+        [InlineData("instructor", "Checkride", true)]
+        [InlineData("staff", "Checkride", true)]
+        [InlineData("lina", "Positioning", false)]    // ScheduleCharter
+        public void SecureFormPrunesFunctionsOfNonStaffOnThePagesOwnList(string login, string function, bool shown)
         {
             using var phone = SignOn(login);
             phone.Run("menu My Schedule");
             phone.Run("tap btnAdd");
-            Assert.Equal(checkride, phone.Find<Picker>("ddlScheduleType").Items.Contains("Checkride"));
-            Assert.Contains(App.scheduleFunctionList.scheduleFunctions, f => f.Description == "Checkride");
+            Assert.Equal(shown, phone.Find<Picker>("ddlScheduleType").Items.Contains(function));
+            Assert.Contains(App.scheduleFunctionList.scheduleFunctions, f => f.Description == function);
         }
 
         [Theory]

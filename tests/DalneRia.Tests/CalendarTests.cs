@@ -97,21 +97,26 @@ namespace DalneRia.Tests
         }
 
         [Theory]
-        [InlineData("11:00", 1)]
-        [InlineData("10:00", 2)]
-        public void RowsOfABookingWithTheSameTimesFoldIntoOneEvent(string instructorEnd, int events)
+        [InlineData("11:00", null, 1)]
+        [InlineData("10:00", null, 2)]
+        [InlineData("11:00", 13, 1)]   // aircraft, instructor and a second instructor: one event
+        public void RowsOfABookingWithTheSameTimesFoldIntoOneEvent(string instructorEnd, int? secondInstructor, int events)
         {
             var row = harness.Store.ById("Schedule", 1002);
             var end = (string)row["EndDateTime"];
             row["EndDateTime"] = end.Replace("11:00", instructorEnd);
+            var third = (JObject)row.DeepClone();
+            third["ID"] = 1099;
+            third["ScheduledPartyID"] = secondInstructor;
+            if (secondInstructor != null) harness.Store.T("Schedule").Add(third);
             try
             {
                 using var phone = Synced("Work");
                 var mine = Events(2).Where(e => ((string)e["description"] ?? "").EndsWith("zensalio-1001")).ToArray();
                 Assert.Equal(events, mine.Length);
-                Assert.Equal(events == 1, ((string)mine[0]["title"]).EndsWith("N101DR Dalnair DT-4 Instructor, Ivan"));
+                Assert.Equal(events == 1, ((string)mine[0]["title"]).EndsWith(secondInstructor == null ? "N101DR Dalnair DT-4 Instructor, Ivan" : "N101DR Dalnair DT-4 Teacher, Irene"));
             }
-            finally { row["EndDateTime"] = end; }
+            finally { row["EndDateTime"] = end; harness.Store.T("Schedule").Remove(third); }
         }
 
         [Fact]

@@ -40,6 +40,7 @@ namespace DalneRia.Tests
         [InlineData("staff", "Aircraft Schedule", "N103DR 12:00", 1011, "N101DR free 11:00", 101, "Schedule")]
         [InlineData("staff", "Schedule By Party", "N102DR 14:00", 1003, "Instructor, Ivan free 11:00", 12, "Schedule")]
         [InlineData("charter", "Daily Schedule", "Captain, Carl 10:00", 2001, "N205RA free 05:00", 105, "ScheduleCharter")]
+        [InlineData("charter", "Schedule By Party", "Captain, Carl 10:00", 2001, "N205RA free 05:00", 105, "ScheduleCharter")]
         public void DayViewOpensTappedBookingOrFreeSlot(string login, string menu, string booking, int id, string slot, int party, string page)
         {
             var phone = Open(login, menu);
@@ -69,11 +70,15 @@ namespace DalneRia.Tests
             Web(phone, $"{DateTime.Today.AddDays(1):ddd M/d} free 06:00");
             Assert.Equal(102, (int)Booking(phone).ScheduledPartyID);
             phone.Run("quit");
+            App.WeeklyPartyID = App.WeeklyPartyTypeID = 0;   // a restart clears the app's statics
+            App.WeeklyPartyDesc = null;
 
             phone = Open("staff", "Weekly Schedule");
             Assert.Equal("N102DR", phone.CurrentPage.Title);
             Web(phone, $"{DateTime.Today.AddDays(1):ddd M/d} 10:00-12:00");
             Assert.Equal(1004, (long)Booking(phone).ScheduleID);
+            Assert.Contains("N102DR week of", phone.Run("tap btnSave"));
+            Assert.Equal("N102DR", phone.CurrentPage.Title);
             phone.Dispose();
         }
 

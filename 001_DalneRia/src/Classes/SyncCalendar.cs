@@ -87,16 +87,13 @@ namespace DalneRia.Classes
                                             if (act.ScheduleFunctionDescription == "")
                                                 act.ScheduleFunctionDescription = aro.activitys[ind].ScheduleFunctionDescription;
                                         }
-                                        // This check is measured from ind after any advance above.
-                                        // If row 1 merged, it compares row 3 and can skip over row
-                                        // 2.
-                                        if (ind + 2 < aro.activitys.Count)
+                                        // This check is measured from ind after any advance above,
+                                        // so the row right after the absorbed partner is the second
+                                        // one.
+                                        if (ind + 1 < aro.activitys.Count)
                                         {
-                                            if (act.StartDateTime == aro.activitys[ind + 2].StartDateTime && act.EndDateTime == aro.activitys[ind + 2].EndDateTime)
+                                            if (act.StartDateTime == aro.activitys[ind + 1].StartDateTime && act.EndDateTime == aro.activitys[ind + 1].EndDateTime)
                                             {
-                                                // The index moves two rows ahead, and the skipped
-                                                // row is never added as its own event.
-                                                ind++;
                                                 ind++;
                                                 act.InstructorID = aro.activitys[ind].InstructorID;
                                                 act.InstructorName = aro.activitys[ind].InstructorName;
@@ -120,11 +117,10 @@ namespace DalneRia.Classes
                                             if (act.ScheduleFunctionDescription == "")
                                                 act.ScheduleFunctionDescription = aro.activitys[ind].ScheduleFunctionDescription;
                                         }
-                                        if (ind + 2 < aro.activitys.Count)
+                                        if (ind + 1 < aro.activitys.Count)
                                         {
-                                            if (act.StartDateTime == aro.activitys[ind + 2].StartDateTime && act.EndDateTime == aro.activitys[ind + 2].EndDateTime)
+                                            if (act.StartDateTime == aro.activitys[ind + 1].StartDateTime && act.EndDateTime == aro.activitys[ind + 1].EndDateTime)
                                             {
-                                                ind++;
                                                 ind++;
                                                 act.PlaneID = aro.activitys[ind].PlaneID;
                                                 act.Make = aro.activitys[ind].Make;

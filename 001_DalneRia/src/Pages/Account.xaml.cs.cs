@@ -170,7 +170,7 @@ namespace DalneRia.Pages
         {
             var contactSelected = e.Item as AccountItem;
 
-            if (contactSelected == null)
+            if (contactSelected == null || contactSelected.OrderID == null)
                 return;
             // The order page is opened for the tapped row's OrderID, which is also used as the
             // page title.

@@ -24,7 +24,7 @@ namespace DalneRia.Pages
             this.BindingContext = this;
 
             txtSearch.TextChanged += txtSearch_TextChanged;
-            listCustomers.ItemSelected += ListView_ItemSelected;
+            listCustomers.ItemTapped += ListView_ItemSelected;
         }
 
         void txtSearch_TextChanged(object sender, TextChangedEventArgs e)
@@ -69,11 +69,11 @@ namespace DalneRia.Pages
 
         }
 
-        void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        void ListView_ItemSelected(object sender, ItemTappedEventArgs e)
         {
             try
             {
-                var item = e.SelectedItem as Models.Customer;
+                var item = e.Item as Models.Customer;
                 if (item == null)
                     return;
 

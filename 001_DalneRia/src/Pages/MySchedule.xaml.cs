@@ -235,11 +235,10 @@ namespace DalneRia.Pages
                                                 activity.ScheduleFunctionDescription = root.activitys[i].ScheduleFunctionDescription;
                                             }
                                         }
-                                        if ((i + 2) < root.activitys.Count)
+                                        if ((i + 1) < root.activitys.Count)
                                         {
-                                            if (activity.StartDateTime == root.activitys[(i + 2)].StartDateTime && activity.EndDateTime == root.activitys[(i + 2)].EndDateTime && root.activitys[(i + 2)].Deleted == 0)
+                                            if (activity.StartDateTime == root.activitys[(i + 1)].StartDateTime && activity.EndDateTime == root.activitys[(i + 1)].EndDateTime && root.activitys[(i + 1)].Deleted == 0)
                                             {
-                                                i = i + 1;
                                                 i = i + 1;
                                                 activity.PlaneID = root.activitys[i].PlaneID;
                                                 activity.Make = root.activitys[i].Make;

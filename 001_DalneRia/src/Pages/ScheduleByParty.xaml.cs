@@ -121,7 +121,14 @@ namespace DalneRia.Pages
             {
                 Device.BeginInvokeOnMainThread(() => {
                     var page = new ScheduleCharter(data);
-                    page.Title = "Add Schedule";
+                    if (int.TryParse(data, out scheduleid))
+                    {
+                        page.Title = "Edit Schedule";
+                    }
+                    else
+                    {
+                        page.Title = "Add Schedule";
+                    }
                     Navigation.PushAsync(page);
                 });
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -426,9 +427,9 @@ namespace DalneRia.Pages
                 // then prunes whatever these fields hold.
                 if (App.IsPartysLoaded == true)
                 {
-                    resourceList = App.resourceList.resources;
-                    pilotList = App.pilotList.pilots;
-                    scheduleFunctionList = App.scheduleFunctionList.scheduleFunctions;
+                    resourceList = new List<Models.Resource>(App.resourceList.resources);
+                    pilotList = new List<Models.Pilot>(App.pilotList.pilots);
+                    scheduleFunctionList = new List<ScheduleFunction>(App.scheduleFunctionList.scheduleFunctions);
                     cancellationList = App.cancellationList.cancellations;
                 }
             }

@@ -27,6 +27,9 @@ namespace DalneRia.Pages
                 PartyId = (int)Application.Current.Properties["partyId"];
                 PartyTypeId = (int)Application.Current.Properties["partyTypeId"];
                 Title = (string)Application.Current.Properties["desc"];
+                App.WeeklyPartyID = PartyId;
+                App.WeeklyPartyTypeID = PartyTypeId;
+                App.WeeklyPartyDesc = Title;
             }
             else
 			{
@@ -184,7 +187,7 @@ namespace DalneRia.Pages
 		{
 			int schedID = 0;
 
-			if (App.webUser.AppTypeID == 1)
+			if (App.webUser.AppTypeID == 1 || App.webUser.AppTypeID == 2)
 			{
 				// The callback from the web view can arrive off the UI thread, so navigation is
 				// marshalled to the main thread.
