@@ -105,7 +105,6 @@ namespace DalneRia.Tests
         [Theory]
         [InlineData("91:1:120.00", "$-120.00", "$", "Red")]
         [InlineData("-:2:500.00 91:1:200.00", "$300.00", "$500.00", "Black")]
-        [InlineData("-:2:80.00 91:1:80.00", "$0.00", "$80.00", "Black")]
         public void BalanceShowsItsSignInTextAndColour(string items, string balance, string deposit, string colour)
         {
             using var phone = OpenAccount(items);

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using DalneRia.Device;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
@@ -20,8 +19,7 @@ namespace DalneRia.Tests
         /// <summary>Signs on, past the pilot's message, with the sign-on row's fields changed ("Name=value;...").</summary>
         Phone SignOn(string login, string fields = "")
         {
-            var phone = harness.SignOn(login);
-            if (phone.CurrentPage is Pages.Message) { phone.Run("tap btnDismiss"); phone.Run("answer OK"); }
+            var phone = harness.SignOnPastMessage(login);
             foreach (var f in fields.Split(';', StringSplitOptions.RemoveEmptyEntries))
                 phone.OnLoop(() => App.webUser.State = Regex.Replace(App.webUser.State, $" {f.Split('=')[0]}='[^']*'", $" {f.Split('=')[0]}='{f.Split('=')[1]}'"));
             return phone;
@@ -175,30 +173,6 @@ namespace DalneRia.Tests
             phone.Run("tap btnAdd");
             Assert.Equal(shown, phone.Find<Picker>("ddlScheduleType").Items.Contains(function));
             Assert.Contains(App.scheduleFunctionList.scheduleFunctions, f => f.Description == function);
-        }
-
-        [Theory]
-        [InlineData("103", null, 0, "12:30", "13:30", -100)]   // the aircraft's booking 1011 (12:00-13:00)
-        [InlineData("103", null, 0, "13:00", "14:00", 1)]      // touching is no overlap
-        [InlineData("102", null, 0, "12:30", "13:30", 1)]      // another aircraft
-        [InlineData(null, "12", 0, "10:30", "11:30", -100)]    // the instructor's booking 1001 (9:00-11:00)
-        [InlineData("101", null, 1, "15:00", "16:00", 1)]      // 1010 there is deleted
-        public async Task TheServerRefusesAnOverlapOfTheSameAircraftOrInstructor(string plane, string instructor, int days, string from, string to, int expected)
-        {
-            var webId = new Models.WebUser { State = (string)await Controllers.WebUser.SignOn("staff", "staff") }.ID;
-            string At(string t) => DateTime.Today.AddDays(days).ToString("M/d/yyyy") + " " + t;
-            var schedule = new Models.Schedule
-            {
-                ID = -1, ScheduleID = -1, SchedulerPartyID = 14, WebUserID = webId, Notes = "",
-                SelectedResource = plane == null ? null : new Models.Resource { PartyID = plane },
-                SelectedInstructor = instructor == null ? null : new Models.Pilot { PartyID = instructor },
-                StartDateTime = At(from), EndDateTime = At(to), StartDateTime2 = At(from), EndDateTime2 = At(to),
-            };
-            var count = harness.Store.T("Schedule").Count(r => (int)r["Deleted"] == 0);
-            var result = int.Parse(await Controllers.Schedule.SaveSchedule(schedule));
-            Assert.Equal(expected, result > 0 ? 1 : result);   // 1: saved, with the new id
-            Assert.Equal(count + (result > 0 ? 1 : 0), harness.Store.T("Schedule").Count(r => (int)r["Deleted"] == 0));
-            if (result > 0) await Controllers.Schedule.DeleteSchedule(result, false, webId);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using DalneRia.Classes;
 using DalneRia.Device;
 using DalneRia.Stubs;
@@ -28,19 +29,13 @@ namespace DalneRia.Tests
         static JObject[] Events(int calendar) => DeviceData.Read()["events"].Children<JObject>()
             .Where(e => (int)e["calendar_id"] == calendar).OrderBy(e => (long)e["dtstart"]).ToArray();
 
-        static string[] Tags(int calendar) => Events(calendar).Select(e => ((string)e["description"] ?? "").Split('\n').Last()).ToArray();
-
-        Phone SignOn()
-        {
-            var phone = harness.SignOn("pilot");
-            if (phone.CurrentPage is Pages.Message) { phone.Run("tap btnDismiss"); phone.Run("answer OK"); }
-            return phone;
-        }
+        /// <summary>The booking id that ends the description of each of the app's events, "" for others.</summary>
+        static string[] Bookings(int calendar) => Events(calendar).Select(e => Regex.Match((string)e["description"] ?? "", @"\d+$").Value).ToArray();
 
         /// <summary>Signs on, allows access, picks the calendar, keeps synced and syncs.</summary>
         Phone Synced(string calendar)
         {
-            var phone = SignOn();
+            var phone = harness.SignOnPastMessage("pilot");
             phone.Run("menu Sync Calendar");
             phone.Run("answer Allow");
             phone.Run("tap btnInitialize");
@@ -54,18 +49,18 @@ namespace DalneRia.Tests
         [Fact]
         public void SyncWritesTheBookingsIntoTheChosenCalendarAndKeepsThem()
         {
-            var phone = SignOn();
+            var phone = harness.SignOnPastMessage("pilot");
             phone.Run("menu Sync Calendar");
             var screen = phone.Run("answer Deny");
             Assert.Contains("btnInitialize Button", screen);
             Assert.DoesNotContain("calendars Picker", screen);
-            Assert.Equal(new[] { "Check-up" }, Tags(1));
+            Assert.Equal(new[] { "" }, Bookings(1));
             phone.Dispose();
 
             phone = Synced("Personal");
             phone.Run("tap btnSync");
             phone.Run("answer OK");
-            Assert.Equal(new[] { "zensalio-1001", "zensalio-1004", "zensalio-1006", "Check-up" }, Tags(1));
+            Assert.Equal(new[] { "1001", "1004", "1006", "" }, Bookings(1));
             var e = Events(1)[0];
             Assert.Equal("Scheduled-->N101DR Dalnair DT-4 Instructor, Ivan", (string)e["title"]);
             Assert.Contains("Notes:  Steep turns and stalls\n", (string)e["description"]);
@@ -75,8 +70,8 @@ namespace DalneRia.Tests
             // a restart: Home syncs into the chosen calendar again, as does a resume
             phone.Run("quit");
             var before = Events(1).Max(x => (long)x["_id"]);
-            phone = SignOn();
-            Assert.Equal(new[] { "zensalio-1001", "zensalio-1004", "zensalio-1006", "Check-up" }, Tags(1));
+            phone = harness.SignOnPastMessage("pilot");
+            Assert.Equal(new[] { "1001", "1004", "1006", "" }, Bookings(1));
             Assert.Empty(Events(0));
             phone.Run("sleep");
             phone.Run("resume");
@@ -86,7 +81,7 @@ namespace DalneRia.Tests
             phone.Run("context listActivitys 2 Delete");
             phone.Run("answer OK");
             phone.Run("answer OK");
-            Assert.Equal(new[] { "zensalio-1001", "zensalio-1004", "Check-up" }, Tags(1));
+            Assert.Equal(new[] { "1001", "1004", "" }, Bookings(1));
 
             phone.Run("menu Sync Calendar");
             phone.Run("toggle swKeepSynced");
@@ -112,7 +107,7 @@ namespace DalneRia.Tests
             try
             {
                 using var phone = Synced("Work");
-                var mine = Events(2).Where(e => ((string)e["description"] ?? "").EndsWith("zensalio-1001")).ToArray();
+                var mine = Events(2).Where(e => Regex.IsMatch((string)e["description"] ?? "", @"\D1001$")).ToArray();
                 Assert.Equal(events, mine.Length);
                 Assert.Equal(events == 1, ((string)mine[0]["title"]).EndsWith(secondInstructor == null ? "N101DR Dalnair DT-4 Instructor, Ivan" : "N101DR Dalnair DT-4 Teacher, Irene"));
             }
@@ -133,16 +128,18 @@ namespace DalneRia.Tests
         {
             using var phone = Synced("Work");
             var data = DeviceData.Read();
-            ((JArray)data["events"]).Add(new JObject { ["_id"] = 99, ["calendar_id"] = 1, ["description"] = "zensalio-1004", ["dtstart"] = 0 });
+            var copy = (JObject)Events(2).Single(e => Regex.IsMatch((string)e["description"] ?? "", @"\D1004$")).DeepClone();
+            copy["_id"] = 99; copy["calendar_id"] = 1; copy["dtstart"] = 0;   // the app's own event in another calendar
+            ((JArray)data["events"]).Add(copy);
             DeviceData.Write(data);
             var sync = phone.OnLoop(() => DependencyService.Get<ISyncCalendar>());
 
             phone.OnLoop(() => sync.DeleteEvent(1004));
-            Assert.Contains("zensalio-1001", Tags(2));
-            Assert.DoesNotContain("zensalio-1004", Tags(2));
+            Assert.Contains("1001", Bookings(2));
+            Assert.DoesNotContain("1004", Bookings(2));
             phone.OnLoop(() => sync.DeleteEvents());
-            Assert.Equal(new[] { "" }, Tags(2));
-            Assert.Equal(new[] { "zensalio-1004", "Check-up" }, Tags(1));
+            Assert.Equal(new[] { "" }, Bookings(2));
+            Assert.Equal(new[] { "1004", "" }, Bookings(1));
         }
     }
 }

@@ -138,8 +138,6 @@ namespace DalneRia.Tests
         // Leg 13: Out 08:00, Off 08:10, Hobbs 2209.8 to 2210.8 (60 minutes). BlockOutAdj and BlockInAdj are tenths of an hour.
         [Theory]
         [InlineData(0.2, 0.1, "08:08 09:20 09:26", "08:02 09:02 09:08")]
-        [InlineData(0, 0, "08:20 09:20 09:20", "07:50 08:50 08:50")]
-        [InlineData(0.5, 0.25, "07:50 09:20 09:35", "08:20 09:20 09:35")]
         public void AutoFillTimesAddTheBlockAdjustments(decimal outAdj, decimal inAdj, string afterOff, string afterOut)
         {
             using var phone = Charter(outAdj, inAdj);

@@ -49,6 +49,14 @@ namespace DalneRia.Tests
 
         public string Last;
 
+        /// <summary>Signs on, then past the message that Home opens first where there is one.</summary>
+        public Phone SignOnPastMessage(string login)
+        {
+            var phone = SignOn(login);
+            if (phone.CurrentPage is Pages.Message) { phone.Run("tap btnDismiss"); phone.Run("answer OK"); }
+            return phone;
+        }
+
         public void Dispose()
         {
             Server.StopAsync().Wait();

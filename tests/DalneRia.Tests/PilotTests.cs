@@ -23,9 +23,7 @@ namespace DalneRia.Tests
                 company["Settings"][kv.Split('=')[0]] = int.Parse(kv.Split('=')[1]);
             try
             {
-                var phone = harness.SignOn(login);
-                if (phone.CurrentPage is Pages.Message) { phone.Run("tap btnDismiss"); phone.Run("answer OK"); }
-                return phone;
+                return harness.SignOnPastMessage(login);
             }
             finally { company["Settings"] = old; }
         }

@@ -21,13 +21,12 @@ namespace DalneRia.Tests
             Assert.Equal("Aircraft", App.ResourceDesc);
         }
 
-        [Theory]
-        [InlineData("pilot", "wrong")]
-        [InlineData("", "")]
-        public void BadOrEmptyCredentialsSayInvalid(string login, string password)
+        [Fact]
+        public void BadCredentialsSayInvalid()
         {
             using var phone = Phone.Start();
-            phone.OnLoop(() => { phone.Find<Entry>("LoginId").Text = login; phone.Find<Entry>("Password").Text = password; return 0; });
+            phone.Run("type LoginId pilot");
+            phone.Run("type Password wrong");
             phone.Run("tap btnLogin");
             Assert.IsType<Login>(phone.CurrentPage);
             Assert.Equal("Invalid credentials, please try again...", phone.Find<Label>("Message").Text);

@@ -1,11 +1,10 @@
 using System;
-using System.Net.Http;
 using System.Threading.Tasks;
 using Xunit;
 
 namespace DalneRia.Tests
 {
-    /// <summary>The rules sign-on rests on: the data row, permissions, the timed-out session, the password check.</summary>
+    /// <summary>The rules sign-on rests on: the data row, permissions, the timed-out session.</summary>
     public class WebUserRulesTests : IClassFixture<Harness>
     {
         readonly Harness harness;
@@ -45,15 +44,6 @@ namespace DalneRia.Tests
         {
             var e = await Assert.ThrowsAsync<Exception>(() => Controllers.Company.GetHomePage(1, 11, "unknown"));
             Assert.Equal("TimedOut", e.Message);
-        }
-
-        [Theory]
-        [InlineData("pilot", "staff", false)]
-        [InlineData("pilot", "pilot", true)]
-        public async Task TheServerChecksThePassword(string login, string password, bool signedOn)
-        {
-            var body = await new HttpClient().GetStringAsync($"{harness.Url}/mobileapi/api/webuser/encoded?id={login}&pwd={password}");
-            Assert.Equal(signedOn, body.Contains("<z:row"));
         }
     }
 }

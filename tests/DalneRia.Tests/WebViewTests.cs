@@ -17,8 +17,7 @@ namespace DalneRia.Tests
 
         Phone Open(string login, string menu)
         {
-            var phone = harness.SignOn(login);
-            if (harness.Last.Contains("[Message]")) { phone.Run("tap btnDismiss"); phone.Run("answer OK"); }
+            var phone = harness.SignOnPastMessage(login);
             phone.Run("menu " + menu);
             return phone;
         }

@@ -88,8 +88,8 @@ namespace DalneRia.Classes
                                                 act.ScheduleFunctionDescription = aro.activitys[ind].ScheduleFunctionDescription;
                                         }
                                         // This check is measured from ind after any advance above,
-                                        // so the row right after the absorbed partner is the second
-                                        // one.
+                                        // so the row right after the absorbed partner is the
+                                        // second one.
                                         if (ind + 1 < aro.activitys.Count)
                                         {
                                             if (act.StartDateTime == aro.activitys[ind + 1].StartDateTime && act.EndDateTime == aro.activitys[ind + 1].EndDateTime)

@@ -52,7 +52,8 @@ namespace DalneRia.Pages
                     dispatchList = JsonConvert.DeserializeObject<DispatchRootObject>(json);
                     DispatchHeaderRootObject headerList = JsonConvert.DeserializeObject<DispatchHeaderRootObject>(json);
                     dispatchHeader = headerList.dispatchHeaders[0];
-                    // The header's meter readings come from its legs, or from the aircraft before the first leg.
+                    // The header's meter readings come from its legs, or from the aircraft before
+                    // the first leg.
                     dispatchHeader.DispatchList = dispatchList;
                     dispatchHeader.SelectedResource = App.resourceList.resources.Find(r => r.ID == dispatchHeader.PlaneID.ToString());
                     dispatchHeader.SelectedInstructor = App.pilotList.pilots.Find(p => p.ID == dispatchHeader.PICID.ToString());
@@ -87,10 +88,10 @@ namespace DalneRia.Pages
 
         private void listLegs_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            if (e.Item is Models.Dispatch leg)
-            {
-                OpenLeg(leg, "Leg");
-            }
+            Models.Dispatch leg = e.Item as Models.Dispatch;
+            if (leg == null)
+                return;
+            OpenLeg(leg, "Leg");
         }
 
         // A new leg starts at the readings where the trip ends so far; a negative ID marks it new.
@@ -120,9 +121,9 @@ namespace DalneRia.Pages
             {
                 btnSave.IsEnabled = false;
                 IsBusy = true;
-                dispatchHeader.PlaneID = Convert.ToInt64(dispatchHeader.SelectedResource?.ID);
-                dispatchHeader.PICID = Convert.ToInt64(dispatchHeader.SelectedInstructor?.ID);
-                dispatchHeader.SICID = Convert.ToInt64(dispatchHeader.SelectedInstructor2?.ID);
+                dispatchHeader.PlaneID = dispatchHeader.SelectedResource == null ? 0 : Convert.ToInt64(dispatchHeader.SelectedResource.ID);
+                dispatchHeader.PICID = dispatchHeader.SelectedInstructor == null ? 0 : Convert.ToInt64(dispatchHeader.SelectedInstructor.ID);
+                dispatchHeader.SICID = dispatchHeader.SelectedInstructor2 == null ? 0 : Convert.ToInt64(dispatchHeader.SelectedInstructor2.ID);
                 dispatchHeader.UpdateDateTime = DateTime.Now.ToString();
                 dispatchHeader.UpdatePartyID = (int)App.webUser.PartyID;
                 dispatchHeader.WebUserID = App.webUser.ID;

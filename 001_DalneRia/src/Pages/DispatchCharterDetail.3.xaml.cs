@@ -40,11 +40,12 @@ namespace DalneRia.Pages
                     i = dispatchCharter.dispatchList.dispatches.IndexOf(dispatch);
                     if (i != 0 && dispatchCharter.dispatchList.dispatches.Count > 0)
                     {
-                        // The previous leg is the one before this leg, or the last leg for a new one.
+                        // The previous leg is the one before this leg, or the last leg for a new
+                        // one.
                         i = (i < 0 ? dispatchCharter.dispatchList.dispatches.Count : i) - 1;
-                        // If this leg's out time is earlier than the previous leg's, it is taken as
-                        // the next day. For example, a previous leg out at 23:10 and this one at 00:40
-                        // moves this one to the following date.
+                        // If this leg's out time is earlier than the previous leg's, it is taken
+                        // as the next day. For example, a previous leg out at 23:10 and this one
+                        // at 00:40 moves this one to the following date.
                         if (Convert.ToDateTime(dispatch.DateOut) < Convert.ToDateTime(dispatchCharter.dispatchList.dispatches[i].DateOut))
                         {
                             dispatch.DateOut = Convert.ToDateTime(dispatch.DateOut).AddDays(1).ToShortDateString() + " " + txtOut.Text;
@@ -102,10 +103,10 @@ namespace DalneRia.Pages
                     dispatch.SelectedInstructor = null;
                     dispatch.SelectedInstructor2 = null;
                     App.RefreshSelf = true;
-                    // A leg not yet in the trip is new (a new leg reopened before the trip is saved
-                    // is in it already, its ID still negative). The last leg's landing, cycle and APU
-                    // values move onto it and are zeroed there, so only the newest leg carries them. A
-                    // new leg in an empty trip keeps zeros.
+                    // A leg not yet in the trip is new (a new leg reopened before the trip is
+                    // saved is in it already, its ID still negative). The last leg's landing,
+                    // cycle and APU values move onto it and are zeroed there, so only the newest
+                    // leg carries them. A new leg in an empty trip keeps zeros.
                     if (!dispatchCharter.dispatchList.dispatches.Contains(dispatch) && dispatchCharter.dispatchList.dispatches.Count > 0)
                     {
                         i = dispatchCharter.dispatchList.dispatches.Count - 1;
@@ -188,7 +189,7 @@ namespace DalneRia.Pages
 
                         }
                     }
-                    slActivityIndicator.IsVisible = false;
+                    slActivityIndicator.IsVisible = true;
                     dispatchCharter.dispatchHeader.IsDirty = true;
                     Navigation.PopAsync();
                 }

@@ -102,7 +102,8 @@ namespace DalneRia.Pages
                     // Pick mode assumes this page's parent is a NavigationPage. With any other
                     // parent the cast throws.
                     var navPage = (NavigationPage)this.Parent;
-                    // DispatchInstructor is pushed (from DispatchList or Schedule), so it sits just below this page.
+                    // DispatchInstructor is pushed (from DispatchList or Schedule), so it sits
+                    // just below this page.
                     var below = navPage.Navigation.NavigationStack[navPage.Navigation.NavigationStack.Count - 2];
                     if (below.GetType() == typeof(DispatchInstructor))
                     {
@@ -122,9 +123,9 @@ namespace DalneRia.Pages
                     }
                     else
                     {
-                        // When the page below is not DispatchInstructor and the root is not MySchedule,
-                        // the Schedule page is assumed to sit at index 1. If it is not there, this
-                        // cast throws.
+                        // When the page below is not DispatchInstructor and the root is not
+                        // MySchedule, the Schedule page is assumed to sit at index 1. If it is not
+                        // there, this cast throws.
                         var newPage = (Schedule)navPage.Navigation.NavigationStack[1];
 
                         newPage.SchedulerPartyID = Convert.ToInt32(item.PartyID);

@@ -27,19 +27,25 @@ namespace DalneRia.Pages
 
         async void LoadData(int id)
         {
-            // The aircraft row comes under the "Plane" key.
-            dynamic response = await Controllers.Resource.GetResource(id, App.webUser.ID);
-            if (response != null)
+            try
             {
-                ResourceRootObject resourceList = JsonConvert.DeserializeObject<ResourceRootObject>(response);
-                resource = resourceList.resources[0];
-                BindingContext = resource;
+                // The aircraft row comes under the "Plane" key.
+                dynamic response = await Controllers.Resource.GetResource(id, App.webUser.ID);
+                if (response != null)
+                {
+                    ResourceRootObject resourceList = JsonConvert.DeserializeObject<ResourceRootObject>(response);
+                    resource = resourceList.resources[0];
+                    BindingContext = resource;
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
             }
         }
 
         void btnRates_Clicked(object sender, EventArgs e)
         {
-            if (resource == null) return;
             // Rates are kept by the aircraft's party key, not its plane ID.
             ResourceRates page = new ResourceRates(Convert.ToInt32(resource.PartyID));
             page.Title = "Rates";
@@ -48,7 +54,6 @@ namespace DalneRia.Pages
 
         void btnSquawks_Clicked(object sender, EventArgs e)
         {
-            if (resource == null) return;
             SquawkList page = new SquawkList(Convert.ToInt32(resource.ID));
             page.Title = "Squawks";
             Navigation.PushAsync(page);

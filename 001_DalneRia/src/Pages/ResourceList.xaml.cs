@@ -41,7 +41,6 @@ namespace DalneRia.Pages
                     {
                         Models.Resource res = new Models.Resource();
                         res.ID = item.ID;
-                        res.PartyID = item.PartyID;
                         // Make is overwritten with make and model joined by a space, e.g. "Cessna"
                         // and "172" give "Cessna 172"; the row and detail title show this combined
                         // text.
