@@ -59,8 +59,6 @@ namespace Android.Webkit
 
         public void RemoveJavascriptInterface(string name) => interfaces.Remove(name);
 
-        public void Reload() => LoadUrl(Url);
-
         /// <summary>
         /// Fetches the page from DALNERIA_WEB (the URL's path and query, its scheme and host
         /// replaced), then calls the client's OnPageFinished, on the loop thread; a load started

@@ -19,8 +19,8 @@ namespace DalneRia.Device
     public sealed class Phone : IDisposable
     {
         public const string Commands =
-            "type NAME TEXT | enter NAME | tap NAME|TEXT | toggle NAME | pick NAME INDEX|TEXT | date NAME yyyy-MM-dd | time NAME HH:mm | " +
-            "row NAME INDEX | context NAME INDEX TEXT | refresh NAME | menu [TITLE] | web INDEX | answer BUTTON|TEXT | back | sleep | resume | screen | quit";
+            "type NAME TEXT | tap NAME|TEXT | toggle NAME | pick NAME INDEX|TEXT | date NAME yyyy-MM-dd | " +
+            "row NAME INDEX | context NAME INDEX TEXT | refresh NAME | menu [TITLE] | web INDEX | answer BUTTON | back | sleep | resume | screen | quit";
 
         static readonly MethodInfo OnCreate = typeof(Android.App.Activity)
             .GetMethod("OnCreate", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -121,12 +121,10 @@ namespace DalneRia.Device
             {
                 case "": case "screen": break;
                 case "type": { var (name, text) = Split(rest); var input = Input<InputView>(name); Focus(input); input.Text = text; break; }
-                case "enter": Enter(Input<View>(rest)); break;
                 case "tap": Tap(rest); break;
                 case "toggle": Toggle(Input<View>(rest)); break;
                 case "pick": { var (name, choice) = Split(rest); Pick(Input<Picker>(name), choice); break; }
                 case "date": { var (name, date) = Split(rest); Input<DatePicker>(name).Date = Parse(date, d => DateTime.ParseExact(d, "yyyy-MM-dd", CultureInfo.InvariantCulture)); break; }
-                case "time": { var (name, time) = Split(rest); Input<TimePicker>(name).Time = Parse(time, t => TimeSpan.ParseExact(t, @"hh\:mm", CultureInfo.InvariantCulture)); break; }
                 case "row": { var (name, index) = Split(rest); Row(Input<View>(name), Parse(index, int.Parse)); break; }
                 case "context": { var (name, more) = Split(rest); var (index, text) = Split(more); Context(Input<ListView>(name), Parse(index, int.Parse), text); break; }
                 case "refresh": Refresh(Input<ListView>(rest)); break;
@@ -215,7 +213,6 @@ namespace DalneRia.Device
             {
                 case ToolbarItem item: ((IMenuItemController)item).Activate(); break;
                 case Button button: button.SendClicked(); break;
-                case ImageButton imageButton: imageButton.SendClicked(); break;
                 default:
                     var view = TapTarget(element) ?? throw new CommandException($"{target} does not react to taps.");
                     foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) tap.SendTapped(view);
@@ -231,22 +228,11 @@ namespace DalneRia.Device
             return null;
         }
 
-        static void Enter(View view)
-        {
-            switch (view)
-            {
-                case Entry entry: entry.SendCompleted(); break;
-                case SearchBar search: ((ISearchBarController)search).OnSearchButtonPressed(); break;
-                default: throw new CommandException($"{view.StyleId} has no enter key.");
-            }
-        }
-
         static void Toggle(View view)
         {
             switch (view)
             {
                 case Switch s: s.IsToggled = !s.IsToggled; break;
-                case CheckBox c: c.IsChecked = !c.IsChecked; break;
                 default: throw new CommandException($"{view.StyleId} cannot be toggled.");
             }
         }

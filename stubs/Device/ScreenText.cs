@@ -33,12 +33,12 @@ namespace DalneRia.Device
             {
                 text.Append(dialog.Kind).Append(' ').Append(Quote(dialog.Title));
                 if (dialog.Message != null) text.Append(": ").Append(Quote(dialog.Message));
-                text.Append(' ').AppendLine(string.Join(" ", dialog.Buttons.Select(b => $"[{b}]")) + (dialog.TakesText ? " or text" : ""));
+                text.Append(' ').AppendLine(string.Join(" ", dialog.Buttons.Select(b => $"[{b}]")));
             }
             return text.ToString().TrimEnd('\n');
         }
 
-        static bool IsContainer(Page page) => page is NavigationPage || page is FlyoutPage || page is MultiPage<Page>;
+        static bool IsContainer(Page page) => page is NavigationPage || page is FlyoutPage;
 
         static string Quote(string s) => "\"" + (s ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "").Replace("\n", "\\n") + "\"";
 
@@ -85,15 +85,10 @@ namespace DalneRia.Device
             Entry e => Quote(e.Text) + (string.IsNullOrEmpty(e.Placeholder) ? "" : $" placeholder={Quote(e.Placeholder)}") + (e.IsPassword ? " password" : "") + (e.IsReadOnly ? " read-only" : ""),
             InputView i => Quote(i.Text) + (i.IsReadOnly ? " read-only" : ""),
             Switch s => s.IsToggled ? "on" : "off",
-            CheckBox c => c.IsChecked ? "on" : "off",
             Picker p => (p.SelectedIndex < 0 ? "none" : $"{p.SelectedIndex} {Quote(p.Items[p.SelectedIndex])}") + " of: " + string.Join(" | ", p.Items),
             DatePicker d => d.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
-            TimePicker t => t.Time.ToString(@"hh\:mm", CultureInfo.InvariantCulture),
-            Stepper s => s.Value.ToString(CultureInfo.InvariantCulture),
-            Slider s => s.Value.ToString(CultureInfo.InvariantCulture),
             ActivityIndicator a => a.IsRunning ? "running" : null,
             Image i => Source(i.Source),
-            ImageButton i => Source(i.Source),
             WebView w => w.Source is UrlWebViewSource u ? u.Url : w.Source != null ? "html" : "",
             ListView l => $"{((ITemplatedItemsView<Cell>)l).TemplatedItems.Count} rows" + (l.IsRefreshing ? " refreshing" : ""),
             CollectionView c => $"{Items(c).Count} items",
@@ -135,8 +130,6 @@ namespace DalneRia.Device
         static string CellText(Cell cell) => cell switch
         {
             TextCell t => Join(t.Text, t.Detail),
-            SwitchCell s => Join(s.Text, s.On ? "on" : "off"),
-            EntryCell e => Join(e.Label, e.Text),
             ViewCell v => Texts(v.View),
             _ => cell.BindingContext?.ToString() ?? "",
         };
@@ -164,8 +157,7 @@ namespace DalneRia.Device
 
         static string ItemText(ItemsView view, object item)
         {
-            var template = view.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, view) : view.ItemTemplate;
-            if (!(template?.CreateContent() is View content)) return item?.ToString() ?? "";
+            if (!(view.ItemTemplate?.CreateContent() is View content)) return item?.ToString() ?? "";
             content.BindingContext = item;
             return Texts(content);
         }

@@ -14,25 +14,22 @@ using Xamarin.Forms.Platform.Android;
 
 namespace DalneRia.Stubs
 {
-    /// <summary>An alert, action sheet, prompt or permission request waiting for the user.</summary>
+    /// <summary>An alert or permission request waiting for the user.</summary>
     public sealed class Dialog
     {
-        public Dialog(string kind, string title, string message, IEnumerable<string> buttons, Action<string> complete, bool takesText = false)
+        public Dialog(string kind, string title, string message, IEnumerable<string> buttons, Action<string> complete)
         {
             Kind = kind;
             Title = title;
             Message = message;
             Buttons = buttons.Where(b => b != null).ToList();
             Complete = complete;
-            TakesText = takesText;
         }
 
         public string Kind { get; }
         public string Title { get; }
         public string Message { get; }
         public IReadOnlyList<string> Buttons { get; }
-        /// <summary>A prompt: any answer that is not a button is the typed text.</summary>
-        public bool TakesText { get; }
         internal Action<string> Complete { get; }
     }
 
@@ -54,12 +51,6 @@ namespace DalneRia.Stubs
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (_, a) =>
                 Show(new Dialog("alert", a.Title, a.Message, new[] { a.Accept, a.Cancel },
                     answer => a.SetResult(a.Accept != null && answer == a.Accept))));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (_, a) =>
-                Show(new Dialog("action sheet", a.Title, null, (a.Buttons ?? Enumerable.Empty<string>()).Append(a.Destruction).Append(a.Cancel),
-                    a.SetResult)));
-            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (_, a) =>
-                Show(new Dialog("prompt", a.Title, a.Message, new[] { a.Accept, a.Cancel },
-                    answer => a.SetResult(answer == a.Cancel ? null : answer == a.Accept ? a.InitialValue ?? "" : answer), takesText: true)));
         }
 
         /// <summary>Called by Forms.Init on the loop thread: sets up Forms for a new start.</summary>
@@ -106,17 +97,17 @@ namespace DalneRia.Stubs
             dialogs.Add(dialog);
         }
 
-        /// <summary>Presses a button of the top dialog (or types a prompt's text). Loop thread only.</summary>
+        /// <summary>Presses a button of the top dialog. Loop thread only.</summary>
         /// <returns>null, or why there is nothing to press.</returns>
         public string Answer(string text)
         {
             var dialog = dialogs.LastOrDefault();
             if (dialog == null) return "No alert is showing.";
             var button = dialog.Buttons.FirstOrDefault(b => string.Equals(b, text, StringComparison.OrdinalIgnoreCase));
-            if (button == null && !dialog.TakesText)
+            if (button == null)
                 return $"The {dialog.Kind} has no button \"{text}\"; it has: {string.Join(", ", dialog.Buttons)}.";
             dialogs.Remove(dialog);
-            dialog.Complete(button ?? text);
+            dialog.Complete(button);
             return null;
         }
 
@@ -220,7 +211,6 @@ namespace DalneRia.Stubs
             {
                 NavigationPage nav => all ? nav.Navigation.NavigationStack : new[] { nav.CurrentPage },
                 FlyoutPage flyout => (all || flyout.IsPresented ? new[] { flyout.Flyout } : new Page[0]).Append(flyout.Detail),
-                MultiPage<Page> multi => all ? multi.Children : new[] { multi.CurrentPage },
                 _ => Enumerable.Empty<Page>(),
             };
             return new[] { page }.Concat(inner.SelectMany(p => Inside(p, all)));
@@ -269,8 +259,6 @@ namespace DalneRia.Stubs
             Loop.AfterEach -= Refresh;
             Loop.Unhandled -= Report;
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
-            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
-            MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             foreach (var renderer in renderers.Values) Guard(renderer.Dispose);
             renderers.Clear();
             if (Current == this) Current = null;
