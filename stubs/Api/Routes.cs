@@ -1,7 +1,8 @@
-// Stand-in of the DalneRia app's REST server (stubs/Api): the /mobileapi/api/... endpoints of
-// shared/API.md §3, answered from the in-memory tables of Store. GET bodies are JSON strings
-// holding JSON (the app's double encoding), saves and deletes answer bare integers, and an unknown
-// {webId} answers the "There is no row at position 0." error the app reads as a timed-out session.
+// Stand-in of the DalneRia app's REST server (stubs/Api): the /mobileapi/api/... endpoints that the
+// app's controllers (001_DalneRia/src/Controllers) call, answered from the in-memory tables of
+// Store. GET bodies are JSON strings holding JSON (the app's double encoding), saves and deletes
+// answer bare integers, and an unknown {webId} answers the "There is no row at position 0." error
+// the app reads as a timed-out session.
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -24,7 +25,7 @@ namespace DalneRia.Api
             else
             {
                 string body = null;
-                if (HttpMethods.IsPost(ctx.Request.Method) || HttpMethods.IsPut(ctx.Request.Method))
+                if (HttpMethods.IsPost(ctx.Request.Method))
                     body = await new StreamReader(ctx.Request.Body).ReadToEndAsync();
                 try
                 {
@@ -118,7 +119,6 @@ namespace DalneRia.Api
                 "company" when n == 4 => HomePage(N(a[1]), N(a[2])),
                 "account" when n == 3 => AccountPage(N(a[1])),
                 "airport" when n >= 3 && a1 == "search" => Airports(Middle(2)),
-                "airport" when n == 3 => Airport(N(a[1])),
                 "customer" when n >= 3 && a1 == "search" => Customers(Middle(2)),
                 "customer" when n == 3 => Customer(N(a[1])),
                 "dispatch" when n == 2 => Dispatches(),
@@ -129,8 +129,6 @@ namespace DalneRia.Api
                 "dispatchcharter" when n == 4 => DispatchHeaderFromSchedule(N(a[2])),
                 "logbook" when n == 4 && a1 == "all" => Logbooks(N(a[2])),
                 "logbook" when n == 3 => Logbook(N(a[1])),
-                "messages" when n == 4 && a1 == "readall" => ReadAllMessages(N(a[2])),
-                "messages" when n == 3 => Messages(Eq(a[1], "True")),
                 "message" when n == 3 => Message(N(a[1])),
                 "order" when n == 3 => Order(N(a[1])),
                 "resource" when n == 4 && a1 == "rates" => PartyRates(N(a[2])),
@@ -249,30 +247,12 @@ namespace DalneRia.Api
             return Data(new { Company = companies, MessageList = list });
         }
 
-        // ---- messages (#25-#28) ----
-
-        Reply Messages(bool notifications)
-        {
-            var rows = MessagesFor(s.CompanyID, s.PartyID).Where(m => Flag(m, "Notification") == notifications && Flag(m, "Active"))
-                .Select(m => MessageOut(m, s.PartyID)).ToList();
-            return Data(new { MessageList = rows, Table = rows });
-        }
+        // ---- messages (#26, #28) ----
 
         Reply Message(int? id)
         {
             var m = db.ById("Message", id);
             return Data(new { Message = Mine(m) ? new[] { MessageOut(m, s.PartyID) } : Array.Empty<JObject>() });
-        }
-
-        Reply ReadAllMessages(int? partyId)
-        {
-            int party = partyId ?? s.PartyID, count = 0;
-            foreach (var m in MessagesFor(s.CompanyID, party).Where(m => Flag(m, "Notification") && ActiveFor(m, party)).ToList())
-            {
-                T("MessageParty").Add(new JObject { ["ID"] = db.NextId("MessageParty"), ["MessageID"] = Int(m, "ID"), ["PartyID"] = party, ["InsertDateTime"] = Now() });
-                count++;
-            }
-            return Data(new { Table = new[] { new { RowsAffected = count } } });
         }
 
         Reply SaveMessageParty(JObject b)
@@ -360,19 +340,13 @@ namespace DalneRia.Api
             });
         }
 
-        // ---- airports and customers (#7-#10) ----
+        // ---- airports and customers (#7, #9, #10) ----
 
         Reply Airports(string q) => Data(new
         {
             Table = T("Airport").Where(x => Contains(Str(x, "Identifier"), q) || Contains(Str(x, "Name"), q))
                 .OrderBy(x => Str(x, "Identifier")).Select(x => Pick(x, "ID", "Identifier", "Name", "City")).ToList(),
         });
-
-        Reply Airport(int? id)
-        {
-            var rows = db.ById("Airport", id) is JObject x ? new[] { Pick(x, "ID", "Identifier", "Name", "City") } : Array.Empty<JObject>();
-            return Data(new { Table = rows, Airport = rows });
-        }
 
         Reply Customers(string q) => Data(new
         {
@@ -559,7 +533,7 @@ namespace DalneRia.Api
         {
             var p = db.ById("Plane", id);
             if (!Mine(p)) return Data(new { Plane = Array.Empty<object>() });
-            return Data(new { Plane = new[] { PlaneOut(p) }, Squawk = OpenSquawks(id).ToList(), PartyRate = Rates(Int(p, "PartyID")).ToList() });
+            return Data(new { Plane = new[] { PlaneOut(p) } });
         }
 
         Reply Squawks(int? planeId) => Data(new { Table = Mine(db.ById("Plane", planeId)) ? OpenSquawks(planeId).ToList() : new List<JObject>() });
@@ -824,17 +798,7 @@ namespace DalneRia.Api
             return Data(new { Table = rows });
         }
 
-        Reply DispatchFull(JObject d)
-        {
-            var pilot = db.ById("Pilot", Int(d, "PilotID"));
-            var plane = db.ById("Plane", Int(d, "PlaneID"));
-            var booking = Booking(Int(d, "ScheduleID"));
-            return Data(new
-            {
-                Dispatch = new[] { DispatchOut(d) }, Plane = plane == null ? Array.Empty<JObject>() : new[] { PlaneOut(plane) },
-                Pilot = pilot == null ? Array.Empty<JObject>() : new[] { PilotOut(pilot) }, Schedule = booking.Select(r => ScheduleOut(r, booking)).ToList(),
-            });
-        }
+        Reply DispatchFull(JObject d) => Data(new { Dispatch = new[] { DispatchOut(d) } });
 
         /// <summary>A new dispatch (ID -1), filled from a booking when there is one.</summary>
         JObject NewDispatch(List<JObject> booking)
@@ -936,21 +900,8 @@ namespace DalneRia.Api
                     "TailNumber", "Make", "Model", "Closed", "ScheduleID")).ToList(),
         });
 
-        Reply HeaderFull(JObject h, List<JObject> legs)
-        {
-            var plane = db.ById("Plane", Int(h, "PlaneID"));
-            var customer = db.ById("Customer", Int(h, "CustomerID"));
-            var legRows = legs.Select(DispatchOut).ToList();
-            List<JObject> LegAirports(string col) => legs.Select(l => db.ById("Airport", Int(l, col))).Where(x => x != null)
-                .Select(x => Pick(x, "ID", "Identifier", "Name")).ToList();
-            return Data(new
-            {
-                DispatchHeader = new[] { HeaderOut(h) }, Dispatch = legRows,
-                Plane = plane == null ? Array.Empty<JObject>() : new[] { PlaneOut(plane) },
-                Customer = customer == null ? Array.Empty<JObject>() : new[] { (JObject)customer.DeepClone() },
-                FromAirport = LegAirports("FromAirportID"), ToAirport = LegAirports("ToAirportID"),
-            });
-        }
+        Reply HeaderFull(JObject h, List<JObject> legs) =>
+            Data(new { DispatchHeader = new[] { HeaderOut(h) }, Dispatch = legs.Select(DispatchOut).ToList() });
 
         /// <summary>A new charter dispatch (ID -1) with one new leg, filled from a booking when there is one.</summary>
         Reply NewHeader(List<JObject> booking)
