@@ -1,7 +1,8 @@
-// Stand-in of the DalneRia app's server (stubs/Api): the schedule web pages the app shows in its
-// HybridWebView (/v4.5/Flight.NET/public/{page}.aspx, matched without case), plain HTML made from
-// the same tables as the REST API. A booking calls the page's bridge function with its schedule
-// id; a free slot calls it with "time|partyId|partyTypeId" (party type 1 instructor, 2 aircraft).
+// Stand-in of the DalneRia app's server (stubs/Api): the schedule web pages the app's schedule
+// views show in their HybridWebView ({page}.aspx, found by the last path segment, matched without
+// case), plain HTML made from the same tables as the REST API. A booking calls the page's bridge
+// function with its schedule id; a free slot calls it with "time|partyId|partyTypeId" (party type 1
+// instructor, 2 aircraft).
 using System.Globalization;
 using System.Net;
 using System.Text;
@@ -14,15 +15,12 @@ namespace DalneRia.Api
 {
     public static class Pages
     {
-        static readonly string[] Prefixes = { "/v4.5/Flight.NET/public/", "/mobilewebviews/" };
-
         /// <summary>Answers the page requests before the REST routes.</summary>
         public static void Map(WebApplication app, Store db) => app.Use(async (ctx, next) =>
         {
-            var path = ctx.Request.Path.Value ?? "";
-            var prefix = Prefixes.FirstOrDefault(p => path.StartsWith(p, StringComparison.OrdinalIgnoreCase));
-            if (prefix == null || !path.EndsWith(".aspx", StringComparison.OrdinalIgnoreCase)) { await next(); return; }
-            var name = path.Substring(prefix.Length, path.Length - prefix.Length - 5).ToLowerInvariant();
+            var page = (ctx.Request.Path.Value ?? "").Split('/').Last();
+            if (!page.EndsWith(".aspx", StringComparison.OrdinalIgnoreCase)) { await next(); return; }
+            var name = page.Substring(0, page.Length - 5).ToLowerInvariant();
             int status;
             string html;
             lock (db.Lock) (status, html) = new Page(db, ctx.Request.Query).Render(name);
@@ -53,15 +51,15 @@ namespace DalneRia.Api
             public (int, string) Render(string name)
             {
                 if (name == "mobilemessage") return (200, Html("Message", $"<p>{H(Q("message"))}</p>"));
-                var views = new[] { "entireschedulemobile", "aircraftschedulemobile", "instructorschedulemobile", "instructcorschedulemobile",
-                    "customschedulemobile", "weeklyschedulemobile", "schedulebypartymobile" };
-                if (!views.Contains(name.TrimEnd('2'))) return (404, Html("Not found", "<p>The resource cannot be found.</p>"));
+                var views = new[] { "entireschedulemobile2", "aircraftschedulemobile2", "instructorschedulemobile2", "customschedulemobile2",
+                    "weeklyschedulemobile2", "schedulebypartymobile" };
+                if (!views.Contains(name)) return (404, Html("Not found", "<p>The resource cannot be found.</p>"));
                 if (!db.Sessions.TryGetValue((Q("webuserid") ?? "").Trim(), out s)) return (500, Html("Error", $"<p>{H(Routes.NoRowText)}</p>"));
                 var day = ParseDate(Q("ScheduleDate"))?.Date ?? DateTime.Today;
                 string title;
-                switch (name.TrimEnd('2'))
+                switch (name)
                 {
-                    case "weeklyschedulemobile":
+                    case "weeklyschedulemobile2":
                         var party = Weekly(QInt("ScheduledPartyID"), QInt("PartyTypeID"));
                         if (party == null) return (200, Html("Weekly schedule", "<p>Please select an aircraft or instructor.</p>"));
                         title = F($"{party.Name} week of {day:ddd M/d/yyyy}");
@@ -71,15 +69,15 @@ namespace DalneRia.Api
                             Day(party, day.AddDays(i), party.ID, F($"{day.AddDays(i):ddd M/d}"));
                         }
                         return (200, Html(title, body.ToString()));
-                    case "customschedulemobile":
+                    case "customschedulemobile2":
                         var view = db.ById("CustomView", QInt("CustomViewID"));
                         if (view == null || !Mine(view)) return (200, Html("Custom schedule", "<p>Please select a view.</p>"));
                         var ids = (Str(view, "PartyIDs") ?? "").Split('|').Select(x => int.TryParse(x, out var v) ? v : 0).ToList();
                         Days(Parties(true, true, null).Where(p => ids.Contains(p.PartyID)).OrderBy(p => ids.IndexOf(p.PartyID)), day);
                         title = F($"{Str(view, "Description")} {day:ddd M/d/yyyy}");
                         break;
-                    case "aircraftschedulemobile": Days(Parties(true, false, QInt("LocationId")), day); title = F($"Aircraft schedule {day:ddd M/d/yyyy}"); break;
-                    case "instructorschedulemobile": case "instructcorschedulemobile": Days(Parties(false, true, null), day); title = F($"Instructor schedule {day:ddd M/d/yyyy}"); break;
+                    case "aircraftschedulemobile2": Days(Parties(true, false, QInt("LocationId")), day); title = F($"Aircraft schedule {day:ddd M/d/yyyy}"); break;
+                    case "instructorschedulemobile2": Days(Parties(false, true, null), day); title = F($"Instructor schedule {day:ddd M/d/yyyy}"); break;
                     case "schedulebypartymobile": Days(Parties(true, true, null), day); title = F($"Schedule by party {day:ddd M/d/yyyy}"); break;
                     default: Days(Parties(true, true, QInt("LocationId")), day); title = F($"Daily schedule {day:ddd M/d/yyyy}"); break;
                 }
