@@ -194,27 +194,12 @@ namespace DalneRia.Api
 
         // ---- sign-on ----
 
-        /// <summary>Every numeric field the app's WebUser getters parse; each one must be in the row.</summary>
+        /// <summary>Every numeric field a run reads through the app's WebUser getters; each one must be in the row.</summary>
         static readonly string[] NumericFields = (
-            "AccessLevel AppUserID PartyID PilotID CustomerID PartyTypeID CompanyID Instructor InstructorTypeID BindInstructors " +
-            "ScheduleByViewableObjects Locked MaxFutureScheduleDays MinTimeUntilSchedule Hour25Inspection Hour50Inspection Hour100Inspection " +
-            "ValidateMedical ValidateBiAnnual ValidateAnnual Validate90Day Validate90Night ValidateIFRApproaches ValidateIFRHours " +
-            "RequireAnnualInsurance CurriculumTracking MaintenanceTracking AutoApplyPayments ScheduleByPlaneIdentifier CompressScheduleViews " +
-            "EnableDragDrop MultiLocation Dispatch DispatchMulti ValidateTransponder ValidatePitotStatic ValidateRegistration ValidateELT " +
-            "ValidateELTBattery ValidatePlaneAnnual ValidateACCheckOut DefaultCustomViewID DefaultPlaneID DefaultInstructorID MaskUserName " +
-            "MultiUser UsersCanCreditAccount DisplayHoursUntilMaintenance CustomerAccounting BlockRates BlockRateThreshold BeginScheduleType " +
-            "EndScheduleType ScheduleOnHalfHour Squawks HideAccountBalance ReadOnly UsersCanDispatch UsersCanViewContactInfo UsersCanSeeReports " +
-            "CompanyLocked EventScheduler AppTypeID LanguageID ScheduleInterval MaxDurationResource DefaultScheduleDuration LockDownSchedule " +
-            "Pending AutoAdjustScheduleFromClosedDispatch AutoLogBookEntry Deleted LockInstructorTimeOff InstructorsCanEditPilots Wireless " +
-            "GMTAdjustment DisplayNameOnHomePage PreventSchedulingAfterHours PreventSchedulingAfterHoursAll TotalFBOIntegrated TotalFBOLocationID " +
-            "InstructorsCanDispatch InstructorsCanInvoice InstructorsCanManipulateSchedule ReservationLimit RequireCancelReason RequireEstHours " +
-            "RequireScheduleFunctionID InstructorsCantSeePilotList ValidateSolo ValidateID FlagAllSolos DisplayInstructorRating BlockOutAdj " +
-            "BlockInAdj MenuLocation ApptBased HideHeader CharterXIntegrated ProcessCreditCards").Split(' ');
-
-        static readonly string[] TextFields = (
-            "FacebookIntegrated HomePage URL TaxRate Permissions InstructorDescriptor ResourceDescriptor ClientDescriptor ReturnURL " +
-            "ColorCodeSchedule ColorCodeDispatch ColorCodeClosedDispatch ColorCodeMaint ColorCodeAlert ColorCodeTimeOff ColorCodeHeader " +
-            "ColorDescHeader HeaderImage Version").Split(' ');
+            "AppUserID PartyID PilotID PartyTypeID CompanyID Instructor MaxFutureScheduleDays ValidateMedical ValidateBiAnnual ValidateAnnual " +
+            "RequireAnnualInsurance MultiLocation Dispatch DefaultCustomViewID MultiUser BeginScheduleType ScheduleOnHalfHour UsersCanDispatch " +
+            "UsersCanViewContactInfo AppTypeID ScheduleInterval DefaultScheduleDuration InstructorsCanEditPilots GMTAdjustment RequireCancelReason " +
+            "RequireEstHours RequireScheduleFunctionID ValidateSolo BlockOutAdj BlockInAdj").Split(' ');
 
         /// <summary>Finds the User row for a login and password; null when they do not match.</summary>
         public JObject FindLogin(string login, string password) => T("User").FirstOrDefault(u =>
@@ -236,7 +221,6 @@ namespace DalneRia.Api
 
             var f = new Dictionary<string, string> { ["WebUserID"] = s.Token };
             foreach (var n in NumericFields) f[n] = "0";
-            foreach (var n in TextFields) f[n] = "";
             foreach (var src in new[] { Get(company, "Settings") as JObject, Get(user, "Settings") as JObject })
                 if (src != null)
                     foreach (var p in src.Properties()) f[p.Name] = p.Value.Type == JTokenType.String ? (string)p.Value : p.Value.ToString(Formatting.None);
@@ -249,7 +233,7 @@ namespace DalneRia.Api
             f["PartyTypeID"] = s.PartyTypeID.ToString();
             f["Instructor"] = s.Instructor.ToString();
             f["AppTypeID"] = s.AppTypeID.ToString();
-            f["Permissions"] = Str(user, "Permissions") ?? f["Permissions"];
+            if (Str(user, "Permissions") is string permissions) f["Permissions"] = permissions;
             f["FirstName"] = f["UserFirstName"] = Str(person, "FirstName") ?? "";
             f["LastName"] = f["UserLastName"] = Str(person, "LastName") ?? "";
             f["CompanyName"] = Str(company, "Name") ?? "";
