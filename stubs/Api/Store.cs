@@ -21,9 +21,9 @@ namespace DalneRia.Api
     }
 
     /// <summary>
-    /// Tables are lists of JObject rows keyed by table name (data.json's root keys). Dates are
-    /// kept as ISO text ("yyyy-MM-ddTHH:mm:ss"); data.json may write "@D+n HH:mm" for "today + n
-    /// days", resolved at load.
+    /// Tables are lists of JObject rows keyed by table name (data.json's root keys that hold an
+    /// array; its "_about" text is no table). Dates are kept as ISO text ("yyyy-MM-ddTHH:mm:ss");
+    /// data.json may write "@D+n HH:mm" for "today + n days", resolved at load.
     /// </summary>
     public class Store
     {
@@ -42,7 +42,7 @@ namespace DalneRia.Api
         {
             var root = Parse(File.ReadAllText(path)) as JObject ?? throw new InvalidDataException(path);
             foreach (var p in root.Properties())
-                Tables[p.Name] = ((JArray)p.Value).Select(r => (JObject)ResolveDates(r)).ToList();
+                if (p.Value is JArray rows) Tables[p.Name] = rows.Select(r => (JObject)ResolveDates(r)).ToList();
         }
 
         public static JToken Parse(string text)
