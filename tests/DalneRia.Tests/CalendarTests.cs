@@ -29,8 +29,10 @@ namespace DalneRia.Tests
         static JObject[] Events(int calendar) => DeviceData.Read()["events"].Children<JObject>()
             .Where(e => (int)e["calendar_id"] == calendar).OrderBy(e => (long)e["dtstart"]).ToArray();
 
-        /// <summary>The booking id that ends the description of each of the app's events, "" for others.</summary>
-        static string[] Bookings(int calendar) => Events(calendar).Select(e => Regex.Match((string)e["description"] ?? "", @"\d+$").Value).ToArray();
+        /// <summary>The booking id that ends the description of one of the app's events, "" for other events.</summary>
+        static string Booking(JObject e) => Regex.Match((string)e["description"] ?? "", @"\d+$").Value;
+
+        static string[] Bookings(int calendar) => Events(calendar).Select(Booking).ToArray();
 
         /// <summary>Signs on, allows access, picks the calendar, keeps synced and syncs.</summary>
         Phone Synced(string calendar)
@@ -107,7 +109,7 @@ namespace DalneRia.Tests
             try
             {
                 using var phone = Synced("Work");
-                var mine = Events(2).Where(e => Regex.IsMatch((string)e["description"] ?? "", @"\D1001$")).ToArray();
+                var mine = Events(2).Where(e => Booking(e) == "1001").ToArray();
                 Assert.Equal(events, mine.Length);
                 Assert.Equal(events == 1, ((string)mine[0]["title"]).EndsWith(secondInstructor == null ? "N101DR Dalnair DT-4 Instructor, Ivan" : "N101DR Dalnair DT-4 Teacher, Irene"));
             }
@@ -128,7 +130,7 @@ namespace DalneRia.Tests
         {
             using var phone = Synced("Work");
             var data = DeviceData.Read();
-            var copy = (JObject)Events(2).Single(e => Regex.IsMatch((string)e["description"] ?? "", @"\D1004$")).DeepClone();
+            var copy = (JObject)Events(2).Single(e => Booking(e) == "1004").DeepClone();
             copy["_id"] = 99; copy["calendar_id"] = 1; copy["dtstart"] = 0;   // the app's own event in another calendar
             ((JArray)data["events"]).Add(copy);
             DeviceData.Write(data);
