@@ -169,13 +169,44 @@ namespace DalneRia.Tests
         }
 
         [Fact]
-        public void AFirstLegSavedAgainIsNotRolledPastTheLastLeg()
+        public void AFirstLegSavedAgainKeepsItsDayAndItsCounts()
         {
             using var phone = Charter(0.2m, 0.1m);
             phone.Run("row listDispatch " + Index(phone, "Ria Valley Surveys"));
             var trip = (DispatchCharter)phone.CurrentPage;
             Run(phone, "row listLegs 0;tap btnSave");
             Assert.Equal(DateTime.Today.AddHours(10).AddMinutes(15), Convert.ToDateTime(trip.dispatchList.dispatches[0].DateOut));
+            Assert.Equal((1, 1), ((int)trip.dispatchList.dispatches[0].Landings, (int)trip.dispatchList.dispatches[0].Cycles));
+        }
+
+        [Fact]
+        public void LegTimesAreFormattedOnceAndSuggestionsWaitForTheirInputs()
+        {
+            using var phone = Charter(0.2m, 0.1m);
+            phone.Run("row listDispatch " + Index(phone, "Ria Valley Surveys"));
+            Run(phone, "tap btnAdd;type txtBeginHobbs 4522.9;type txtEndHobbs 4524.4;type txFuelUsed 1");
+            Assert.False(phone.Find<Button>("btnOnAutoFill").IsVisible);   // no Off time to count from
+            Run(phone, "tap imgEndHobbs;type txtOn 1300;type txFuelUsed 2");
+            Assert.Equal("", phone.Find<Entry>("txtEndHobbs").Text);       // nor to count End Hobbs from
+            var screen = Run(phone, "type txtOut 930;type txFuelUsed 3;type txtOut 9:30;type txFuelUsed 4");
+            Assert.Equal("09:30", phone.Find<Entry>("txtOut").Text);
+            Assert.DoesNotContain("exception", screen);
+            Assert.Contains("alert \"Error\"", Run(phone, "type txtFrom XNT;row listFrom 0;type txtTo XDL;row listTo 0;tap imgBeginHobbs;tap btnSave"));
+            phone.Run("answer OK");
+            Assert.True(phone.Find<Button>("btnSave").IsEnabled);
+        }
+
+        [Fact]
+        public void HobbsTenthsGiveTheSameSuggestionWithADecimalComma()
+        {
+            using var phone = Charter(0.2m, 0.1m);
+            var comma = (CultureInfo)CultureInfo.GetCultureInfo("en-US").Clone();   // its dates as before
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            phone.OnLoop(() => CultureInfo.CurrentCulture = comma);
+            phone.Run("row listDispatch " + Index(phone, "Ria Valley Surveys"));
+            Run(phone, "tap btnAdd;type txtBeginHobbs 4522,9;type txtEndHobbs 4524,4;type txtOff 1240;type txFuelUsed 1");
+            Assert.True("Use 14:10" == phone.Find<Button>("btnOnAutoFill").Text, phone.Screen());
         }
     }
 }

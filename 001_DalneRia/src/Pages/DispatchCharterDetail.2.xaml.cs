@@ -150,14 +150,15 @@ namespace DalneRia.Pages
                         case 2:
                             this.txtOut.Text = this.txtOut.Text + ":00";
                             break;
-                        // Three digits are split as H:MM: "930" becomes "9:30", with no leading
-                        // zero added.
+                        // Three digits are split as H:MM with a leading zero: "930" becomes
+                        // "09:30".
                         case 3:
-                            this.txtOut.Text = this.txtOut.Text.Substring(0, 1) + ":" + this.txtOut.Text.Substring(1, 2);
+                            this.txtOut.Text = "0" + this.txtOut.Text.Substring(0, 1) + ":" + this.txtOut.Text.Substring(1, 2);
                             break;
-                        // Four digits are split as HH:MM: "1345" becomes "13:45".
+                        // Four digits are split as HH:MM: "1345" becomes "13:45"; "9:30" only
+                        // gains the leading zero.
                         case 4:
-                            this.txtOut.Text = this.txtOut.Text.Substring(0, 2) + ":" + this.txtOut.Text.Substring(2, 2);
+                            this.txtOut.Text = this.txtOut.Text.Contains(":") ? "0" + this.txtOut.Text : this.txtOut.Text.Substring(0, 2) + ":" + this.txtOut.Text.Substring(2, 2);
                             break;
                         // Five characters are taken as already formatted and left as they are.
                         case 5:
@@ -180,10 +181,10 @@ namespace DalneRia.Pages
                             this.txtOff.Text = this.txtOff.Text + ":00";
                             break;
                         case 3:
-                            this.txtOff.Text = this.txtOff.Text.Substring(0, 1) + ":" + this.txtOff.Text.Substring(1, 2);
+                            this.txtOff.Text = "0" + this.txtOff.Text.Substring(0, 1) + ":" + this.txtOff.Text.Substring(1, 2);
                             break;
                         case 4:
-                            this.txtOff.Text = this.txtOff.Text.Substring(0, 2) + ":" + this.txtOff.Text.Substring(2, 2);
+                            this.txtOff.Text = this.txtOff.Text.Contains(":") ? "0" + this.txtOff.Text : this.txtOff.Text.Substring(0, 2) + ":" + this.txtOff.Text.Substring(2, 2);
                             break;
                         case 5:
                             break;
@@ -203,10 +204,10 @@ namespace DalneRia.Pages
                             this.txtOn.Text = this.txtOn.Text + ":00";
                             break;
                         case 3:
-                            this.txtOn.Text = this.txtOn.Text.Substring(0, 1) + ":" + this.txtOn.Text.Substring(1, 2);
+                            this.txtOn.Text = "0" + this.txtOn.Text.Substring(0, 1) + ":" + this.txtOn.Text.Substring(1, 2);
                             break;
                         case 4:
-                            this.txtOn.Text = this.txtOn.Text.Substring(0, 2) + ":" + this.txtOn.Text.Substring(2, 2);
+                            this.txtOn.Text = this.txtOn.Text.Contains(":") ? "0" + this.txtOn.Text : this.txtOn.Text.Substring(0, 2) + ":" + this.txtOn.Text.Substring(2, 2);
                             break;
                         case 5:
                             break;
@@ -226,10 +227,10 @@ namespace DalneRia.Pages
                             this.txtIn.Text = this.txtIn.Text + ":00";
                             break;
                         case 3:
-                            this.txtIn.Text = this.txtIn.Text.Substring(0, 1) + ":" + this.txtIn.Text.Substring(1, 2);
+                            this.txtIn.Text = "0" + this.txtIn.Text.Substring(0, 1) + ":" + this.txtIn.Text.Substring(1, 2);
                             break;
                         case 4:
-                            this.txtIn.Text = this.txtIn.Text.Substring(0, 2) + ":" + this.txtIn.Text.Substring(2, 2);
+                            this.txtIn.Text = this.txtIn.Text.Contains(":") ? "0" + this.txtIn.Text : this.txtIn.Text.Substring(0, 2) + ":" + this.txtIn.Text.Substring(2, 2);
                             break;
                         case 5:
                             break;

@@ -91,11 +91,14 @@ namespace DalneRia.Pages
                     {
                         dispatch.InstructorID2 = 0;
                     }
-                    // Counts start at zero and are filled below only when a new leg takes them
-                    // from the last leg.
-                    dispatch.Landings = 0;
-                    dispatch.Cycles = 0;
-                    dispatch.Cycles2 = 0;
+                    // A new leg's counts start at zero and are filled below when it takes them
+                    // from the last leg; a leg already in the trip keeps its own.
+                    if (!dispatchCharter.dispatchList.dispatches.Contains(dispatch))
+                    {
+                        dispatch.Landings = 0;
+                        dispatch.Cycles = 0;
+                        dispatch.Cycles2 = 0;
+                    }
 
                     dispatch.UpdateDateTime = DateTime.Now.ToString();
                     dispatch.UpdatePartyID = (int)App.webUser.PartyID;
@@ -141,6 +144,9 @@ namespace DalneRia.Pages
             }
             catch (Exception ex)
             {
+                btnSave.IsEnabled = true;
+                btnDelete.IsEnabled = true;
+                slActivityIndicator.IsVisible = false;
                 DisplayAlert("Error", ex.Message, "OK");
             }
         }

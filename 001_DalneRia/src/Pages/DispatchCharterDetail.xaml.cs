@@ -240,20 +240,18 @@ namespace DalneRia.Pages
             double BeginHobbs, EndHobbs;
             string strHobbs;
             // Suggestions are only rebuilt when both Hobbs readings parse and an Off time exists.
-            // A null Off text passes the != "" test, and Convert.ToDateTime then receives only the
-            // date.
             if (double.TryParse(this.txtBeginHobbs.Text, out BeginHobbs) &&
                 double.TryParse(this.txtEndHobbs.Text, out EndHobbs) &&
-                this.txtOff.Text != "")
+                !string.IsNullOrEmpty(this.txtOff.Text))
             {
                 // Hobbs readings are decimal hours, and the difference is rounded to tenths so
                 // that the text holds at most one digit after the point. For example, 1234.5 -
                 // 1232.8 = 1.7 hours.
-                strHobbs = Math.Round(EndHobbs - BeginHobbs, 1).ToString();
+                strHobbs = Math.Round(EndHobbs - BeginHobbs, 1).ToString(System.Globalization.CultureInfo.InvariantCulture);
                 double numHobbs;
                 // The text is split at the point. With the example value "1.7", decPos is 1 and
                 // the result is 1*60 + 7*6 = 102 minutes. Each tenth of an hour is 6 minutes. The
-                // split assumes the current culture writes "." as its decimal separator.
+                // text is written with the invariant culture, so its separator is always ".".
                 int decPos = strHobbs.IndexOf(".");
                 if (decPos > 0)
                 {
@@ -332,7 +330,7 @@ namespace DalneRia.Pages
             if (double.TryParse(this.txtBeginHobbs.Text, out BeginHobbs) &&
             double.TryParse(this.txtEndHobbs.Text, out EndHobbs))
             {
-                strHobbs = Math.Round(EndHobbs - BeginHobbs, 1).ToString();
+                strHobbs = Math.Round(EndHobbs - BeginHobbs, 1).ToString(System.Globalization.CultureInfo.InvariantCulture);
 
                 int decPos = strHobbs.IndexOf(".");
                 if (decPos > 0)
@@ -390,7 +388,7 @@ namespace DalneRia.Pages
             if (double.TryParse(this.txtBeginHobbs.Text, out BeginHobbs) &&
             double.TryParse(this.txtEndHobbs.Text, out EndHobbs))
             {
-                strHobbs = Math.Round(EndHobbs - BeginHobbs, 1).ToString();
+                strHobbs = Math.Round(EndHobbs - BeginHobbs, 1).ToString(System.Globalization.CultureInfo.InvariantCulture);
 
                 int decPos = strHobbs.IndexOf(".");
                 if (decPos > 0)
@@ -438,8 +436,9 @@ namespace DalneRia.Pages
             btnInAutoFill.Text = "Use " + newDateTime.ToString("HH:mm");
 
             // End Hobbs is derived from Off and On only when the user has left it empty, so a
-            // typed reading is never overwritten.
-            if (this.txtEndHobbs.Text == "" || this.txtEndHobbs.Text == null)
+            // typed reading is never overwritten, and only when Off and Begin Hobbs are filled.
+            if ((this.txtEndHobbs.Text == "" || this.txtEndHobbs.Text == null) &&
+                !string.IsNullOrEmpty(this.txtOff.Text) && !string.IsNullOrEmpty(this.txtBeginHobbs.Text))
             {
                 DateTime off, on;
                 double numHobbs;
@@ -453,18 +452,18 @@ namespace DalneRia.Pages
 
                 // The duration is converted to decimal hours, so 100 minutes becomes 1.666...
                 numHobbs = on.Subtract(off).TotalMinutes / 60;
-                strHobbs = numHobbs.ToString();
+                strHobbs = numHobbs.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 decPos = strHobbs.IndexOf(".");
                 if (decPos > 0)
                 {
                     // The hours are truncated to one decimal rather than rounded, so 1.666...
-                    // becomes "1.6". Like the Hobbs split, this depends on "." being the decimal
-                    // separator.
+                    // becomes "1.6". Like the Hobbs split, the text is written and read back with
+                    // the invariant culture.
                     strHobbs = strHobbs.Substring(0, decPos) + "." + strHobbs.Substring(decPos + 1, 1);
                 }
                 // Begin Hobbs plus the flown tenths gives the End reading, for example 1232.8 +
-                // 1.6 = 1234.4. An empty Begin Hobbs makes Convert.ToDecimal throw here.
-                this.txtEndHobbs.Text = (Convert.ToDecimal(strHobbs) + Convert.ToDecimal(this.txtBeginHobbs.Text)).ToString();
+                // 1.6 = 1234.4.
+                this.txtEndHobbs.Text = (Convert.ToDecimal(strHobbs, System.Globalization.CultureInfo.InvariantCulture) + Convert.ToDecimal(this.txtBeginHobbs.Text)).ToString();
             }
 
             this.SetButtonAttr();
