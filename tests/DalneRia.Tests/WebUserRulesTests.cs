@@ -15,9 +15,10 @@ namespace DalneRia.Tests
         [Fact]
         public void DataRowFieldsAreReadFromTheFirstRowOnly()
         {
-            var user = User("<z:row WebUserID=' abc ' PartyID='12' CompanyName='Dalne'/><z:row Instructor='1'/>");
+            var user = User("<z:row WebUserID=' abc ' PartyID='12' CompanyName='Dalne &amp; Sons &lt;&apos;Ria&#39;&gt;'/><z:row Instructor='1'/>");
             Assert.Equal("abc", user.ID);
             Assert.Equal(12, user.PartyID);
+            Assert.Equal("Dalne & Sons <'Ria'>", user.CompanyName);
             Assert.Equal("", user.CompanyShortName);
             Assert.Throws<FormatException>(() => user.Instructor);
             Assert.Equal("EOF", Assert.Throws<Exception>(() => User("").ID).Message);

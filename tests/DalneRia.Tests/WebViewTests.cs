@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Linq;
 using DalneRia.Device;
 using Xamarin.Forms;
@@ -48,7 +49,9 @@ namespace DalneRia.Tests
             Assert.Equal(page, phone.CurrentPage.GetType().Name);
             Assert.Equal("Edit Schedule", phone.CurrentPage.Title);
             Assert.Equal(id, (long)Booking(phone).ScheduleID);
+            phone.OnLoop(() => App.RefreshSelf = true);   // as a saved booking leaves it: the view reloads
             phone.Run("back");
+            Assert.False(phone.OnLoop(() => phone.CurrentPage.IsBusy));
             Web(phone, slot);
             Assert.Equal("Add Schedule", phone.CurrentPage.Title);
             Assert.Equal(party, (int)Booking(phone).ScheduledPartyID);
@@ -78,6 +81,7 @@ namespace DalneRia.Tests
             Assert.Equal(1004, (long)Booking(phone).ScheduleID);
             Assert.Contains("N102DR week of", phone.Run("tap btnSave"));
             Assert.Equal("N102DR", phone.CurrentPage.Title);
+            Assert.False(phone.OnLoop(() => phone.CurrentPage.IsBusy));
             phone.Dispose();
         }
 
@@ -89,11 +93,42 @@ namespace DalneRia.Tests
             phone.Run("tap changeview");
             var screen = phone.Run("row listViews 1");
             Assert.Contains("All instructors", screen);
+            Assert.False(phone.OnLoop(() => phone.CurrentPage.IsBusy));
             Assert.DoesNotContain("N103DR", screen);
             Web(phone, "Teacher, Irene free");
             Assert.Equal(13, (int)Booking(phone).ScheduledPartyID);
             phone.Run("back");
             Assert.Contains("All instructors", phone.Run("row cvDate 11"));
+            phone.Dispose();
+        }
+
+        [Theory]
+        [InlineData("Daily Schedule", "", "Daily schedule")]
+        [InlineData("Instructor Schedule", "", "Instructor schedule")]
+        [InlineData("Aircraft Schedule", "", "Aircraft schedule")]
+        [InlineData("Custom Schedule", "", "Front desk - all aircraft")]
+        [InlineData("Schedule By Party", "", "Schedule by party")]
+        [InlineData("Weekly Schedule", "tap changeview;pick listResources N102DR Dalnair DT-6 IFR", "N102DR week of")]
+        public void ThePickedDateReachesThePageInABuddhistCalendarCulture(string menu, string commands, string title)
+        {
+            var phone = Open("staff", menu);
+            phone.OnLoop(() => CultureInfo.CurrentCulture = new CultureInfo("th-TH"));
+            if (commands != "") foreach (var c in commands.Split(';')) phone.Run(c);
+            var day = DateTime.Today.AddDays(5);
+            Assert.Contains($"{title} {day:ddd M/d/yyyy}", phone.Run($"date scheduleDate {day:yyyy-MM-dd}"));
+            phone.Dispose();
+        }
+
+        [Theory]
+        [InlineData("Schedule By Party", 1)]
+        [InlineData("Weekly Schedule", 7)]
+        public void TheStripGrowsOnFromItsLastDay(string menu, int days)
+        {
+            var phone = Open("staff", menu);
+            var strip = phone.Find<CollectionView>("cvDate");
+            phone.OnLoop(() => { strip.SendRemainingItemsThresholdReached(); return 0; });
+            var dates = phone.OnLoop(() => ((IEnumerable)strip.ItemsSource).Cast<dynamic>().Select(d => ((DateTime)d._Date).Date).ToList());
+            Assert.All(dates.Skip(1).Zip(dates), p => Assert.Equal(days, (p.First - p.Second).Days));
             phone.Dispose();
         }
 

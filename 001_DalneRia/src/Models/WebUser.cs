@@ -1154,7 +1154,8 @@ namespace DalneRia.Models
         /// Extracts an attribute value from the first "&lt;z:row" element of strXML. Positions are
         /// kept 1-based, as the "+ 1" after IndexOf and the "- 1" before use show. Returns "" when
         /// the attribute is not in that row. Example: for "&lt;z:row a='5' b='x'/&gt;" and field
-        /// "b", p = 13 and startPos = 17, so the result is "x".
+        /// "b", p = 13 and startPos = 17, so the result is "x". The text is searched ordinally, as
+        /// the device's culture must not change how the row reads.
         /// </summary>
         public string GetDatarowField(ref string strXML, string strField)
         {
@@ -1168,7 +1169,7 @@ namespace DalneRia.Models
             for (i = 1; i <= iRow; i++)
             {
                 // IndexOf returns -1 when nothing is found, so the "+ 1" turns "not found" into 0.
-                iFindStart = strXML.IndexOf("<z:row", iFindStart) + 1;
+                iFindStart = strXML.IndexOf("<z:row", iFindStart, StringComparison.Ordinal) + 1;
             }
             // Without a row element there is nothing to read, and every getter fails with this
             // exception.
@@ -1180,11 +1181,11 @@ namespace DalneRia.Models
 
             // 1-based position of the first '>' after the row start, used as the end of the row's
             // attributes.
-            iPos = strXML.IndexOf(">", iFindStart-1) + 1;
+            iPos = strXML.IndexOf(">", iFindStart-1, StringComparison.Ordinal) + 1;
 
             // The leading space and the trailing "='" make the match a whole attribute name, so
             // "ID" does not match inside "WebUserID='".
-            p = strXML.IndexOf(" " + strField + "='", iFindStart-1) + 1;
+            p = strXML.IndexOf(" " + strField + "='", iFindStart-1, StringComparison.Ordinal) + 1;
             if (p == 0)
             {
                 return "";
@@ -1201,28 +1202,28 @@ namespace DalneRia.Models
             startPos = (p + (strField.Length + 3));
             // The value ends at the next single quote, so the value itself must not contain a raw
             // quote.
-            EndPos = strXML.IndexOf("'", startPos-1) + 1;
+            EndPos = strXML.IndexOf("'", startPos-1, StringComparison.Ordinal) + 1;
             FieldValue = strXML.Substring(startPos-1, EndPos - startPos);
 
-            if (FieldValue.IndexOf(">", 0) + 1 > 0)
+            if (FieldValue.IndexOf("&gt;", 0, StringComparison.Ordinal) + 1 > 0)
             {
-                FieldValue = FieldValue.Replace(">", ">");
+                FieldValue = FieldValue.Replace("&gt;", ">");
             }
-            if (FieldValue.IndexOf("<", 0) + 1 > 0)
+            if (FieldValue.IndexOf("&lt;", 0, StringComparison.Ordinal) + 1 > 0)
             {
-                FieldValue = FieldValue.Replace("<", "<");
+                FieldValue = FieldValue.Replace("&lt;", "<");
             }
-            if (FieldValue.IndexOf("&", 0) + 1 > 0)
+            if (FieldValue.IndexOf("&amp;", 0, StringComparison.Ordinal) + 1 > 0)
             {
-                FieldValue = FieldValue.Replace("&", "&");
+                FieldValue = FieldValue.Replace("&amp;", "&");
             }
-            if (FieldValue.IndexOf("'", 0) + 1 > 0)
+            if (FieldValue.IndexOf("&apos;", 0, StringComparison.Ordinal) + 1 > 0)
             {
-                FieldValue = FieldValue.Replace("'", "'");
+                FieldValue = FieldValue.Replace("&apos;", "'");
             }
-            if (FieldValue.IndexOf("'", 0) + 1 > 0)
+            if (FieldValue.IndexOf("&#39;", 0, StringComparison.Ordinal) + 1 > 0)
             {
-                FieldValue = FieldValue.Replace("'", "'");
+                FieldValue = FieldValue.Replace("&#39;", "'");
             }
 
             return FieldValue;

@@ -47,7 +47,7 @@ namespace DalneRia.Pages {
         }
 
         private void LoadData() {
-            hybridWebView.Uri = "https://www.flightportal.example/v4.5/Flight.NET/public/aircraftschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy") + "&LocationId=" + App.webUser.LocationID.ToString();
+            hybridWebView.Uri = "https://www.flightportal.example/v4.5/Flight.NET/public/aircraftschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&LocationId=" + App.webUser.LocationID.ToString();
             hybridWebView.RegisterAction(data => {
                 LoadSchedulePage(data);
             });
@@ -55,13 +55,13 @@ namespace DalneRia.Pages {
 
         public void scheduleDate_DateSelected(object sender, EventArgs args) {
             App.RefreshSelf = false;
-            hybridWebView.Uri = "https://www.flightportal.example/v4.5/Flight.NET/public/aircraftschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy") + "&LocationId=" + App.webUser.LocationID.ToString();
+            hybridWebView.Uri = "https://www.flightportal.example/v4.5/Flight.NET/public/aircraftschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&LocationId=" + App.webUser.LocationID.ToString();
             hybridWebView.Refresh();
 
             // Only a date outside the strip's current range rebuilds it, again 31 days starting 10
             // days before the picked day, so the picked day sits at index 10; a date inside the
             // range just moves the selection.
-            if (scheduleDate.Date.Date > colDates[colDates.Count - 1]._Date || scheduleDate.Date.Date < colDates[0]._Date) {
+            if (scheduleDate.Date.Date > colDates[colDates.Count - 1]._Date || scheduleDate.Date.Date < colDates[0]._Date.Date) {
                 colDates = new ObservableCollection<ScheduleDate>();
                 DateTime startDate = scheduleDate.Date.AddDays(-10);
                 for (int i = 0; i < 31; i++) {
@@ -151,9 +151,11 @@ namespace DalneRia.Pages {
             // page keeps the current view.
             if (App.RefreshSelf) {
                 IsBusy = true;
-                hybridWebView.Uri = "https://www.flightportal.example/v4.5/Flight.NET/public/aircraftschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy") + "&LocationId=" + App.webUser.LocationID.ToString();
+                hybridWebView.Uri = "https://www.flightportal.example/v4.5/Flight.NET/public/aircraftschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&LocationId=" + App.webUser.LocationID.ToString();
                 hybridWebView.Refresh();
                 App.RefreshSelf = false;
+                // The web view reports no end of its load, so the page is not left busy.
+                IsBusy = false;
             }
             base.OnAppearing();
         }

@@ -61,7 +61,7 @@ namespace DalneRia.Pages
 
         private void LoadData()
         {
-            hybridWebView.Uri = "https://www.flightportal.example/v4.5/Flight.NET/public/customschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy") + "&CustomViewID=" + this.customViewId;
+            hybridWebView.Uri = "https://www.flightportal.example/v4.5/Flight.NET/public/customschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&CustomViewID=" + this.customViewId;
             // The page script calls this action with a string that is handed on to
             // LoadSchedulePage.
             hybridWebView.RegisterAction(data => LoadSchedulePage(data));
@@ -71,13 +71,13 @@ namespace DalneRia.Pages
         {
             // Clears the flag so OnAppearing does not load the same schedule a second time.
             App.RefreshSelf = false;
-            hybridWebView.Uri = "https://www.flightportal.example/v4.5/Flight.NET/public/customschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy") + "&CustomViewID=" + this.customViewId;
+            hybridWebView.Uri = "https://www.flightportal.example/v4.5/Flight.NET/public/customschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&CustomViewID=" + this.customViewId;
             hybridWebView.Refresh();
 
             // When the picked date falls outside the strip, the strip is rebuilt with the same
             // layout around that date, so index 10 is again the picked day. Replacing ItemsSource
             // detaches the old collection from the view.
-            if (scheduleDate.Date.Date > colDates[colDates.Count - 1]._Date || scheduleDate.Date.Date < colDates[0]._Date)
+            if (scheduleDate.Date.Date > colDates[colDates.Count - 1]._Date || scheduleDate.Date.Date < colDates[0]._Date.Date)
             {
                 colDates = new ObservableCollection<ScheduleDate>();
 
@@ -222,9 +222,11 @@ namespace DalneRia.Pages
             {
                 IsBusy = true;
                 customViewId = App.CustomViewID;
-                hybridWebView.Uri = "https://www.flightportal.example/v4.5/Flight.NET/public/customschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy") + "&CustomViewID=" + this.customViewId;
+                hybridWebView.Uri = "https://www.flightportal.example/v4.5/Flight.NET/public/customschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&CustomViewID=" + this.customViewId;
                 hybridWebView.Refresh();
                 App.RefreshSelf = false;
+                // The web view reports no end of its load, so the page is not left busy.
+                IsBusy = false;
             }
             base.OnAppearing();
         }

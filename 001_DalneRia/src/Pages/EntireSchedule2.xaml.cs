@@ -84,7 +84,7 @@ namespace DalneRia.Pages
         private void LoadData()
         {
             hybridWebView.Uri = "https://www.flight-booking.example/v4.5/Flight.NET/public/entireschedulemobile2.aspx?webuserid=" + App.webUser.ID
-                                + "&ScheduleDate=" + (scheduleDate.Date.ToString("MM/dd/yyyy")) + "&LocationId=" + App.webUser.LocationID;
+                                + "&ScheduleDate=" + (scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture)) + "&LocationId=" + App.webUser.LocationID;
 
             // The action receives the string the web page sends when an entry is tapped.
             hybridWebView.RegisterAction(data => LoadSchedulePage(data));
@@ -95,12 +95,12 @@ namespace DalneRia.Pages
             // Clearing the flag keeps OnAppearing from loading the same date a second time.
             App.RefreshSelf = false;
             hybridWebView.Uri = "https://www.flight-booking.example/v4.5/Flight.NET/public/entireschedulemobile2.aspx?webuserid=" + App.webUser.ID
-                                + "&ScheduleDate=" + (scheduleDate.Date.ToString("MM/dd/yyyy")) + "&LocationId=" + App.webUser.LocationID;
+                                + "&ScheduleDate=" + (scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture)) + "&LocationId=" + App.webUser.LocationID;
             hybridWebView.Refresh();
 
             // Rebuild the strip only when the picked date falls outside the current range; then
             // the picked day becomes index 10, with 10 days before it and 20 after.
-            if (scheduleDate.Date.Date > colDates[colDates.Count - 1]._Date || scheduleDate.Date.Date < colDates[0]._Date)
+            if (scheduleDate.Date.Date > colDates[colDates.Count - 1]._Date || scheduleDate.Date.Date < colDates[0]._Date.Date)
             {
                 colDates = new ObservableCollection<ScheduleDate>();
                 var DayOfWeek = scheduleDate.Date.AddDays(-10);
@@ -239,11 +239,13 @@ namespace DalneRia.Pages
                 IsBusy = true;
 
                 hybridWebView.Uri = "https://www.flight-booking.example/v4.5/Flight.NET/public/entireschedulemobile2.aspx?webuserid=" + App.webUser.ID
-                                    + "&ScheduleDate=" + (scheduleDate.Date.ToString("MM/dd/yyyy"))
+                                    + "&ScheduleDate=" + (scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture))
                                     + "&LocationId=" + App.webUser.LocationID;
                 hybridWebView.Refresh();
 
                 App.RefreshSelf = false;
+                // The web view reports no end of its load, so the page is not left busy.
+                IsBusy = false;
             }
             base.OnAppearing();
         }

@@ -77,7 +77,7 @@ namespace DalneRia.Pages
         {
             // The date goes into the query string as two-digit month, day, then four-digit year.
             webView.Source = "https://www.scheduling.example/v4.5/Flight.NET/public/instructcorschedulemobile.aspx?webuserid="
-                                    + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy");
+                                    + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             IsBusy = false;
         }
         public void prevDay_Clicked()

@@ -61,19 +61,19 @@ namespace DalneRia.Pages
 
 		private void LoadData()
 		{
-			hybridWebView.Uri = "https://app.flightdesk.example/v4.5/Flight.NET/public/instructorschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy") + "&LocationId=" + App.webUser.LocationID;
+			hybridWebView.Uri = "https://app.flightdesk.example/v4.5/Flight.NET/public/instructorschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&LocationId=" + App.webUser.LocationID;
 			hybridWebView.RegisterAction(data => LoadSchedulePage(data));
 		}
 
 		public void scheduleDate_DateSelected(object sender, EventArgs args)
 		{
 			App.RefreshSelf = false;
-			hybridWebView.Uri = "https://app.flightdesk.example/v4.5/Flight.NET/public/instructorschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy") + "&LocationId=" + App.webUser.LocationID;
+			hybridWebView.Uri = "https://app.flightdesk.example/v4.5/Flight.NET/public/instructorschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&LocationId=" + App.webUser.LocationID;
 			hybridWebView.Refresh();
 
 			// A date outside the loaded strip rebuilds a fresh 31-day strip centred on it (10 days
 			// before, 20 after), so index 10 is always the picked day.
-			if ((scheduleDate.Date.Date > colDates[colDates.Count - 1]._Date) || (scheduleDate.Date.Date < colDates[0]._Date))
+			if ((scheduleDate.Date.Date > colDates[colDates.Count - 1]._Date) || (scheduleDate.Date.Date < colDates[0]._Date.Date))
 			{
 				colDates = new ObservableCollection<ScheduleDate>();
 				DateTime dtStart = scheduleDate.Date.AddDays(-10);
@@ -206,9 +206,11 @@ namespace DalneRia.Pages
 			if (App.RefreshSelf)
 			{
 				this.IsBusy = true;
-				hybridWebView.Uri = "https://app.flightdesk.example/v4.5/Flight.NET/public/instructorschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy") + "&LocationId=" + App.webUser.LocationID;
+				hybridWebView.Uri = "https://app.flightdesk.example/v4.5/Flight.NET/public/instructorschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&LocationId=" + App.webUser.LocationID;
 				hybridWebView.Refresh();
 				App.RefreshSelf = false;
+				// The web view reports no end of its load, so the page is not left busy.
+				this.IsBusy = false;
 			}
 			base.OnAppearing();
 		}

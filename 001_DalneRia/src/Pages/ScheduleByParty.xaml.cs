@@ -44,17 +44,17 @@ namespace DalneRia.Pages
         private void LoadData()
         {
 
-            hybridWebView.Uri = "https://www.flightdesk.example/v4.5/Flight.NET/public/ScheduleByPartyMobile.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy");
+            hybridWebView.Uri = "https://www.flightdesk.example/v4.5/Flight.NET/public/ScheduleByPartyMobile.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             hybridWebView.RegisterAction(data => LoadSchedulePage(data));
         }
         
         public void scheduleDate_DateSelected(object sender, EventArgs args)
         {
             App.RefreshSelf = false;
-            hybridWebView.Uri = "https://www.flightdesk.example/v4.5/Flight.NET/public/ScheduleByPartyMobile.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy");
+            hybridWebView.Uri = "https://www.flightdesk.example/v4.5/Flight.NET/public/ScheduleByPartyMobile.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             hybridWebView.Refresh();
 
-            if (scheduleDate.Date.Date > colDates[colDates.Count - 1]._Date || scheduleDate.Date.Date < colDates[0]._Date)
+            if (scheduleDate.Date.Date > colDates[colDates.Count - 1]._Date || scheduleDate.Date.Date < colDates[0]._Date.Date)
             {
                 colDates = new ObservableCollection<ScheduleDate>();
                 var StartDate = scheduleDate.Date.AddDays(-10);
@@ -94,7 +94,7 @@ namespace DalneRia.Pages
             for (int i = 0; i < 20; i++)
             {
                 ScheduleDate temp = new ScheduleDate();
-                temp._Date = StartDate.AddDays(i);
+                temp._Date = StartDate.AddDays(i + 1);
                 colDates.Add(temp);
             }
         }
@@ -163,9 +163,11 @@ namespace DalneRia.Pages
             if (App.RefreshSelf)
             {
                 IsBusy = true;
-                hybridWebView.Uri = "https://www.flightdesk.example/v4.5/Flight.NET/public/ScheduleByPartyMobile.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy");
+                hybridWebView.Uri = "https://www.flightdesk.example/v4.5/Flight.NET/public/ScheduleByPartyMobile.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                 hybridWebView.Refresh();
                 App.RefreshSelf = false;
+                // The web view reports no end of its load, so the page is not left busy.
+                IsBusy = false;
             }
 
 

@@ -97,7 +97,7 @@ namespace DalneRia.Pages
             }
             else
             {
-                this.hybridWebView.Uri = "https://www.flightscheduling.example/v4.5/Flight.NET/public/weeklyschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + this.scheduleDate.Date.ToString("MM/dd/yyyy") + "&ScheduledPartyID=" + this.PartyId.ToString() + "&PartyTypeID=" + this.PartyTypeId.ToString();
+                this.hybridWebView.Uri = "https://www.flightscheduling.example/v4.5/Flight.NET/public/weeklyschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + this.scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&ScheduledPartyID=" + this.PartyId.ToString() + "&PartyTypeID=" + this.PartyTypeId.ToString();
             }
 
             // The web view passes booking data back through this action; a bare integer is treated
@@ -110,13 +110,13 @@ namespace DalneRia.Pages
             // Clears the flag so a later OnAppearing does not reload again with the stored party
             // values.
             App.RefreshSelf = false;
-            this.hybridWebView.Uri = "https://www.flightscheduling.example/v4.5/Flight.NET/public/weeklyschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + this.scheduleDate.Date.ToString("MM/dd/yyyy") + "&ScheduledPartyID=" + this.PartyId.ToString() + "&PartyTypeID=" + this.PartyTypeId.ToString();
+            this.hybridWebView.Uri = "https://www.flightscheduling.example/v4.5/Flight.NET/public/weeklyschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + this.scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&ScheduledPartyID=" + this.PartyId.ToString() + "&PartyTypeID=" + this.PartyTypeId.ToString();
             this.hybridWebView.Refresh();
 
             // Rebuilds the strip when the picked date falls outside the first and last listed
             // weeks. Example: strip Jan 1 to Mar 4, picking Apr 10 gives a new strip starting Mar
             // 27 with Apr 10 at index 2.
-            if (this.scheduleDate.Date.Date > this.colDates[this.colDates.Count - 1]._Date || this.scheduleDate.Date.Date < this.colDates[0]._Date)
+            if (this.scheduleDate.Date.Date > this.colDates[this.colDates.Count - 1]._Date || this.scheduleDate.Date.Date < this.colDates[0]._Date.Date)
             {
                 this.colDates = new ObservableCollection<ScheduleDate>();
                 var startDay = this.scheduleDate.Date.AddDays(-14);
@@ -222,9 +222,10 @@ namespace DalneRia.Pages
                             {
                                 partyId = Convert.ToInt32(App.pilotList.pilots.Find(x => x.ID == id.ToString()).PartyID);
                             }
-                            // Replace swaps every occurrence of the ID text in the whole string,
-                            // not just field 1.
-                            data = data.Replace(id.ToString(), partyId.ToString());
+                            // Only field 1 takes the party ID, so the date and time keep their
+                            // digits.
+                            arr[1] = partyId.ToString();
+                            data = string.Join("|", arr);
                             page = new Schedule(data);
                             page.Title = "Add Schedule";
                         }
@@ -255,7 +256,8 @@ namespace DalneRia.Pages
                             {
                                 partyId = Convert.ToInt32(App.pilotList.pilots.Find(x => x.ID == id.ToString()).PartyID);
                             }
-                            data = data.Replace(id.ToString(), partyId.ToString());
+                            arr[1] = partyId.ToString();
+                            data = string.Join("|", arr);
                             page = new ScheduleCharter(data);
                             page.Title = "Add Schedule";
                         }
@@ -308,7 +310,7 @@ namespace DalneRia.Pages
                 this.PartyId = App.WeeklyPartyID;
                 this.PartyTypeId = App.WeeklyPartyTypeID;
                 this.Title = App.WeeklyPartyDesc;
-                this.hybridWebView.Uri = "https://www.flightscheduling.example/v4.5/Flight.NET/public/weeklyschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + this.scheduleDate.Date.ToString("MM/dd/yyyy") + "&ScheduledPartyID=" + this.PartyId.ToString() + "&PartyTypeID=" + this.PartyTypeId.ToString();
+                this.hybridWebView.Uri = "https://www.flightscheduling.example/v4.5/Flight.NET/public/weeklyschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + this.scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&ScheduledPartyID=" + this.PartyId.ToString() + "&PartyTypeID=" + this.PartyTypeId.ToString();
                 this.hybridWebView.Refresh();
                 App.RefreshSelf = false;
             }

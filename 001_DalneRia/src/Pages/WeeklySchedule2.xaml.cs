@@ -81,7 +81,7 @@ namespace DalneRia.Pages
 			}
 			else
 			{
-				hybridWebView.Uri = "https://www.aerobooking.example/v4.5/Flight.NET/public/weeklyschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy") + "&ScheduledPartyID=" + PartyId.ToString() + "&PartyTypeID=" + PartyTypeId.ToString();
+				hybridWebView.Uri = "https://www.aerobooking.example/v4.5/Flight.NET/public/weeklyschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&ScheduledPartyID=" + PartyId.ToString() + "&PartyTypeID=" + PartyTypeId.ToString();
 			}
 
 			// Data posted back from the page is either a booking id, which opens the edit page, or
@@ -99,13 +99,13 @@ namespace DalneRia.Pages
 			// change.
 			App.RefreshSelf = false;
 
-			hybridWebView.Uri = "https://www.aerobooking.example/v4.5/Flight.NET/public/weeklyschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy") + "&ScheduledPartyID=" + PartyId.ToString() + "&PartyTypeID=" + PartyTypeId.ToString();
+			hybridWebView.Uri = "https://www.aerobooking.example/v4.5/Flight.NET/public/weeklyschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&ScheduledPartyID=" + PartyId.ToString() + "&PartyTypeID=" + PartyTypeId.ToString();
 			hybridWebView.Refresh();
 
 			// A date outside the strip rebuilds it around the picked date: ten weeks starting two
 			// weeks earlier, so the picked date lands at index 2. Example: picking 1 Mar gives 15
 			// Feb, 22 Feb, 1 Mar, 8 Mar and so on.
-			if (scheduleDate.Date.Date > colDates[colDates.Count - 1]._Date || scheduleDate.Date.Date < colDates[0]._Date)
+			if (scheduleDate.Date.Date > colDates[colDates.Count - 1]._Date || scheduleDate.Date.Date < colDates[0]._Date.Date)
 			{
 				colDates = new ObservableCollection<ScheduleDate>();
 
@@ -164,13 +164,13 @@ namespace DalneRia.Pages
 
 		void OnCollectionViewRemainingItemsThresholdReached(object sender, EventArgs e)
 		{
-			// Appended entries step by one day from the last entry, not by seven, so the strip
-			// stops being weekly once it has been extended.
+			// Appended entries go on a week at a time from the last entry, so the strip stays
+			// weekly once it has been extended.
 			DateTime dt = colDates[colDates.Count - 1]._Date;
 			for (int i = 0; i < 20; i++)
 			{
 				ScheduleDate objDate = new ScheduleDate();
-				objDate._Date = dt.AddDays(i);
+				objDate._Date = dt.AddDays((i + 1) * 7);
 				colDates.Add(objDate);
 			}
 		}
@@ -316,10 +316,12 @@ namespace DalneRia.Pages
 				PartyTypeId = App.WeeklyPartyTypeID;
 				Title = App.WeeklyPartyDesc;
 
-				hybridWebView.Uri = "https://www.aerobooking.example/v4.5/Flight.NET/public/weeklyschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy") + "&ScheduledPartyID=" + PartyId.ToString() + "&PartyTypeID=" + PartyTypeId.ToString();
+				hybridWebView.Uri = "https://www.aerobooking.example/v4.5/Flight.NET/public/weeklyschedulemobile2.aspx?webuserid=" + App.webUser.ID + "&ScheduleDate=" + scheduleDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "&ScheduledPartyID=" + PartyId.ToString() + "&PartyTypeID=" + PartyTypeId.ToString();
 				hybridWebView.Refresh();
 
 				App.RefreshSelf = false;
+				// The web view reports no end of its load, so the page is not left busy.
+				IsBusy = false;
 			}
 			base.OnAppearing();
 		}
