@@ -18,7 +18,9 @@ namespace DalneRia.Api
 
         public static async Task Handle(HttpContext ctx, Store db)
         {
-            var segs = (ctx.Request.Path.Value ?? "").Split('/').Skip(1).ToArray();
+            // Split before unescaping, so an escaped '/' stays inside its segment.
+            var raw = ctx.Features.Get<Microsoft.AspNetCore.Http.Features.IHttpRequestFeature>().RawTarget.Split('?')[0];
+            var segs = raw.Split('/').Skip(1).Select(Uri.UnescapeDataString).ToArray();
             Reply reply;
             if (segs.Length < 3 || !segs[0].Equals("mobileapi", StringComparison.OrdinalIgnoreCase) || !segs[1].Equals("api", StringComparison.OrdinalIgnoreCase))
                 reply = new Reply(404, "\"Not found\"");

@@ -56,6 +56,16 @@ namespace DalneRia.Tests
                 Assert.Equal("Student, Sam", phone.Find<Entry>("txtSearch").Text);
                 Assert.Equal(14, ((Pages.Schedule)phone.CurrentPage).SchedulerPartyID);
             }
+            using (var phone = SignOn("charter", "RequireCancelReason=0"))
+            {
+                phone.Run("menu My Schedule");
+                phone.Run("type txtSearch Mia");
+                Assert.Contains("No Records", phone.Run("row listPilots 0"));
+                phone.Run("context listActivitys 0 Delete");
+                Assert.Contains("alert \"Error\"", phone.Run("answer OK"));   // the placeholder row has nothing to delete
+                phone.Run("answer OK");
+                Assert.False(phone.OnLoop(() => phone.CurrentPage.IsBusy));
+            }
         }
 
         [Fact]
@@ -77,11 +87,11 @@ namespace DalneRia.Tests
             Run(phone, $"row listActivitys {row};pick ddlEndTime 12:00PM;pick ddlEndTime2 12:00PM;tap btnSave;answer OK");
             Assert.All(Rows(id), r => Assert.Equal(DateTime.Today.AddDays(5).AddHours(12), (DateTime)r["EndDateTime"]));
 
-            Run(phone, $"row listActivitys {row};tap btnDelete");
+            Run(phone, $"row listActivitys {row};type Editor Wx? gusts/30kt 50%;tap btnDelete");
             Assert.Contains("You must select a Cancellation Reason", phone.Run("answer OK"));
             Run(phone, "pick ddlCancellationReason Weather;tap btnDelete");
             Assert.Contains("\"Deleted Record\"", phone.Run("answer OK"));
-            Assert.All(Rows(id), r => Assert.Equal((1, 1), ((int)r["Deleted"], (int)r["CancellationID"])));
+            Assert.All(Rows(id), r => Assert.Equal((1, 1, "Wx? gusts/30kt 50%"), ((int)r["Deleted"], (int)r["CancellationID"], (string)r["CancelledNotes"])));
         }
 
         [Fact]
@@ -141,16 +151,17 @@ namespace DalneRia.Tests
         }
 
         [Theory]
-        [InlineData("", "", "You must Schedule a(n) Pilot with either a(n) Instructor or Aircraft")]
-        [InlineData("", "pick lstAircraft 0", "You must enter Aircraft Start and End Times")]
-        [InlineData("", "pick lstInstructors 0", "You must enter Instructor Start and End Times")]
-        [InlineData("", "pick ddlScheduleType Staff Meeting", "You can not Schedule Staff Meetings with the Mobile App.")]
-        [InlineData("", "pick lstInstructors 0;pick ddlStartTime2 9:00AM;pick ddlScheduleType Maintenance", "You can not Schedule a Instructor with Maintenance Scheduling.")]
-        [InlineData("RequireEstHours=1", "pick lstAircraft 0;pick ddlStartTime 6:00AM", "You must enter in Estimated Flight Hours")]
-        [InlineData("RequireScheduleFunctionID=1", "pick lstAircraft 0;pick ddlStartTime 6:00AM", "You must enter Schedule Type")]
-        public void IsValidStopsTheSaveWithItsMessage(string fields, string commands, string message)
+        [InlineData("pilot", "", "", "You must Schedule a(n) Pilot with either a(n) Instructor or Aircraft")]
+        [InlineData("pilot", "", "pick lstAircraft 0", "You must enter Aircraft Start and End Times")]
+        [InlineData("pilot", "", "pick lstInstructors 0", "You must enter Instructor Start and End Times")]
+        [InlineData("pilot", "", "pick ddlScheduleType Staff Meeting", "You can not Schedule Staff Meetings with the Mobile App.")]
+        [InlineData("pilot", "", "pick lstInstructors 0;pick ddlStartTime2 9:00AM;pick ddlScheduleType Maintenance", "You can not Schedule a Instructor with Maintenance Scheduling.")]
+        [InlineData("staff", "", "pick ddlScheduleType Maintenance", "You must Schedule a(n) Aircraft with Maintenance Scheduling.")]
+        [InlineData("pilot", "RequireEstHours=1", "pick lstAircraft 0;pick ddlStartTime 6:00AM", "You must enter in Estimated Flight Hours")]
+        [InlineData("pilot", "RequireScheduleFunctionID=1", "pick lstAircraft 0;pick ddlStartTime 6:00AM", "You must enter Schedule Type")]
+        public void IsValidStopsTheSaveWithItsMessage(string login, string fields, string commands, string message)
         {
-            using var phone = SignOn("pilot", fields);
+            using var phone = SignOn(login, fields);
             var count = harness.Store.T("Schedule").Count;
             phone.Run("menu My Schedule");
             phone.Run("tap btnAdd");
@@ -162,13 +173,50 @@ namespace DalneRia.Tests
         }
 
         [Theory]
-        [InlineData("pilot", "Checkride", false)]
-        [InlineData("instructor", "Checkride", true)]
-        [InlineData("staff", "Checkride", true)]
-        [InlineData("lina", "Positioning", false)]    // ScheduleCharter
-        public void SecureFormPrunesFunctionsOfNonStaffOnThePagesOwnList(string login, string function, bool shown)
+        [InlineData("pilot", "pick lstAircraft N102DR Dalnair DT-6 IFR;pick ddlStartTime 10:00AM")]
+        [InlineData("charter", "type txtSearch Trav;row listCustomers 0;pick lstAircraft N205RA Riacraft Jet 3;pick ddlStartTime 9:00AM")]
+        public void AFailedSaveLeavesThePageToCorrectAndSaveAgain(string login, string commands)
         {
             using var phone = SignOn(login);
+            var count = harness.Store.T("Schedule").Count;
+            phone.Run("menu My Schedule");
+            Run(phone, $"tap btnAdd;{commands};type EstDuration one");
+            Assert.Contains("alert \"Error\"", phone.Run("tap btnSave"));
+            phone.Run("answer OK");
+            Assert.True(phone.Find<Button>("btnSave").IsEnabled);
+            Assert.NotEmpty(phone.Find<Picker>("lstAircraft").Items);
+            Run(phone, $"{commands};type EstDuration 1");
+            Assert.Contains("\"Saved Record\"", phone.Run("tap btnSave"));
+            var saved = harness.Store.T("Schedule").Skip(count).ToList();
+            Assert.NotEmpty(saved);
+            saved.ForEach(r => r["Deleted"] = 1);   // the other tests' lists stay as they were
+        }
+
+        [Theory]
+        [InlineData("pilot", false)]       // users may not book a checkride
+        [InlineData("instructor", true)]   // instructors may
+        public void ABookingsFunctionLocksItsTypeByTheUsersOwnFlag(string login, bool enabled)
+        {
+            foreach (var r in Rows(1001)) r["ScheduleFunctionID"] = 3;
+            try
+            {
+                using var phone = SignOn(login);
+                phone.Run("menu My Schedule");
+                phone.Run("row listActivitys " + phone.Find<ListView>("listActivitys").ItemsSource.Cast<Models.Activity>().ToList().FindIndex(a => a.ID == 1001));
+                Assert.Equal(enabled, phone.Find<Picker>("ddlScheduleType").IsEnabled);
+            }
+            finally { foreach (var r in Rows(1001)) r["ScheduleFunctionID"] = 1; }
+        }
+
+        [Theory]
+        [InlineData("pilot", "", "Checkride", false)]
+        [InlineData("instructor", "", "Checkride", true)]
+        [InlineData("staff", "", "Checkride", true)]
+        [InlineData("lina", "", "Positioning", false)]    // ScheduleCharter
+        [InlineData("lina", "Instructor=1", "Positioning", true)]   // an instructor's new charter booking has no function yet
+        public void SecureFormPrunesFunctionsOfNonStaffOnThePagesOwnList(string login, string fields, string function, bool shown)
+        {
+            using var phone = SignOn(login, fields);
             phone.Run("menu My Schedule");
             phone.Run("tap btnAdd");
             Assert.Equal(shown, phone.Find<Picker>("ddlScheduleType").Items.Contains(function));

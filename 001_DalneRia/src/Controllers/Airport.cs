@@ -16,7 +16,7 @@ namespace DalneRia.Controllers
         {
             try
             {
-                return await DataService.getData("api/airport/search/" + searchString + "/" + webId);
+                return await DataService.getData("api/airport/search/" + Uri.EscapeDataString(searchString) + "/" + webId);
             }
             catch (Exception e)
             {

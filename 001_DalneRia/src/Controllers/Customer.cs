@@ -16,7 +16,7 @@ namespace DalneRia.Controllers
         {
             try
             {
-                return await DataService.getData("api/customer/search/" + searchString + "/" + webId);
+                return await DataService.getData("api/customer/search/" + Uri.EscapeDataString(searchString) + "/" + webId);
             }
             catch (Exception e)
             {

@@ -17,14 +17,14 @@ namespace DalneRia.Controllers
         DataService ds = new DataService();
 
         /// <summary>
-        /// searchString becomes a path segment with no escaping. Spaces, '/' or '?' in it change
-        /// the URL the server sees.
+        /// searchString becomes one escaped path segment, so spaces, '/' or '?' in it stay part of
+        /// the search.
         /// </summary>
         public static async Task<Object> GetPilotsBySearchString(string searchString, string webId)
         {
             try
             {
-                return await DataService.getData("api/pilot/search/" + searchString + "/" + webId);
+                return await DataService.getData("api/pilot/search/" + Uri.EscapeDataString(searchString) + "/" + webId);
             }
             catch (Exception x)
             {

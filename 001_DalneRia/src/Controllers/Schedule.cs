@@ -10,7 +10,8 @@ using DalneRia.Classes;
 namespace DalneRia.Controllers
 {
     /// <summary>
-    /// Schedule and party routes. String ids are put into the path unescaped.
+    /// Schedule and party routes. String ids are put into the path unescaped; the cancellation
+    /// comment is escaped.
     /// </summary>
     public class Schedule
     {
@@ -108,13 +109,14 @@ namespace DalneRia.Controllers
         }
 
         /// <summary>
-        /// comments goes into the path unescaped, between cancellationId and webId. A '/' in it
-        /// would shift the segments that follow.
+        /// comments goes into the path escaped, between cancellationId and webId, so a '/', '?' or
+        /// '%' in it stays part of that one segment.
         /// </summary>
         public static async Task<string> DeleteSchedule2(long Id, bool offBlock, long cancellationId, string comments, string webId)
         {
             try
             {
+                comments = Uri.EscapeDataString(comments ?? "");
                 // This logs the same path that is about to be sent.
                 Console.WriteLine("api/schedule/" + Id.ToString() + "/" + offBlock.ToString() + "/" + cancellationId.ToString() + "/" + comments + "/" + webId);
                 return await DataService.postData("api/schedule/" + Id.ToString() + "/" + offBlock.ToString() + "/" + cancellationId.ToString() + "/" + comments + "/" + webId);

@@ -97,8 +97,7 @@ namespace DalneRia.Pages
 
         /// <summary>
         /// Hits the server only once the box holds more than two characters and nothing else is
-        /// loading; IsBusy is cleared only on a non-null reply, so a null reply leaves later
-        /// keystrokes ignored.
+        /// loading; IsBusy is cleared whatever the reply, so later keystrokes search again.
         /// </summary>
         public async void GetPilotsBySearchString()
         {
@@ -117,11 +116,12 @@ namespace DalneRia.Pages
 
                     this.listPilots.ItemsSource = root.pilots;
                     this.listPilots.IsVisible = true;
-                    IsBusy = false;
                 }
+                IsBusy = false;
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                 DisplayAlert ("Error", ex.Message, "OK");
             }
         }
@@ -287,14 +287,15 @@ namespace DalneRia.Pages
 						activityList.Add(a);
 					}
 
-					// IsBusy is cleared only when the server returned data. A null reply keeps the
-					// spinner on and makes RefreshActivitys return early from then on.
 					this.listActivitys.ItemsSource = activityList;
-					IsBusy = false;
 				}
+				// IsBusy is cleared whatever the reply, so the spinner stops and a refresh can
+				// load again.
+				IsBusy = false;
 			}
 			catch (Exception ex) 
 			{
+				IsBusy = false;
 				await DisplayAlert ("Error", ex.Message, "OK");
 			}
 		}
@@ -394,35 +395,43 @@ namespace DalneRia.Pages
                 if (await DisplayAlert("Confirm", "Delete Record", "OK", "Cancel"))
                 {
                     IsBusy = true;
-
-                    var activity = (Activity)((MenuItem)sender).CommandParameter;
-                    // A positive reply is the deleted record's identifier, which is also used to
-                    // remove the matching device calendar event. Zero or a negative reply is a
-                    // refusal code handled by DisplayResult.
-                    var item = await Controllers.Schedule.DeleteSchedule(activity.ID.Value, false, App.webUser.ID);
-
-                    if (item != null)
+                    try
                     {
-                        int cResult = Convert.ToInt32(item);
-                        if (cResult > 0)
-                        {
-                            // LoadData clears IsBusy once it finishes, so it is not reset on this
-                            // path.
-                            LoadData();
+                        var activity = (Activity)((MenuItem)sender).CommandParameter;
+                        // A positive reply is the deleted record's identifier, which is also used to
+                        // remove the matching device calendar event. Zero or a negative reply is a
+                        // refusal code handled by DisplayResult.
+                        var item = await Controllers.Schedule.DeleteSchedule(activity.ID.Value, false, App.webUser.ID);
 
-                            if (DependencyService.Get<ISyncCalendar>().AccessGranted())
-                            {
-                                // The calendar event is removed only if access was granted.
-                                // Without access the device calendar keeps the entry.
-                                DependencyService.Get<ISyncCalendar>().DeleteEvent(cResult);
-                            }
-                            await DisplayAlert("Success", "Deleted Record", "OK");
-                        }
-                        else
+                        if (item != null)
                         {
-                            DisplayResult(cResult);
-                            IsBusy = false;
+                            int cResult = Convert.ToInt32(item);
+                            if (cResult > 0)
+                            {
+                                // LoadData clears IsBusy once it finishes, so it is not reset on this
+                                // path.
+                                LoadData();
+
+                                if (DependencyService.Get<ISyncCalendar>().AccessGranted())
+                                {
+                                    // The calendar event is removed only if access was granted.
+                                    // Without access the device calendar keeps the entry.
+                                    DependencyService.Get<ISyncCalendar>().DeleteEvent(cResult);
+                                }
+                                await DisplayAlert("Success", "Deleted Record", "OK");
+                            }
+                            else
+                            {
+                                DisplayResult(cResult);
+                                IsBusy = false;
+                            }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        // The "No Records" row has no ID, and a failed call throws too.
+                        IsBusy = false;
+                        await DisplayAlert("Error", ex.Message, "OK");
                     }
                 }
             }

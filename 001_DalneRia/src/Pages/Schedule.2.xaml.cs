@@ -178,12 +178,14 @@ namespace DalneRia.Pages
                     {
                         schedule.SelectedScheduledFunction = scheduleFunctionList.Find(x => x.ID == schedule.ScheduleFunctionID);
 
-                        if (schedule.SelectedScheduledFunction != null && blnIsInstructor)
-                            if(schedule.SelectedScheduledFunction.InstructorsCanSchedule == 0)
+                        // Instructors are held to the instructors' flag, other users below the
+                        // front desk to the users' flag.
+                        if (schedule.SelectedScheduledFunction != null)
+                            if(blnIsInstructor && schedule.SelectedScheduledFunction.InstructorsCanSchedule == 0)
                             {
                                 ddlScheduleType.IsEnabled = false;
                             }
-                            else if(schedule.SelectedScheduledFunction.UsersCanSchedule == 0) {
+                            else if(!blnIsInstructor && !App.webUser.IsFrontDeskOrAbove() && schedule.SelectedScheduledFunction.UsersCanSchedule == 0) {
                                 ddlScheduleType.IsEnabled = false;
                             }
                     }

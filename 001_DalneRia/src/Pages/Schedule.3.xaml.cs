@@ -54,6 +54,13 @@ namespace DalneRia.Pages
                         blnValid = false;
                         blnFocus = true;
                     }
+                    // Maintenance books the aircraft's own party, so it needs an aircraft.
+                    if ((schedule.SelectedResource == null || schedule.SelectedResource.PartyID == "-1") && schedule.SelectedScheduledFunction.ID == -2)
+                    {
+                        lblMessage.Children.Add(new Label { Text = "You must Schedule " + strAorAn + " " + strResourceLabel + " with Maintenance Scheduling.", Style = (Style)Xamarin.Forms.Application.Current.Resources["labelError"] });
+                        blnValid = false;
+                        blnFocus = true;
+                    }
                     // Function ID -1 is a staff meeting, which this page always refuses.
                     if (schedule.SelectedScheduledFunction.ID == -1)
                     {
@@ -393,13 +400,13 @@ namespace DalneRia.Pages
                         }
                     }
                     // Convert.ToDecimal throws on text that is not a number. The catch below then
-                    // shows the message, and the buttons stay disabled.
+                    // shows the message and puts the lists and buttons back.
                     schedule.EstDuration = Convert.ToDecimal(EstDuration.Text);
                     if (schedule.Notes == null) { schedule.Notes = ""; }
                     if (schedule.SelectedScheduledFunction != null)
                     {
                         // For maintenance, the resource becomes the scheduling party and the type
-                        // is forced to 4. This needs a resource to be selected.
+                        // is forced to 4. IsValid makes sure a resource is selected.
                         if (schedule.SelectedScheduledFunction.ID < 0 && schedule.SelectedScheduledFunction.ID == -2) // Maintenance time.
                         {
                             SchedulerPartyID = Convert.ToInt32(schedule.SelectedResource.PartyID);
@@ -459,6 +466,17 @@ namespace DalneRia.Pages
             }
             catch (Exception ex)
             {
+                // As after a refusal, the lists and buttons come back so the booking can be
+                // corrected and saved again.
+                schedule.ResourceList = resourceList;
+                schedule.PilotList = pilotList;
+                schedule.ScheduleFunctionList = scheduleFunctionList;
+                schedule.CancellationList = cancellationList;
+                btnSave.IsEnabled = true;
+                btnDispatch.IsEnabled = true;
+                btnDelete.IsEnabled = true;
+                IsBusy = false;
+                schedule.IsBusy = false;
                 DisplayAlert("Error", ex.Message, "OK");
             }
 

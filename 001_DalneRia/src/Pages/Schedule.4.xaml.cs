@@ -14,7 +14,8 @@ namespace DalneRia.Pages
         /// <summary>
         /// Deletes the booking on the server after confirmation. Only a positive numeric reply
         /// counts as success; zero or a negative code restores the lists and buttons and is shown
-        /// through DisplayResult. A null reply leaves the buttons disabled and IsBusy still true.
+        /// through DisplayResult, and a failed call or a reply that is not a number restores the
+        /// buttons and is shown as an error. postData never answers null.
         /// </summary>
         private async void btnDelete_Clicked(object sender, EventArgs e)
         {
@@ -112,6 +113,10 @@ namespace DalneRia.Pages
             }
             catch (Exception ex)
             {
+                btnSave.IsEnabled = true;
+                btnDispatch.IsEnabled = true;
+                btnDelete.IsEnabled = true;
+                schedule.IsBusy = false;
                 _ = DisplayAlert("Error", ex.Message, "OK");
             }
         }

@@ -163,8 +163,7 @@ namespace DalneRia.Pages
             if (txtSearch.Text.Length == 0)
                 listPilots.IsVisible = true;
             // Searches start only at three characters, and IsBusy stops a second request while one
-            // is still pending; each path in GetPilotsBySearchString that finishes normally clears
-            // IsBusy again.
+            // is still pending; each path in GetPilotsBySearchString clears IsBusy again.
             if (txtSearch.Text.Length > 2 && !IsBusy)
             {
                 IsBusy = true;
@@ -187,11 +186,12 @@ namespace DalneRia.Pages
                 {
                     RootObject root = Newtonsoft.Json.JsonConvert.DeserializeObject<RootObject>(res);
                     listPilots.ItemsSource = root.pilots;
-                    IsBusy = false;
                 }
+                IsBusy = false;
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                 DisplayAlert("Error", ex.Message, "OK");
             }
         }

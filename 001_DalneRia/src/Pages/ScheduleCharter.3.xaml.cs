@@ -228,13 +228,13 @@ namespace DalneRia.Pages
 					}
 
 					// The server answers with a number as text: positive means success, zero or
-					// negative is a refusal code shown by DisplayResult. A null answer leaves the
-					// buttons disabled and the page busy.
+					// negative is a refusal code shown by DisplayResult. postData never answers
+					// null.
 					string message = await DalneRia.Controllers.Schedule.SaveSchedule(schedule);
 					if (message != null)
 					{
-						// A non-numeric answer throws here and ends in the error alert, with the
-						// buttons still disabled.
+						// A non-numeric answer throws here and ends in the error alert, which puts
+						// the lists and buttons back.
 						int Id = (int)(System.Convert.ToInt32(message));
 						if (Id > 0)
 						{
@@ -265,6 +265,14 @@ namespace DalneRia.Pages
 			}
 			catch (Exception ex)
 			{
+				schedule.ResourceList = resourceList;
+				schedule.PilotList = pilotList;
+				schedule.ScheduleFunctionList = scheduleFunctionList;
+				schedule.CancellationList = cancellationList;
+				btnSave.IsEnabled = true;
+				btnDelete.IsEnabled = true;
+				schedule.IsBusy = false;
+				IsBusy = false;
 				DisplayAlert("Error", ex.Message, "OK");
 			}
 		}

@@ -205,17 +205,17 @@ namespace DalneRia.Pages
                 }
 
                 dynamic data = await Controllers.Customer.GetCustomersBySearchString(txtSearch.Text, App.webUser.ID);
-                // schedule.IsBusy is cleared only when data comes back. If data is null, the flag
-                // stays set and later searches are skipped.
+                // schedule.IsBusy is cleared whatever comes back, so a later search can run.
                 if (data != null)
                 {
                     var stuff = JsonConvert.DeserializeObject<RootObject>(data);
                     listCustomers.ItemsSource = stuff.customers;
-                    schedule.IsBusy = false;
                 }
+                schedule.IsBusy = false;
             }
             catch (Exception ex)
             {
+                schedule.IsBusy = false;
                 DisplayAlert("Error", ex.Message, "OK");
             }
         }
