@@ -43,8 +43,9 @@ namespace DalneRia
         protected override void OnResume()
         {
             // The key is spelled "calender" and must match wherever the chosen calendar is saved;
-            // an empty value means none was chosen, so nothing syncs.
-            if (webUser != null && Application.Current.Properties.ContainsKey("calender") && Application.Current.Properties["calender"].ToString() != "")
+            // an empty value means none was chosen, so nothing syncs. Nor does a user with no
+            // sign-on row yet (before sign-in, or after a failed attempt).
+            if (webUser != null && webUser.State != "" && Application.Current.Properties.ContainsKey("calender") && Application.Current.Properties["calender"].ToString() != "")
             {
                 SyncCalendar.Sync((int)webUser.PartyID);
             }

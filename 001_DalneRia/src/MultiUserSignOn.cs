@@ -30,8 +30,7 @@ namespace DalneRia
                 if (App.webUser.MultiLocation)
                 {
                     // Fire-and-forget async call: the constructor returns before the data arrives,
-                    // and a failure inside surfaces on the synchronization context rather than
-                    // here.
+                    // and a failure inside is shown as an alert rather than thrown here.
                     LoadLocations();
                 }
                 else
@@ -57,8 +56,8 @@ namespace DalneRia
                 {
                     RootObject hmm = JsonConvert.DeserializeObject<RootObject>(smm);
                     // With exactly one location the list is skipped and that location is taken
-                    // directly. An empty "Table" array reaches index 0 here and throws.
-                    if (hmm.companys.Count > 1)
+                    // directly; none or several are listed.
+                    if (hmm.companys.Count != 1)
                     {
                         listCompanys.ItemsSource = hmm.companys;
                     }
@@ -80,7 +79,8 @@ namespace DalneRia
             }
             catch (Exception ex)
             {
-                throw ex;
+                IsBusy = false;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
         public async void LoadData()
@@ -101,7 +101,8 @@ namespace DalneRia
             }
             catch (Exception ex)
             {
-                throw ex;
+                IsBusy = false;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
 
@@ -122,31 +123,47 @@ namespace DalneRia
                 return;
             int ID = r.ID;
 
-            if (App.webUser.MultiLocation)
+            try
             {
-                App.webUser.LocationID = ID;
-            }
-            else
-            {
-                dynamic smm = await Controllers.WebUser.SignOnMultiUser(App.webUser.AppUserID, ID);
-
-                if (smm != null)
+                if (App.webUser.MultiLocation)
                 {
-                    // Replaces the whole user object, so fields of the previous session are not
-                    // carried over.
-                    App.webUser = new Models.WebUser();
-                    App.webUser.SignOnDateTime = DateTime.Now;
-                    App.webUser.State = smm;
+                    App.webUser.LocationID = ID;
                 }
+                else
+                {
+                    dynamic smm = await Controllers.WebUser.SignOnMultiUser(App.webUser.AppUserID, ID);
+
+                    if (smm != null)
+                    {
+                        // Replaces the whole user object, so fields of the previous session are
+                        // not carried over.
+                        App.webUser = new Models.WebUser();
+                        App.webUser.SignOnDateTime = DateTime.Now;
+                        App.webUser.State = smm;
+                    }
+                    else
+                    {
+                        // No sign-on for the chosen company: the previous session must not open
+                        // the shell, and the row can be chosen again.
+                        listCompanys.SelectedItem = null;
+                        await DisplayAlert("Error", "Invalid credentials, please try again...", "OK");
+                        return;
+                    }
+                }
+
+
+
+                // Runs for both paths, after LocationID or the new sign-on state is set.
+                DalneRia.Classes.Utility.LoadPartys();
+
+
+                Xamarin.Forms.Application.Current.MainPage = new MasterDetailPage1();
             }
-
-
-
-            // Runs for both paths, after LocationID or the new sign-on state is set.
-            DalneRia.Classes.Utility.LoadPartys();
-
-
-            Xamarin.Forms.Application.Current.MainPage = new MasterDetailPage1();
+            catch (Exception ex)
+            {
+                listCompanys.SelectedItem = null;
+                await DisplayAlert("Error", ex.Message, "OK");
+            }
 
 
 

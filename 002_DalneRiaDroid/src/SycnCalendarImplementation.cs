@@ -90,7 +90,9 @@ namespace DalneRia.Droid
 
             CursorLoader calLoader = new CursorLoader(context, calUri, calProjection, null, null, null);
 
-            // LoadInBackground runs synchronously on the calling thread.
+            // LoadInBackground runs synchronously on the calling thread. The cursor of an earlier
+            // call is closed before it is replaced.
+            curCalendars?.Close();
             curCalendars = (ICursor)calLoader.LoadInBackground();
 
             string[] items = new string[curCalendars.Count];
@@ -118,6 +120,7 @@ namespace DalneRia.Droid
             // description, which DeleteEvents relies on.
             CursorLoader calLoader = new CursorLoader(MainActivity.Instance, calUri, calProjection, string.Format("calendar_id={0}", calId), null, "dtstart ASC");
 
+            curEvents?.Close();
             curEvents = (ICursor)calLoader.LoadInBackground();
         }
 

@@ -154,6 +154,7 @@ namespace Android.Database
         string GetString(int columnIndex);
         int GetInt(int columnIndex);
         long GetLong(int columnIndex);
+        void Close();
     }
 }
 
@@ -278,6 +279,9 @@ namespace Android.Content
         public string GetString(int columnIndex) => rows[position][columnIndex]?.ToString();
         public int GetInt(int columnIndex) => Convert.ToInt32(rows[position][columnIndex]);
         public long GetLong(int columnIndex) => Convert.ToInt64(rows[position][columnIndex]);
+
+        /// <summary>The rows are a copy in memory: there is nothing to release.</summary>
+        public void Close() { }
     }
 }
 

@@ -93,6 +93,40 @@ namespace DalneRia.Tests
             phone.Dispose();
         }
 
+        [Fact]
+        public void ASavedBookingsEventNamesItsAircraftByTailNumber()
+        {
+            using var phone = Synced("Personal");
+            phone.Run("menu My Schedule");
+            phone.Run("row listActivitys 0");
+            phone.Run("tap btnSave");
+            phone.Run("answer OK");
+            Assert.StartsWith("Scheduled-->N101DR Dalnair DT-4", (string)Events(1).Single(e => Booking(e) == "1001")["title"]);
+        }
+
+        [Fact]
+        public void AFailedSyncIsShownAndAResumeBeforeSignOnSyncsNothing()
+        {
+            var phone = Synced("Personal");
+            var sessions = harness.Store.Sessions.ToList();
+            harness.Store.Sessions.Clear();
+            phone.Run("sleep");
+            var screen = phone.Run("resume");
+            foreach (var s in sessions) harness.Store.Sessions[s.Key] = s.Value;
+            Assert.Contains("alert \"Error\": \"TimedOut\"", screen);
+            Assert.DoesNotContain("! exception", screen);
+            phone.Run("answer OK");
+            phone.Run("quit");
+
+            phone = Phone.Start();   // the calendar is still chosen: a failed sign-on, then a resume on Login
+            phone.Run("type LoginId pilot");
+            phone.Run("type Password wrong");
+            phone.Run("tap btnLogin");
+            phone.Run("sleep");
+            Assert.DoesNotContain("exception", phone.Run("resume"));
+            phone.Dispose();
+        }
+
         [Theory]
         [InlineData("11:00", null, 1)]
         [InlineData("10:00", null, 2)]

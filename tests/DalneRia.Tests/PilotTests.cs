@@ -65,6 +65,7 @@ namespace DalneRia.Tests
             Assert.Contains("ddlMedicalClass Picker 3 \"3\"", screen);
             Assert.Contains("txtSignOn Entry \"pilot\"", screen);
             Assert.Contains("txtMedicalDate Entry \"" + DateTime.Today.AddDays(-200).ToShortDateString() + "\"", screen);
+            Assert.Equal((1, 440m), phone.OnLoop(() => (((Pages.Pilot)phone.CurrentPage).pilot.AccountID, ((Pages.Pilot)phone.CurrentPage).pilot.AccountBalance)));
             phone.Run("pick ddlLicenseType Commercial");
             phone.Run("pick ddlMedicalClass Basic Med");
             phone.Run("type txtLicenseNumber 777");
@@ -97,6 +98,12 @@ namespace DalneRia.Tests
             const string text = "Briefed the solo cross-country.";
             using var phone = SignOn("staff");
             OpenFromList(phone, "Pete");
+            phone.OnLoop(() =>   // a tap on the journal before the pilot loads does nothing
+            {
+                var label = new Pages.Pilot(1).FindByName<Label>("lblJournalDetail");
+                ((TapGestureRecognizer)label.GestureRecognizers[0]).SendTapped(label);
+                return 0;
+            });
             Assert.Contains("Good progress on crosswind landings", phone.Run("tap lblJournalDetail"));
             phone.Run("type txtLogEntry " + text);
             Assert.Contains("\"Saved Record\"", phone.Run("tap btnAdd"));
@@ -115,6 +122,9 @@ namespace DalneRia.Tests
             using var phone = SignOn("pilot");
             Assert.Contains("[0] XDLN - XDLN", phone.Run("menu Logbook"));
             phone.Run("row listLogbook 0");
+            phone.Run("type txtNight ");
+            Assert.Contains("alert \"Error\"", phone.Run("tap btnSave"));   // an emptied number: corrected and saved again
+            phone.Run("answer OK");
             phone.Run("type txtNight 0.4");
             Assert.Contains("\"Saved Logbook Record\"", phone.Run("tap btnSave"));
             Assert.Equal(0.4m, (decimal)Row("Logbook", 1)["Night"]);
@@ -161,7 +171,9 @@ namespace DalneRia.Tests
             Assert.IsType<Pages.Pilot>(phone.CurrentPage);
             if (disabled == null)
             {
-                Assert.Contains("! exception Exception: Unathorized Access...", screen);
+                Assert.Contains("alert \"Error\": \"Unathorized Access...\"", screen);
+                phone.Run("answer OK");
+                Assert.IsType<Pages.PilotList>(phone.CurrentPage);
                 return;
             }
             var names = new[] { "ddlLicenseType", "txtLicenseNumber", "ddlMedicalClass", "txtMedicalDate", "txtLastOnlineMedClassDate", "txtLastBiAnnualDate", "txtLast141AnnualDate", "btnSave" };

@@ -52,6 +52,12 @@ namespace DalneRia.Tests
         {
             using var phone = harness.SignOn("multi");
             Assert.IsType<MultiUserSignOn>(phone.CurrentPage);
+            var user = harness.Store.ById("User", 7);
+            user["Deleted"] = 1;   // no sign-on for the second company: nothing opens under the first one
+            Assert.Contains("alert \"Error\": \"Invalid credentials, please try again...\"", phone.Run("row listCompanys 1"));
+            phone.Run("answer OK");
+            Assert.IsType<MultiUserSignOn>(phone.CurrentPage);
+            user["Deleted"] = 0;
             var screen = phone.Run("row listCompanys 1");
             Assert.Contains("== Ria Air [Home] ==", screen);
             Assert.Equal(2, App.webUser.CompanyID);
@@ -78,6 +84,8 @@ namespace DalneRia.Tests
             Assert.Contains(harness.Store.T("MessageParty"), r => (int)r["MessageID"] == 1 && (int)r["PartyID"] == 11);
             var home = phone.Run("answer OK");
             Assert.Contains("Welcome to Dalne Flight School.\\nFront desk", home);
+            phone.OnLoop(() => { new Pages.Message(1).FindByName<Button>("btnDismiss").SendClicked(); return 0; });   // a tap before it loads
+            Assert.DoesNotContain("exception", phone.Run("screen"));
             Assert.Contains("lblMessageCount Label \"1 Notification\"", phone.Run("menu"));
         }
 

@@ -12,8 +12,7 @@ namespace DalneRia.Classes
     public class SyncCalendar
     {
         /// <summary>
-        /// async void, so the caller cannot await this, and the rethrown exceptions do not return
-        /// to it.
+        /// async void, so the caller cannot await this; a failure is shown as an alert.
         /// </summary>
         public static async void Sync(int partyID)
         {
@@ -144,7 +143,7 @@ namespace DalneRia.Classes
             }
             catch (Exception x)
             {
-                throw x;
+                await Application.Current.MainPage.DisplayAlert("Error", x.Message, "OK");
             }
         }
     }

@@ -53,19 +53,20 @@ namespace DalneRia.Classes
                     App.scheduleFunctionList = JsonConvert.DeserializeObject<ScheduleFunctionRootObject>(objSource);
 
                     // Two fixed entries with IDs -2 and -1 are appended to the list from the
-                    // payload. If scheduleFunctions is null, this throws, the catch absorbs it,
-                    // and the flag stays false.
+                    // payload. If scheduleFunctions is null, this throws and the catch clears the
+                    // flag.
                     App.scheduleFunctionList.scheduleFunctions.Add(new ScheduleFunction() { ID = -2, Description = "Maintenance" });
                     App.scheduleFunctionList.scheduleFunctions.Add(new ScheduleFunction() { ID = -1, Description = "Staff Meeting" });
 
                     App.cancellationList = JsonConvert.DeserializeObject<CancellationRootObject>(objSource);
-                    // Set only after all four lists are assigned, so any failure above leaves it
-                    // false.
+                    // Set only after all four lists are assigned; any failure above clears it.
                     App.IsPartysLoaded = true;
                 }
             }
             catch(Exception)
             {
+                // Lists partly replaced, or left from an earlier sign-on, are not used as loaded.
+                App.IsPartysLoaded = false;
             }
         }
     }

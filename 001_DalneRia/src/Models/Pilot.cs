@@ -277,17 +277,14 @@ namespace DalneRia.Models
         [JsonProperty("HideSensitiveInfo")]
         public int? HideSensitiveInfo { get; set; } 
 
-        /// <summary>
-        /// This property has no setter, so Json.NET does not assign it while deserializing.
-        /// </summary>
         [JsonProperty("AccountID")]
-        public int? AccountID { get; }
+        public int? AccountID { get; set; }
 
         /// <summary>
-        /// The JSON key "Balance" maps to AccountBalance. Like AccountID, it has no setter.
+        /// The JSON key "Balance" maps to AccountBalance.
         /// </summary>
         [JsonProperty("Balance")]
-        public decimal? AccountBalance { get; }
+        public decimal? AccountBalance { get; set; }
 
         [JsonProperty("CurrentMedical")]
         public bool? CurrentMedical { get; set; }

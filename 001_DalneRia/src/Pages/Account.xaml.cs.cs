@@ -83,12 +83,13 @@ namespace DalneRia.Pages
                     RootObject accountListTemp = JsonConvert.DeserializeObject<RootObject>(pilotList);
                     listPilots.ItemsSource = accountListTemp.pilots;
                     listPilots.IsVisible = true;
-                    IsBusy = false;
                 }
+                IsBusy = false;
             }
             catch (Exception ex)
             {
-                throw ex;
+                IsBusy = false;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
 
         }
@@ -146,9 +147,9 @@ namespace DalneRia.Pages
                         else
                             iCount++;
                     }
-                    if (accountList != null)
+                    if (accountList != null && accountList.accounts.Count > 0)
                     {
-                        // Takes only the first account row; an empty list here throws.
+                        // Takes only the first account row; with none, no account is shown.
                         account = accountList.accounts[0];
                         account.AccountItems = accountItemList.accountItems;
                         account.IsBusy = false;
@@ -157,12 +158,13 @@ namespace DalneRia.Pages
                         // from the page to the loaded account.
                         BindingContext = account;                    
                     }
-                    IsBusy = false;
                 }
+                IsBusy = false;
             }
             catch (Exception ex)
             {
-                throw ex;
+                IsBusy = false;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
         

@@ -32,8 +32,7 @@ namespace DalneRia.Pages
 
         }
         /// <summary>
-        /// Runs as async void from the constructor, so an exception rethrown here cannot be caught
-        /// by the caller.
+        /// Runs as async void from the constructor, so a failure is shown here as an alert.
         /// </summary>
         public async void LoadData()
         {
@@ -55,8 +54,8 @@ namespace DalneRia.Pages
                             customView.Add(cust);
                         }
                         listViews.ItemsSource = customView;
-                        // IsBusy clears only on success; a null response or an exception leaves
-                        // the page busy.
+                        // IsBusy clears on success or an exception; a null response leaves the
+                        // page busy.
                         this.IsBusy = false;
                     }
                 }
@@ -66,7 +65,8 @@ namespace DalneRia.Pages
             catch (Exception ex)
             {
 
-                throw ex;
+                this.IsBusy = false;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
 
 

@@ -30,7 +30,7 @@ namespace DalneRia.Pages
                 };
 
                 // LoadData is async void and is not awaited, so the constructor returns before
-                // loading finishes; its exceptions are not caught by this try block.
+                // loading finishes; it shows its own exceptions.
                 LoadData(Id);
             }
             catch (Exception ex)
@@ -69,7 +69,7 @@ namespace DalneRia.Pages
             }
             catch (Exception ex)
             {
-                throw ex;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
     }

@@ -95,7 +95,8 @@ namespace DalneRia.Pages
             }
             catch (Exception e)
             {
-                throw e;
+                IsBusy = false;
+                await DisplayAlert("Error", e.Message, "OK");
             }
         }
 

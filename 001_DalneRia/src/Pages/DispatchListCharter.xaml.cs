@@ -68,7 +68,8 @@ namespace DalneRia.Pages
             }
             catch (Exception exception)
             {
-                throw exception;
+                base.IsBusy = false;
+                await DisplayAlert("Error", exception.Message, "OK");
             }
         }
 

@@ -56,7 +56,7 @@ namespace DalneRia.Pages
         }
 
         /// <summary>
-        /// Runs as async void, so its exceptions surface on the UI context rather than to the
+        /// Runs as async void, so its exceptions are shown here rather than returned to the
         /// caller.
         /// </summary>
         async void LoadData(int id)
@@ -75,7 +75,7 @@ namespace DalneRia.Pages
                         if (logbookList != null)
                         {
                             // Only the first entry and first pilot are used; an empty list throws
-                            // here and the page stays busy.
+                            // here and is shown as an error.
                             logbook = logbookList.logbooks[0];
                             logbook.Pilot = pilotList.pilots[0];
                             // Staff below front desk never see the pilot field, since the entry is
@@ -109,7 +109,8 @@ namespace DalneRia.Pages
             }
             catch(Exception ex)
             {
-                throw ex;
+                logbook.IsBusy = false;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
 
@@ -126,8 +127,9 @@ namespace DalneRia.Pages
                     // The saving user is stamped on every save, overwriting whoever saved before.
                     logbook.WebUserID = App.webUser.ID;
 
-                    // Convert.ToInt16 returns zero for null text but throws on non-numeric text or
-                    // values outside -32768 to 32767.
+                    // Convert.ToInt16 returns zero for null text but throws on empty or
+                    // non-numeric text or values outside -32768 to 32767; the catch then lets the
+                    // user correct the field and save again.
                     logbook.NumOfApproaches = Convert.ToInt16(txtNumOfApproaches.Text);
                     logbook.NumOfNonPrecApproaches = Convert.ToInt16(txtNumOfNonPrecApproaches.Text);
                     logbook.NumOfDayLandings = Convert.ToInt16(txtNumOfDayLandings.Text);
@@ -174,7 +176,10 @@ namespace DalneRia.Pages
             }
             catch(Exception ex)
             {
-                throw ex;
+                btnSave.IsEnabled = true;
+                btnDelete.IsEnabled = true;
+                logbook.IsBusy = false;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
 

@@ -128,12 +128,13 @@ namespace DalneRia.Pages
                     listPilots.ItemsSource = jsonOut.pilots;
 
 
-                    IsBusy = false;
                 }
+                IsBusy = false;
             }
             catch (Exception err)
             {
-                throw err;
+                IsBusy = false;
+                await DisplayAlert("Error", err.Message, "OK");
             }
         }
 
@@ -220,20 +221,21 @@ namespace DalneRia.Pages
 
                     listLogbook.ItemsSource = modelList; 
 
-                    IsBusy = false;
                 }
+                IsBusy = false;
             }
             catch (Exception err)
             {
-                throw err;
+                IsBusy = false;
+                await DisplayAlert("Error", err.Message, "OK");
             }
         }
 
 
         public void RefreshLogbook()
         {
-            // Pull-to-refresh is ignored while a load is running; GetLogbooks clears IsBusy only
-            // when a response arrives.
+            // Pull-to-refresh is ignored while a load is running; GetLogbooks clears IsBusy when
+            // it ends, whatever the reply.
             if (IsBusy)
             {
                 return;

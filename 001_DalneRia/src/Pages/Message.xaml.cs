@@ -46,7 +46,7 @@ namespace DalneRia.Pages
                     if (result != null)
                     {
                         // Only the first entry is used; an empty "Message" list throws here, and
-                        // that exception escapes the async void method, not the constructor.
+                        // that exception is shown as an error.
                         this.message = result.messages[0];
                         // The cast throws if AgreeToTerm is null.
                         if((bool)message.AgreeToTerm)
@@ -63,15 +63,18 @@ namespace DalneRia.Pages
             }
             catch (Exception ex)
             {
-                throw ex;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
 
         /// <summary>
-        /// Uses message, which stays null until LoadData finishes, so a press before then throws.
+        /// Uses message, which stays null until LoadData finishes, so a press before then does
+        /// nothing.
         /// </summary>
         private async void btnDismiss_Clicked(object sender, EventArgs e)
         {
+            if (message == null)
+                return;
             messageParty = new Models.MessageParty();
             messageParty.MessageID = message.ID;
             messageParty.PartyID = App.webUser.PartyID;

@@ -30,8 +30,8 @@ namespace DalneRia.Pages
         }
 
         /// <summary>
-        /// async void, so an exception rethrown here cannot be awaited by the constructor; if the
-        /// result is null the placeholder keeps the loading overlay showing.
+        /// async void, so an exception is shown here as an alert; if the result is null the
+        /// placeholder keeps the loading overlay showing.
         /// </summary>
         private async void LoadData(int Id)
         {
@@ -51,12 +51,12 @@ namespace DalneRia.Pages
 
                     if (orderList != null)
                     {
-                        // Only the first order, pilot and account are used; an empty array throws
-                        // here.
+                        // Only the first order, pilot and account are used; an order with no pilot
+                        // or account row leaves those parts empty.
                         order = orderList.orders[0];
                         order.OrderItems = orderItemList.orderItems;
-                        order.Pilot = pilotList.pilots[0];
-                        order.Account = accountList.accounts[0];
+                        order.Pilot = pilotList.pilots.FirstOrDefault();
+                        order.Account = accountList.accounts.FirstOrDefault();
                         order.AccountItems = accountItemList.accountItems;
                         order.IsBusy = false;
                         listOrderItems.ItemsSource = order.OrderItems;
@@ -73,7 +73,8 @@ namespace DalneRia.Pages
             }
             catch (Exception ex)
             {
-                throw ex;
+                IsBusy = false;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
     }

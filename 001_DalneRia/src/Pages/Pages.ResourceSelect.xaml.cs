@@ -57,7 +57,8 @@ namespace DalneRia.Pages {
                 listResources.SelectedIndexChanged += listResources_SelectedIndexChanged;
                 listInstructors.SelectedIndexChanged += listInstructors_SelectedIndexChanged;
             } catch (Exception ex) {
-                throw ex;
+                IsBusy = false;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
 

@@ -86,9 +86,10 @@ namespace DalneRia.Pages
             }
             catch (Exception ex)
             {
-                // This method is async void, so a rethrown exception reaches no caller's try
-                // block.
-                throw ex;
+                // This method is async void, so an exception would reach no caller's try block;
+                // it is shown here.
+                IsBusy = false;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
 
@@ -117,6 +118,8 @@ namespace DalneRia.Pages
 
 			if (!isValid)
 				lblMessage.IsVisible = true;
+			else
+				lblMessage.IsVisible = false;
 
 			return isValid;	
 		}
@@ -135,19 +138,29 @@ namespace DalneRia.Pages
                 if (canDelete)
                 {
                     IsBusy = true;
-                    dynamic dynObj = await Controllers.PartyLog.DeletePartyLog(partyLog.ID, App.webUser.ID);
-                    if (dynObj != null)
+                    try
                     {
-                        // The server reply is read as a count of deleted rows; zero means nothing
-                        // was removed and no message is shown.
-                        int rowsDeleted = Convert.ToInt32(dynObj);
-                        if (rowsDeleted > 0)
+                        dynamic dynObj = await Controllers.PartyLog.DeletePartyLog(partyLog.ID, App.webUser.ID);
+                        // Whatever the reply, the page is not left busy.
+                        IsBusy = false;
+                        if (dynObj != null)
                         {
-                            // The reload is not awaited, so the success alert can appear before
-                            // the list refreshes.
-                            GetPartyLog(m_partyId);
-                            await DisplayAlert("Success", "Deleted Record", "OK");
+                            // The server reply is read as a count of deleted rows; zero means nothing
+                            // was removed and no message is shown.
+                            int rowsDeleted = Convert.ToInt32(dynObj);
+                            if (rowsDeleted > 0)
+                            {
+                                // The reload is not awaited, so the success alert can appear before
+                                // the list refreshes.
+                                GetPartyLog(m_partyId);
+                                await DisplayAlert("Success", "Deleted Record", "OK");
+                            }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        IsBusy = false;
+                        await DisplayAlert("Error", ex.Message, "OK");
                     }
                 }
             }
@@ -187,7 +200,7 @@ namespace DalneRia.Pages
                     if (dynObj != null)
                     {
                         // A positive reply is the new row's ID; zero or a negative value leaves
-                        // the form filled and the button disabled.
+                        // the form filled.
                         int newID = Convert.ToInt32(dynObj);
                         if (newID > 0)
                         {
@@ -209,6 +222,12 @@ namespace DalneRia.Pages
             {
                 // The alert is not awaited, so the handler returns while it is still on screen.
                 DisplayAlert("Error", ex.Message, "OK");
+            }
+            finally
+            {
+                // Whatever the reply, the page is not left busy and the entry can be sent again.
+                btnAdd.IsEnabled = true;
+                IsBusy = false;
             }
         }
     }

@@ -53,8 +53,7 @@ namespace DalneRia.Pages
 
                 // Journal Link
                 var linkGesture = new TapGestureRecognizer();
-                // The tap uses pilot.PartyID, so a tap made before loading finishes finds pilot
-                // still null.
+                // The tap uses pilot.PartyID, so a tap made before loading finishes does nothing.
                 linkGesture.Tapped += (s, e) => {
                     LoadPartyLog();
                 };
@@ -246,6 +245,8 @@ namespace DalneRia.Pages
 
         private void LoadPartyLog()
         {
+            if (pilot == null)
+                return;
             // PartyLog receives the party key, not the pilot ID.
             PartyLog page = new PartyLog(Convert.ToInt32(pilot.PartyID));
             page.Title = "Journal";
@@ -258,7 +259,7 @@ namespace DalneRia.Pages
             try
             {
                 // LoadData is async void, so an exception thrown here is not returned to the
-                // constructor's try block; it surfaces on the UI context.
+                // constructor's try block; it is shown below, and the page is left.
                 dynamic pilotData = await Controllers.Pilot.GetPilot(id, App.webUser.ID);
                 if (pilotData != null)
                 {
@@ -320,7 +321,8 @@ namespace DalneRia.Pages
             }
             catch (Exception err)
             {
-                throw err;
+                await DisplayAlert("Error", err.Message, "OK");
+                await Navigation.PopAsync();
             }
         }
 
@@ -373,7 +375,7 @@ namespace DalneRia.Pages
             }
             catch (Exception err)
             {
-                throw err;
+                await DisplayAlert("Error", err.Message, "OK");
             }
         }
     }

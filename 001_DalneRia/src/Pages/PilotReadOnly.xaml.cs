@@ -121,7 +121,7 @@ namespace DalneRia.Pages
             }
             catch (Exception ex)
             {
-                throw ex;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
     }

@@ -40,7 +40,7 @@ namespace DalneRia.Pages
             }
             catch (Exception ex)
             {
-                throw ex;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
 

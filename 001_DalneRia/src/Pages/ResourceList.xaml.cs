@@ -64,7 +64,8 @@ namespace DalneRia.Pages
             }
             catch (Exception ex)
             {
-                throw ex;
+                IsBusy = false;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
 

@@ -47,7 +47,7 @@ namespace DalneRia.Pages
         #region methods
         /// <summary>
         /// Runs as async void from the constructor, so the page shows before rates arrive and any
-        /// exception here is not returned to the constructor's try.
+        /// exception here is shown as an alert, not returned to the constructor's try.
         /// </summary>
         private async void LoadData(int partyId)
         {
@@ -85,7 +85,8 @@ namespace DalneRia.Pages
             }
             catch (Exception ex)
             {
-                throw ex;
+                IsBusy = false;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
         #endregion methods

@@ -65,7 +65,8 @@ namespace DalneRia.Pages
             }
             catch(Exception e)
             {
-                throw e;
+                base.IsBusy = false;
+                await DisplayAlert("Error", e.Message, "OK");
             }
         }
     }
