@@ -61,10 +61,10 @@ namespace DalneRia.Tests
             harness.Store.Sessions.Clear();
             var screen = Run(phone, after);
             foreach (var s in sessions) harness.Store.Sessions[s.Key] = s.Value;
-            Assert.True(screen.Contains($"alert \"Error\": \"{error}\""), screen);
+            Assert.Contains($"alert \"Error\": \"{error}\"", screen);
             Assert.DoesNotContain("! exception", screen);
             Assert.False(phone.OnLoop(() => phone.CurrentPage.IsBusy));
-            if (again != "") { var s2 = Run(phone, "answer OK;" + again); Assert.True(s2.Contains(shown), s2); }
+            if (again != "") Assert.Contains(shown, Run(phone, "answer OK;" + again));
         }
     }
 }
