@@ -5,6 +5,7 @@ using DalneRia.Device;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xunit;
+using static DalneRia.Tests.Harness;
 
 namespace DalneRia.Tests
 {
@@ -26,8 +27,6 @@ namespace DalneRia.Tests
         }
 
         JObject[] Rows(int scheduleId) => harness.Store.T("Schedule").Where(r => (int)r["ScheduleID"] == scheduleId).ToArray();
-
-        static void Run(Phone phone, string commands) { foreach (var c in commands.Split(';')) phone.Run(c); }
 
         [Fact]
         public void MyScheduleListsOpensAddsAndSwipeDeletes()

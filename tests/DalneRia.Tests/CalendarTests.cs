@@ -108,11 +108,7 @@ namespace DalneRia.Tests
         public void AFailedSyncIsShownAndAResumeBeforeSignOnSyncsNothing()
         {
             var phone = Synced("Personal");
-            var sessions = harness.Store.Sessions.ToList();
-            harness.Store.Sessions.Clear();
-            phone.Run("sleep");
-            var screen = phone.Run("resume");
-            foreach (var s in sessions) harness.Store.Sessions[s.Key] = s.Value;
+            var screen = harness.WithoutSessions(phone, "sleep;resume");
             Assert.Contains("alert \"Error\": \"TimedOut\"", screen);
             Assert.DoesNotContain("! exception", screen);
             phone.Run("answer OK");

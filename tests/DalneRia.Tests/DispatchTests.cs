@@ -6,6 +6,7 @@ using DalneRia.Device;
 using DalneRia.Pages;
 using Xamarin.Forms;
 using Xunit;
+using static DalneRia.Tests.Harness;
 
 namespace DalneRia.Tests
 {
@@ -20,8 +21,6 @@ namespace DalneRia.Tests
             var line = phone.Screen().Split('\n').First(l => l.StartsWith("  [") && parts.All(l.Contains));
             return int.Parse(line.Substring(3, line.IndexOf(']') - 3));
         }
-
-        static string Run(Phone phone, string commands) => commands.Split(';').Select(phone.Run).ToList().Last();
 
         Phone Charter(decimal outAdj, decimal inAdj)
         {

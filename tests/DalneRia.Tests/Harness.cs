@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using DalneRia.Api;
@@ -48,6 +49,18 @@ namespace DalneRia.Tests
         }
 
         public string Last;
+
+        /// <summary>Runs ';'-separated commands; the screen after the last.</summary>
+        public static string Run(Phone phone, string commands) => commands.Split(';').Select(phone.Run).ToList().Last();
+
+        /// <summary>Runs the commands while the server has lost its sessions, as after its restart; then gives them back.</summary>
+        public string WithoutSessions(Phone phone, string commands)
+        {
+            var sessions = Store.Sessions.ToList();
+            Store.Sessions.Clear();
+            try { return Run(phone, commands); }
+            finally { foreach (var s in sessions) Store.Sessions[s.Key] = s.Value; }
+        }
 
         /// <summary>Signs on, then past the message that Home opens first where there is one.</summary>
         public Phone SignOnPastMessage(string login)

@@ -1,6 +1,5 @@
-using System.Linq;
-using DalneRia.Device;
 using Xunit;
+using static DalneRia.Tests.Harness;
 
 namespace DalneRia.Tests
 {
@@ -13,8 +12,6 @@ namespace DalneRia.Tests
     {
         readonly Harness harness;
         public LostSessionTests(Harness harness) { this.harness = harness; }
-
-        static string Run(Phone phone, string commands) => commands.Split(';').Select(phone.Run).ToList().Last();
 
         [Theory]
         [InlineData("staff", "", "menu Dispatch", "refresh listDispatch", "Dalnair DT-4")]
@@ -57,10 +54,7 @@ namespace DalneRia.Tests
         {
             using var phone = harness.SignOnPastMessage(login);
             if (before != "") Run(phone, before);
-            var sessions = harness.Store.Sessions.ToList();
-            harness.Store.Sessions.Clear();
-            var screen = Run(phone, after);
-            foreach (var s in sessions) harness.Store.Sessions[s.Key] = s.Value;
+            var screen = harness.WithoutSessions(phone, after);
             Assert.Contains($"alert \"Error\": \"{error}\"", screen);
             Assert.DoesNotContain("! exception", screen);
             Assert.False(phone.OnLoop(() => phone.CurrentPage.IsBusy));

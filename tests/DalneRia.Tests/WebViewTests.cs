@@ -5,6 +5,7 @@ using System.Linq;
 using DalneRia.Device;
 using Xamarin.Forms;
 using Xunit;
+using static DalneRia.Tests.Harness;
 
 namespace DalneRia.Tests
 {
@@ -113,7 +114,7 @@ namespace DalneRia.Tests
         {
             var phone = Open("staff", menu);
             phone.OnLoop(() => CultureInfo.CurrentCulture = new CultureInfo("th-TH"));
-            if (commands != "") foreach (var c in commands.Split(';')) phone.Run(c);
+            if (commands != "") Run(phone, commands);
             var day = DateTime.Today.AddDays(5);
             Assert.Contains($"{title} {day:ddd M/d/yyyy}", phone.Run($"date scheduleDate {day:yyyy-MM-dd}"));
             phone.Dispose();
