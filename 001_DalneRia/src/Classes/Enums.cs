@@ -1,7 +1,3 @@
-using DalneRia.Models;
-using DalneRia.Controllers;
-using Xamarin.Forms;
-
 namespace DalneRia.Classes
 {
     /// <summary>
@@ -50,27 +46,6 @@ namespace DalneRia.Classes
         eAll = 0,
         eAdminsInsturctors = 1,
         eAdminsOnly = 2
-    }
-
-    /// <summary>
-    /// Interface for adding events into mobile app calendar.
-    /// </summary>
-    public interface ISyncCalendar
-    {
-        /// <summary>
-        /// Call AccessGranted first and GrantAccess only when it returns false.
-        /// </summary>
-        bool AccessGranted();
-        bool GrantAccess();
-
-        void SetCalendar(string cal);
-        string[] GetCalendars();
-
-        bool AddEvent(Activity obj);
-
-        bool DeleteEvents();
-
-        bool DeleteEvent(int id);
     }
 
     /// <summary>
