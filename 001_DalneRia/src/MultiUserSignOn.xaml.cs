@@ -50,20 +50,20 @@ namespace DalneRia
             try
             {
 
-                dynamic smm = await Controllers.Company.GetLocations(App.webUser.ID);
+                dynamic json = await Controllers.Company.GetLocations(App.webUser.ID);
 
-                if (smm != null)
+                if (json != null)
                 {
-                    RootObject hmm = JsonConvert.DeserializeObject<RootObject>(smm);
+                    RootObject result = JsonConvert.DeserializeObject<RootObject>(json);
                     // With exactly one location the list is skipped and that location is taken
                     // directly; none or several are listed.
-                    if (hmm.companys.Count != 1)
+                    if (result.companys.Count != 1)
                     {
-                        listCompanys.ItemsSource = hmm.companys;
+                        listCompanys.ItemsSource = result.companys;
                     }
                     else
                     {
-                        App.webUser.LocationID = hmm.companys[0].ID;
+                        App.webUser.LocationID = result.companys[0].ID;
                         DalneRia.Classes.Utility.LoadPartys();
 
 
@@ -88,13 +88,13 @@ namespace DalneRia
             try
             {
 
-                dynamic smm = await Controllers.Company.GetByUserID(App.webUser.AppUserID, App.webUser.ID);
+                dynamic json = await Controllers.Company.GetByUserID(App.webUser.AppUserID, App.webUser.ID);
 
-                if (smm != null)
+                if (json != null)
                 {
-                    RootObject hmm = JsonConvert.DeserializeObject<RootObject>(smm);
+                    RootObject result = JsonConvert.DeserializeObject<RootObject>(json);
 
-                    listCompanys.ItemsSource = hmm.companys;
+                    listCompanys.ItemsSource = result.companys;
                     IsBusy = false;
 
                 }
@@ -117,29 +117,29 @@ namespace DalneRia
 
         async void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            var r = e.SelectedItem as Models.Company;
+            var company = e.SelectedItem as Models.Company;
 
-            if (r == null)
+            if (company == null)
                 return;
-            int ID = r.ID;
+            int companyId = company.ID;
 
             try
             {
                 if (App.webUser.MultiLocation)
                 {
-                    App.webUser.LocationID = ID;
+                    App.webUser.LocationID = companyId;
                 }
                 else
                 {
-                    dynamic smm = await Controllers.WebUser.SignOnMultiUser(App.webUser.AppUserID, ID);
+                    dynamic signOnResult = await Controllers.WebUser.SignOnMultiUser(App.webUser.AppUserID, companyId);
 
-                    if (smm != null)
+                    if (signOnResult != null)
                     {
                         // Replaces the whole user object, so fields of the previous session are
                         // not carried over.
                         App.webUser = new Models.WebUser();
                         App.webUser.SignOnDateTime = DateTime.Now;
-                        App.webUser.State = smm;
+                        App.webUser.State = signOnResult;
                     }
                     else
                     {

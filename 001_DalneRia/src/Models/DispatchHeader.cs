@@ -6,7 +6,7 @@ namespace DalneRia.Models
     public class DispatchHeader
     {
         /// summary: variables for csharp, json and maping
-        private Resource selectcedResource;
+        private Resource selectedResource;
         /// <summary>
         /// Left without an access modifier, so this field is private like the others in the class.
         /// </summary>
@@ -22,14 +22,14 @@ namespace DalneRia.Models
         /// summary: getter and setter for resource
         public Resource SelectedResource
         {
-            get { return selectcedResource; }
+            get { return selectedResource; }
             set
             {
                 // The equality check only skips a redundant store, and nothing else is raised on
                 // change.
-                if (selectcedResource != value)
+                if (selectedResource != value)
                 {
-                    selectcedResource = value;
+                    selectedResource = value;
                 }
             }
         }
@@ -373,7 +373,7 @@ namespace DalneRia.Models
                 {
                     // Convert.ToDecimal gives 0 for a null value, but a null selected resource
                     // throws here.
-                    return Convert.ToDecimal(selectcedResource.CurrentHobbs);
+                    return Convert.ToDecimal(selectedResource.CurrentHobbs);
                 }
 
             }
@@ -392,7 +392,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    return Convert.ToDecimal(selectcedResource.CurrentHobbs);
+                    return Convert.ToDecimal(selectedResource.CurrentHobbs);
                 }
             }
         }
@@ -407,7 +407,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    return Convert.ToDecimal(selectcedResource.Tach1);
+                    return Convert.ToDecimal(selectedResource.Tach1);
                 }
             }
         }
@@ -424,7 +424,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    return Convert.ToDecimal(selectcedResource.Tach1);
+                    return Convert.ToDecimal(selectedResource.Tach1);
                 }
             }
         }
@@ -439,7 +439,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    return Convert.ToDecimal(selectcedResource.Tach2);
+                    return Convert.ToDecimal(selectedResource.Tach2);
                 }
             }
         }
@@ -456,7 +456,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    return Convert.ToDecimal(selectcedResource.Tach2);
+                    return Convert.ToDecimal(selectedResource.Tach2);
                 }
             }
         }
@@ -505,7 +505,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    return Convert.ToInt32(selectcedResource.Landings);
+                    return Convert.ToInt32(selectedResource.Landings);
                 }
 
             }
@@ -535,7 +535,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    return Convert.ToInt32(selectcedResource.Landings);
+                    return Convert.ToInt32(selectedResource.Landings);
                 }
             }
         }
@@ -576,7 +576,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    return Convert.ToInt32(selectcedResource.Cycles);
+                    return Convert.ToInt32(selectedResource.Cycles);
                 }
 
             }
@@ -606,7 +606,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    return Convert.ToDecimal(selectcedResource.Cycles);
+                    return Convert.ToDecimal(selectedResource.Cycles);
                 }
             }
         }
@@ -647,7 +647,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    return Convert.ToInt32(selectcedResource.Cycles2);
+                    return Convert.ToInt32(selectedResource.Cycles2);
                 }
 
             }
@@ -676,7 +676,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    return Convert.ToDecimal(selectcedResource.Cycles2);
+                    return Convert.ToDecimal(selectedResource.Cycles2);
                 }
             }
         }
@@ -697,7 +697,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    return Convert.ToDecimal(selectcedResource.CurrentAPU);
+                    return Convert.ToDecimal(selectedResource.CurrentAPU);
                 }
 
             }
@@ -723,7 +723,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    return Convert.ToDecimal(selectcedResource.CurrentAPU);
+                    return Convert.ToDecimal(selectedResource.CurrentAPU);
                 }
 
             }
@@ -773,7 +773,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    return Convert.ToInt32(selectcedResource.APUCycles);
+                    return Convert.ToInt32(selectedResource.APUCycles);
                 }
 
             }
@@ -802,7 +802,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    return Convert.ToDecimal(selectcedResource.APUCycles);
+                    return Convert.ToDecimal(selectedResource.APUCycles);
                 }
             }
         }

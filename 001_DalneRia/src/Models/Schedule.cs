@@ -24,19 +24,19 @@ namespace DalneRia.Models
         /// The Selected* properties hold what the user picked on the phone. They have no JSON name,
         /// so they bind by member name, and each setter stores only when the reference changes.
         /// </summary>
-        Resource selectcedResource;
+        Resource selectedResource;
         public Resource SelectedResource
         {
             get
             {
                 // Same as returning the field directly; null stays null.
-                return selectcedResource != null ? selectcedResource : null;
+                return selectedResource != null ? selectedResource : null;
             }
             set
             {
-                if (selectcedResource != value)
+                if (selectedResource != value)
                 {
-                    selectcedResource = value;
+                    selectedResource = value;
                 }
             }
         }
@@ -72,34 +72,34 @@ namespace DalneRia.Models
                 }
             }
         }
-        ScheduleFunction selectcedScheduledFunction;
+        ScheduleFunction selectedScheduledFunction;
         public ScheduleFunction SelectedScheduledFunction
         {
             get
             {
-                return selectcedScheduledFunction != null ? selectcedScheduledFunction : null;
+                return selectedScheduledFunction != null ? selectedScheduledFunction : null;
             }
             set
             {
-                if (selectcedScheduledFunction != value)
+                if (selectedScheduledFunction != value)
                 {
-                    selectcedScheduledFunction = value;
+                    selectedScheduledFunction = value;
                 }
             }
         }
 
-        Cancellation selectcedCancellation;
+        Cancellation selectedCancellation;
         public Cancellation SelectedCancellation
         {
             get
             {
-                return selectcedCancellation != null ? selectcedCancellation : null;
+                return selectedCancellation != null ? selectedCancellation : null;
             }
             set
             {
-                if (selectcedCancellation != value)
+                if (selectedCancellation != value)
                 {
-                    selectcedCancellation = value;
+                    selectedCancellation = value;
                 }
             }
         }

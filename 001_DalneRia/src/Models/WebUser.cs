@@ -681,7 +681,7 @@ namespace DalneRia.Models
         /// <summary>
         /// Reads the row field named "ReadOnly".
         /// </summary>
-        public short ReadOnly_Renamed
+        public short ReadOnly
         {
             get
             {
@@ -815,10 +815,7 @@ namespace DalneRia.Models
                 return short.Parse(GetDatarowField(ref m_strXML, "AutoAdjustScheduleFromClosedDispatch"));
             }
         }
-        /// <summary>
-        /// Reads the field "AutoLogBookEntry", which is spelled differently from the property name.
-        /// </summary>
-        public short AutLogBookEntry
+        public short AutoLogBookEntry
         {
             get
             {

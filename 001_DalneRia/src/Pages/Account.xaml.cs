@@ -77,11 +77,11 @@ namespace DalneRia.Pages
                     IsBusy = false;
                     return;
                 }
-                dynamic pilotList = await Controllers.Pilot.GetPilotsBySearchString(txtSearch.Text, App.webUser.ID);
-                if (pilotList != null)
+                dynamic json = await Controllers.Pilot.GetPilotsBySearchString(txtSearch.Text, App.webUser.ID);
+                if (json != null)
                 {
-                    RootObject accountListTemp = JsonConvert.DeserializeObject<RootObject>(pilotList);
-                    listPilots.ItemsSource = accountListTemp.pilots;
+                    RootObject rootObject = JsonConvert.DeserializeObject<RootObject>(json);
+                    listPilots.ItemsSource = rootObject.pilots;
                     listPilots.IsVisible = true;
                 }
                 IsBusy = false;
@@ -170,14 +170,14 @@ namespace DalneRia.Pages
         
         void ListView_ItemSelected(object sender, ItemTappedEventArgs e)
         {
-            var contactSelected = e.Item as AccountItem;
+            var selectedItem = e.Item as AccountItem;
 
-            if (contactSelected == null || contactSelected.OrderID == null)
+            if (selectedItem == null || selectedItem.OrderID == null)
                 return;
             // The order page is opened for the tapped row's OrderID, which is also used as the
             // page title.
-            Order order = new Order(Convert.ToInt32(contactSelected.OrderID)); 
-            order.Title = contactSelected.OrderID.ToString();
+            Order order = new Order(Convert.ToInt32(selectedItem.OrderID)); 
+            order.Title = selectedItem.OrderID.ToString();
             Navigation.PushAsync(order);
         }
     }

@@ -91,24 +91,24 @@ namespace DalneRia.Pages
 
         void view_Clicked(object sender, EventArgs args)
         {
-            CustomViewList editviewPage = new CustomViewList();
-            editviewPage.Title = "Views";
-            Navigation.PushAsync(editviewPage);
+            CustomViewList customViewList = new CustomViewList();
+            customViewList.Title = "Views";
+            Navigation.PushAsync(customViewList);
         }
         void addSchedule_Clicked()
         {
             // Users with AppTypeID 3 get the charter form; everyone else gets the standard one.
             if (App.webUser.AppTypeID == 3)
             {
-                ScheduleCharter editstaffPage1 = new ScheduleCharter(-1);
-                editstaffPage1.Title = "Add Schedule";
-                Navigation.PushAsync(editstaffPage1);
+                ScheduleCharter scheduleCharterPage = new ScheduleCharter(-1);
+                scheduleCharterPage.Title = "Add Schedule";
+                Navigation.PushAsync(scheduleCharterPage);
             }
             else
             {
-                Schedule editstaffPage1 = new Schedule(-1);
-                editstaffPage1.Title = "Add Schedule";
-                Navigation.PushAsync(editstaffPage1);
+                Schedule schedulePage = new Schedule(-1);
+                schedulePage.Title = "Add Schedule";
+                Navigation.PushAsync(schedulePage);
             }
         }
         void Date_Clicked()

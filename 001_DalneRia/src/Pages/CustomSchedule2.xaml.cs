@@ -133,9 +133,9 @@ namespace DalneRia.Pages
 
         void view_Clicked(System.Object sender, System.EventArgs args)
         {
-            CustomViewList vs = new CustomViewList();
-            vs.Title = "Views";
-            Navigation.PushAsync(vs);
+            CustomViewList customViewList = new CustomViewList();
+            customViewList.Title = "Views";
+            Navigation.PushAsync(customViewList);
         }
 
         private void LoadSchedulePage(string data)
@@ -147,34 +147,34 @@ namespace DalneRia.Pages
                 // to the main thread.
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    Schedule s = new Schedule(data);
+                    Schedule schedulePage = new Schedule(data);
                     // A numeric payload is an existing schedule id and opens the edit form. Any
                     // other payload opens the add form.
                     if (int.TryParse(data, out schId))
                     {
-                        s.Title = "Edit Schedule";
+                        schedulePage.Title = "Edit Schedule";
                     }
                     else
                     {
-                        s.Title = "Add Schedule";
+                        schedulePage.Title = "Add Schedule";
                     }
-                    this.Navigation.PushAsync(s);
+                    this.Navigation.PushAsync(schedulePage);
                 });
             }
             else
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    ScheduleCharter w = new ScheduleCharter(data);
+                    ScheduleCharter scheduleCharterPage = new ScheduleCharter(data);
                     if (int.TryParse(data, out schId))
                     {
-                        w.Title = "Edit Schedule";
+                        scheduleCharterPage.Title = "Edit Schedule";
                     }
                     else
                     {
-                        w.Title = "Add Schedule";
+                        scheduleCharterPage.Title = "Add Schedule";
                     }
-                    this.Navigation.PushAsync(w);
+                    this.Navigation.PushAsync(scheduleCharterPage);
                 });
             }
         }
@@ -185,15 +185,15 @@ namespace DalneRia.Pages
             {
                 // Account type 3 uses the charter form, which starts from -1 instead of a date
                 // string.
-                ScheduleCharter w = new ScheduleCharter(-1);
-                w.Title = "Add Schedule";
-                Navigation.PushAsync(w);
+                ScheduleCharter scheduleCharterPage = new ScheduleCharter(-1);
+                scheduleCharterPage.Title = "Add Schedule";
+                Navigation.PushAsync(scheduleCharterPage);
             }
             else
             {
-                Schedule s = new Schedule(this.scheduleDate.Date.ToString("MM/dd/yyyy"));
-                s.Title = "Add Schedule";
-                Navigation.PushAsync(s);
+                Schedule schedulePage = new Schedule(this.scheduleDate.Date.ToString("MM/dd/yyyy"));
+                schedulePage.Title = "Add Schedule";
+                Navigation.PushAsync(schedulePage);
             }
         }
         

@@ -38,20 +38,20 @@ namespace DalneRia.Pages
         {
             try
             {
-                dynamic v = await Controllers.Pilot.GetCustomViews((int)App.webUser.PartyID, App.webUser.ID);
+                dynamic json = await Controllers.Pilot.GetCustomViews((int)App.webUser.PartyID, App.webUser.ID);
                 List<CustomView> customView = new List<CustomView>();
-                if (v != null)
+                if (json != null)
                 {
                     {
                         // The server wraps the rows in a "Table" array, which RootObject maps; a
                         // payload without it leaves the list null and the loop throws.
-                        var cv = JsonConvert.DeserializeObject<RootObject>(v).customViews;
+                        var cv = JsonConvert.DeserializeObject<RootObject>(json).customViews;
                         foreach (var c in cv)
                         {
-                            CustomView cust = new CustomView();
-                            cust.ID = Convert.ToInt32(c.ID);
-                            cust.Description = c.Description;
-                            customView.Add(cust);
+                            CustomView view = new CustomView();
+                            view.ID = Convert.ToInt32(c.ID);
+                            view.Description = c.Description;
+                            customView.Add(view);
                         }
                         listViews.ItemsSource = customView;
                         // IsBusy clears on success or an exception; a null response leaves the

@@ -43,14 +43,14 @@ namespace DalneRia.Pages
         {
             try
             {
-                dynamic search = await Controllers.Customer.GetCustomer(id, App.webUser.ID);
-                if (search != null)
+                dynamic response = await Controllers.Customer.GetCustomer(id, App.webUser.ID);
+                if (response != null)
                 {
                     // The same JSON response is read three times, once per root type, to pull the
                     // customers, user and party arrays.
-                    customerList = Newtonsoft.Json.JsonConvert.DeserializeObject<CustomerRootObject>(search);
-                    userList = Newtonsoft.Json.JsonConvert.DeserializeObject<UserRootObject>(search);
-                    partyList = Newtonsoft.Json.JsonConvert.DeserializeObject<PartyRootObject>(search);
+                    customerList = Newtonsoft.Json.JsonConvert.DeserializeObject<CustomerRootObject>(response);
+                    userList = Newtonsoft.Json.JsonConvert.DeserializeObject<UserRootObject>(response);
+                    partyList = Newtonsoft.Json.JsonConvert.DeserializeObject<PartyRootObject>(response);
 
                     if (customerList != null)
                     {

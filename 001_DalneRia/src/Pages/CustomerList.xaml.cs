@@ -49,11 +49,11 @@ namespace DalneRia.Pages
         {
             try
             {
-                dynamic e = await Controllers.Customer.GetCustomersBySearchString(txtSearch.Text, App.webUser.ID);
-                if (e != null)
+                dynamic json = await Controllers.Customer.GetCustomersBySearchString(txtSearch.Text, App.webUser.ID);
+                if (json != null)
                 {
                     // Expects a JSON object whose "Table" array holds the customers.
-                    var result = JsonConvert.DeserializeObject<RootObject>(e);
+                    var result = JsonConvert.DeserializeObject<RootObject>(json);
                     listCustomers.ItemsSource = result.customers;
                     listCustomers.IsVisible = true;
                     // IsBusy is cleared only here, so a null reply or an exception leaves the

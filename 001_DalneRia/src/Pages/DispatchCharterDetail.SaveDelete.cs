@@ -153,7 +153,7 @@ namespace DalneRia.Pages
 
         private async void btnDelete_Clicked(object sender, EventArgs e)
         {
-            var x = 0;
+            var lastIndex = 0;
             try
             {
                 // Nothing changes unless the user confirms.
@@ -165,8 +165,7 @@ namespace DalneRia.Pages
                     slActivityIndicator.IsVisible = true;
                     App.RefreshSelf = true;
                     DispatchCharter dispatchCharter = (DispatchCharter)Navigation.NavigationStack[Navigation.NavigationStack.Count - 2];
-                    // x is the index of the last leg.
-                    x = dispatchCharter.dispatchList.dispatches.Count - 1;
+                    lastIndex = dispatchCharter.dispatchList.dispatches.Count - 1;
                     for (int i = 0; i < dispatchCharter.dispatchList.dispatches.Count; i++)
                     {
                         // The first leg with a matching ID is removed. The break stops the loop
@@ -176,19 +175,19 @@ namespace DalneRia.Pages
                             // Only when the deleted leg is the last one and another precedes it
                             // are its counts handed back to the new last leg. Deleting the only
                             // leg drops them.
-                            if (i == x && x > 0)
+                            if (i == lastIndex && lastIndex > 0)
                             {
-                                x--;
-                                dispatchCharter.dispatchList.dispatches[x].BeginLandings = dispatch.BeginLandings;
-                                dispatchCharter.dispatchList.dispatches[x].Landings = dispatch.Landings;
-                                dispatchCharter.dispatchList.dispatches[x].BeginCycles = dispatch.BeginCycles;
-                                dispatchCharter.dispatchList.dispatches[x].Cycles = dispatch.Cycles;
-                                dispatchCharter.dispatchList.dispatches[x].BeginCycles2 = dispatch.BeginCycles2;
-                                dispatchCharter.dispatchList.dispatches[x].Cycles2 = dispatch.Cycles2;
-                                dispatchCharter.dispatchList.dispatches[x].BeginAPUCycles = dispatch.BeginAPUCycles;
-                                dispatchCharter.dispatchList.dispatches[x].APUCycles = dispatch.APUCycles;
-                                dispatchCharter.dispatchList.dispatches[x].BeginAPU = dispatch.BeginAPU;
-                                dispatchCharter.dispatchList.dispatches[x].EndAPU = dispatch.EndAPU;
+                                lastIndex--;
+                                dispatchCharter.dispatchList.dispatches[lastIndex].BeginLandings = dispatch.BeginLandings;
+                                dispatchCharter.dispatchList.dispatches[lastIndex].Landings = dispatch.Landings;
+                                dispatchCharter.dispatchList.dispatches[lastIndex].BeginCycles = dispatch.BeginCycles;
+                                dispatchCharter.dispatchList.dispatches[lastIndex].Cycles = dispatch.Cycles;
+                                dispatchCharter.dispatchList.dispatches[lastIndex].BeginCycles2 = dispatch.BeginCycles2;
+                                dispatchCharter.dispatchList.dispatches[lastIndex].Cycles2 = dispatch.Cycles2;
+                                dispatchCharter.dispatchList.dispatches[lastIndex].BeginAPUCycles = dispatch.BeginAPUCycles;
+                                dispatchCharter.dispatchList.dispatches[lastIndex].APUCycles = dispatch.APUCycles;
+                                dispatchCharter.dispatchList.dispatches[lastIndex].BeginAPU = dispatch.BeginAPU;
+                                dispatchCharter.dispatchList.dispatches[lastIndex].EndAPU = dispatch.EndAPU;
                             }
                             dispatchCharter.dispatchList.dispatches.RemoveAt(i);
                             break;

@@ -52,9 +52,9 @@ namespace DalneRia.Pages
                 {
                     // The response wraps rows under a "Table" key; RootObject maps that key to the
                     // dispatch list.
-                    RootObject d = JsonConvert.DeserializeObject<RootObject>(json);
+                    RootObject rootObject = JsonConvert.DeserializeObject<RootObject>(json);
 
-                    foreach (Models.Dispatch item in d.dispatches)
+                    foreach (Models.Dispatch item in rootObject.dispatches)
                     {
                         Models.Dispatch disp = new Models.Dispatch();
                         disp.ID = item.ID;

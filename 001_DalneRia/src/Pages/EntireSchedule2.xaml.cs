@@ -58,12 +58,12 @@ namespace DalneRia.Pages
             colDates = new ObservableCollection<ScheduleDate>();
             // The strip holds 31 days, starting 10 days before today, so index 10 is today. Later
             // code relies on index 10 being the centre.
-            var DayOfWeek = DateTime.Now.AddDays(-10);
+            var startDate = DateTime.Now.AddDays(-10);
             for (int x = 0; x < 31; x++)
             {
-                ScheduleDate D = new ScheduleDate();
-                D._Date = DayOfWeek.AddDays(x);
-                colDates.Add(D);
+                ScheduleDate date = new ScheduleDate();
+                date._Date = startDate.AddDays(x);
+                colDates.Add(date);
             }
 
             //collectionview ItemsSource
@@ -103,12 +103,12 @@ namespace DalneRia.Pages
             if (scheduleDate.Date.Date > colDates[colDates.Count - 1]._Date || scheduleDate.Date.Date < colDates[0]._Date.Date)
             {
                 colDates = new ObservableCollection<ScheduleDate>();
-                var DayOfWeek = scheduleDate.Date.AddDays(-10);
+                var startDate = scheduleDate.Date.AddDays(-10);
                 for (int x = 0; x < 31; x++)
                 {
-                    ScheduleDate D = new ScheduleDate();
-                    D._Date = DayOfWeek.AddDays(x);
-                    colDates.Add(D);
+                    ScheduleDate date = new ScheduleDate();
+                    date._Date = startDate.AddDays(x);
+                    colDates.Add(date);
                 }
 
                 //collectionview ItemsSource
@@ -148,9 +148,9 @@ namespace DalneRia.Pages
             DateTime tdate = colDates[colDates.Count - 1]._Date;
             for (int x = 0; x < 20; x++)
             {
-                ScheduleDate D = new ScheduleDate();
-                D._Date = tdate.AddDays(x + 1);
-                colDates.Add(D);
+                ScheduleDate date = new ScheduleDate();
+                date._Date = tdate.AddDays(x + 1);
+                colDates.Add(date);
             }
         }
 

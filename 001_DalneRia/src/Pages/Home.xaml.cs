@@ -48,19 +48,19 @@ namespace DalneRia.Pages
                 if (strJson != null)
                 {
                     // Convert the home page data into a Comapny Object
-                    CompanyRootObject CompanyRootObject = JsonConvert.DeserializeObject<CompanyRootObject>(strJson);
+                    CompanyRootObject companyRoot = JsonConvert.DeserializeObject<CompanyRootObject>(strJson);
                     // The same JSON is read twice, once as company data and once as the message
                     // list.
                     messageList = JsonConvert.DeserializeObject<MessageRootObject>(strJson);
                     // Assumes the response holds at least one company; an empty list throws and
                     // ends in the error alert.
-                    company = CompanyRootObject.companys[0];
+                    company = companyRoot.companys[0];
 
                     // Update the message count for the home page.
                     var page = (MasterDetailPage1)(Application.Current as App).MainPage;
-                    MasterDetailPage1Master test1 = ((MasterDetailPage1Master)page.Master);
-                    test1.messageCount = company.NotificationCount;
-                    test1.RefreshMainMenu();
+                    MasterDetailPage1Master masterPage = ((MasterDetailPage1Master)page.Master);
+                    masterPage.messageCount = company.NotificationCount;
+                    masterPage.RefreshMainMenu();
 
                     if (App.webUser.HeaderImage != "")
                     {

@@ -69,7 +69,7 @@ namespace DalneRia.Pages
                 // this handler then reloads the page.
                 this.scheduleDate.DateSelected += scheduleDate_DateSelected;
             }
-            catch (Exception e00)
+            catch (Exception)
             {
             }
         }

@@ -132,7 +132,7 @@ namespace DalneRia.Pages
 
 		private void LoadSchedulePage(string data)
 		{
-			int webInstructorReqID = 0;
+			int scheduleID = 0;
 
 			// App types 1 and 2 use the standard booking page; any other type gets the charter
 			// page.
@@ -146,7 +146,7 @@ namespace DalneRia.Pages
 
 					// An integer payload is an existing booking id, so the page edits it; anything
 					// else is treated as a new booking.
-					if (int.TryParse(data, out webInstructorReqID))
+					if (int.TryParse(data, out scheduleID))
 						scheduler.Title = "Edit Schedule";
 					else
 						scheduler.Title = "Add Schedule";
@@ -160,7 +160,7 @@ namespace DalneRia.Pages
 				{
 					ScheduleCharter scheduler = new ScheduleCharter(data);
 
-					if (int.TryParse(data, out webInstructorReqID))
+					if (int.TryParse(data, out scheduleID))
 						scheduler.Title = "Edit Schedule";
 					else
 						scheduler.Title = "Add Schedule";

@@ -253,9 +253,9 @@ namespace DalneRia.Pages
             // for adding.
             if (PilotID > 0)
             {
-                Logbook println = new Logbook(-1, PilotID);
-                println.Title = "Add New";
-                Navigation.PushAsync(println);
+                Logbook logbookPage = new Logbook(-1, PilotID);
+                logbookPage.Title = "Add New";
+                Navigation.PushAsync(logbookPage);
             }
             else
             {
@@ -270,9 +270,9 @@ namespace DalneRia.Pages
             if (item == null)
                 return;
 
-            Logbook println = new Logbook(Convert.ToInt32(item.ID), PilotID);
-            println.Title = item.DepartureFrom;
-            Navigation.PushAsync(println);
+            Logbook logbookPage = new Logbook(Convert.ToInt32(item.ID), PilotID);
+            logbookPage.Title = item.DepartureFrom;
+            Navigation.PushAsync(logbookPage);
         }
 
 

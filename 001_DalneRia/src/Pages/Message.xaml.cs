@@ -80,8 +80,8 @@ namespace DalneRia.Pages
             messageParty.PartyID = App.webUser.PartyID;
             messageParty.InsertDateTime = DateTime.Now.ToString();
             messageParty.WebUserID = App.webUser.ID;
-            var isSuccess = await Controllers.Message.Save(this.messageParty);
-            if(isSuccess != null)
+            var result = await Controllers.Message.Save(this.messageParty);
+            if(result != null)
             {
                 // Notification messages were pushed onto the stack and set RefreshSelf so the
                 // caller reloads; others were shown modally.

@@ -401,12 +401,12 @@ namespace DalneRia.Pages
                         // A positive reply is the deleted record's identifier, which is also used to
                         // remove the matching device calendar event. Zero or a negative reply is a
                         // refusal code handled by DisplayResult.
-                        var item = await Controllers.Schedule.DeleteSchedule(activity.ID.Value, false, App.webUser.ID);
+                        var strResult = await Controllers.Schedule.DeleteSchedule(activity.ID.Value, false, App.webUser.ID);
 
-                        if (item != null)
+                        if (strResult != null)
                         {
-                            int cResult = Convert.ToInt32(item);
-                            if (cResult > 0)
+                            int intResult = Convert.ToInt32(strResult);
+                            if (intResult > 0)
                             {
                                 // LoadData clears IsBusy once it finishes, so it is not reset on this
                                 // path.
@@ -416,13 +416,13 @@ namespace DalneRia.Pages
                                 {
                                     // The calendar event is removed only if access was granted.
                                     // Without access the device calendar keeps the entry.
-                                    DependencyService.Get<ISyncCalendar>().DeleteEvent(cResult);
+                                    DependencyService.Get<ISyncCalendar>().DeleteEvent(intResult);
                                 }
                                 await DisplayAlert("Success", "Deleted Record", "OK");
                             }
                             else
                             {
-                                DisplayResult(cResult);
+                                DisplayResult(intResult);
                                 IsBusy = false;
                             }
                         }
@@ -445,10 +445,10 @@ namespace DalneRia.Pages
 		/// Maps server refusal codes to messages. Unknown codes show an empty "Stop" alert. App
 		/// type 2 uses the user's own words for instructor and resource.
 		/// </summary>
-		private async void DisplayResult(int Id)
+		private async void DisplayResult(int resultCode)
 		{
 			string desc = "";
-			switch (Id)
+			switch (resultCode)
 			{
 				case -200:
 					desc = "You have exceeded the Max Number of Days in Advance to Schedule, please check and try again...";

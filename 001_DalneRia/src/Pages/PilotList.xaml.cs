@@ -56,9 +56,9 @@ namespace DalneRia.Pages
 
                 if (responseBody != null)
                 {
-                    RootObject myObject = JsonConvert.DeserializeObject<RootObject>(responseBody);
+                    RootObject rootObject = JsonConvert.DeserializeObject<RootObject>(responseBody);
 
-                    listPilots.ItemsSource = myObject.pilots;
+                    listPilots.ItemsSource = rootObject.pilots;
 
                     listPilots.IsVisible = true;
 
@@ -108,29 +108,29 @@ namespace DalneRia.Pages
                     var below = navPage.Navigation.NavigationStack[navPage.Navigation.NavigationStack.Count - 2];
                     if (below.GetType() == typeof(DispatchInstructor))
                     {
-                        var newPage = (DispatchInstructor)below;
+                        var dispatchInstructorPage = (DispatchInstructor)below;
 
                         // DispatchInstructor is keyed by the pilot ID, while MySchedule and
                         // Schedule take PartyID. The two values are not interchangeable.
-                        newPage.PilotID = Convert.ToInt32(item.ID);
-                        newPage.PilotName = item.LastName + ", " + item.FirstName;
+                        dispatchInstructorPage.PilotID = Convert.ToInt32(item.ID);
+                        dispatchInstructorPage.PilotName = item.LastName + ", " + item.FirstName;
                     }
                     else if ((navPage.Navigation.NavigationStack[0]).GetType() == typeof(MySchedule))
                     {
-                        var newPage = (MySchedule)navPage.Navigation.NavigationStack[0];
+                        var mySchedulePage = (MySchedule)navPage.Navigation.NavigationStack[0];
 
-                        newPage.PartyID = Convert.ToInt32(item.PartyID);
-                        newPage.PilotName = item.LastName + ", " + item.FirstName;
+                        mySchedulePage.PartyID = Convert.ToInt32(item.PartyID);
+                        mySchedulePage.PilotName = item.LastName + ", " + item.FirstName;
                     }
                     else
                     {
                         // When the page below is not DispatchInstructor and the root is not
                         // MySchedule, the Schedule page is assumed to sit at index 1. If it is not
                         // there, this cast throws.
-                        var newPage = (Schedule)navPage.Navigation.NavigationStack[1];
+                        var schedulePage = (Schedule)navPage.Navigation.NavigationStack[1];
 
-                        newPage.SchedulerPartyID = Convert.ToInt32(item.PartyID);
-                        newPage.SchedulerDescriptor = item.LastName + ", " + item.FirstName;
+                        schedulePage.SchedulerPartyID = Convert.ToInt32(item.PartyID);
+                        schedulePage.SchedulerDescriptor = item.LastName + ", " + item.FirstName;
                     }
 
                     // The caller's fields are set before popping, so the page underneath already

@@ -89,7 +89,7 @@ namespace DalneRia.Pages {
                 App.WeeklyPartyTypeID = 2;//Aircraft Type
                 App.WeeklyPartyDesc = r.TailNumber;
 
-                var test = (NavigationPage)Parent;
+                var navigationPage = (NavigationPage)Parent;
                 // This flag makes the schedule page reload for the new party after this page pops.
                 App.RefreshSelf = true;
 

@@ -21,7 +21,7 @@ namespace DalneRia.Pages
         {
             bool action, offBlock = false;
             long cancellationId = 0;
-            int returnValueLong;
+            int returnValueInt;
             string returnValueString;
 
             try
@@ -63,8 +63,8 @@ namespace DalneRia.Pages
                         {
                             // Convert.ToInt32 throws on a non-numeric reply, and the catch below
                             // shows that message as an error.
-                            returnValueLong = Convert.ToInt32(returnValueString);
-                            if (returnValueLong > 0)
+                            returnValueInt = Convert.ToInt32(returnValueString);
+                            if (returnValueInt > 0)
                             {
 
                                 IDictionary<string, object> properties = Application.Current.Properties;
@@ -103,7 +103,7 @@ namespace DalneRia.Pages
                                 btnDispatch.IsEnabled = true;
                                 btnDelete.IsEnabled = true;
 
-                                DisplayResult(returnValueLong);
+                                DisplayResult(returnValueInt);
 
                                 schedule.IsBusy = false;
                             }

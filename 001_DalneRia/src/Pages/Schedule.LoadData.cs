@@ -229,49 +229,49 @@ namespace DalneRia.Pages
                     // the aircraft, and rows for a person (types 2, 5, 6) set the instructor and
                     // its own times. A row of any other type, or with no type, is matched against
                     // both lists. A later row of the same kind overwrites an earlier one.
-                    foreach (var tmp in scheduleList.schedules)
+                    foreach (var row in scheduleList.schedules)
                     { 
                         
-                        if (tmp.ScheduleTypeID != null)
+                        if (row.ScheduleTypeID != null)
                         {
-                            switch (tmp.ScheduleTypeID)
+                            switch (row.ScheduleTypeID)
                             {
                                 case 1://Reservation
-                                    schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
+                                    schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
                                     break;
                                 case 3: //Maintenance
-                                    schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
+                                    schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
                                     break;
                                 case 4: //Block Out
-                                    schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
+                                    schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
                                     break;
                                 case 2: //Flight Session
-                                    schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
-                                    schedule.StartDateTime2 = tmp.StartDateTime;
-                                    schedule.EndDateTime2 = tmp.EndDateTime;
+                                    schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
+                                    schedule.StartDateTime2 = row.StartDateTime;
+                                    schedule.EndDateTime2 = row.EndDateTime;
                                     break;
                                 case 5: //Ground Session
-                                    schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
-                                    schedule.StartDateTime2 = tmp.StartDateTime;
-                                    schedule.EndDateTime2 = tmp.EndDateTime;
+                                    schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
+                                    schedule.StartDateTime2 = row.StartDateTime;
+                                    schedule.EndDateTime2 = row.EndDateTime;
                                     break;
                                 case 6: //Class/Event
-                                    schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());                                    
+                                    schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());                                    
                                     // Class/event rows take the instructor times from the main
                                     // booking rather than from the row.
                                     schedule.StartDateTime2 = schedule.StartDateTime;
                                     schedule.EndDateTime2 = schedule.EndDateTime;
                                     break;
                                 default:
-                                    schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
-                                    schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
+                                    schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
+                                    schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
                                     break;
                             }
                         }
                         else
                         {
-                            schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
-                            schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
+                            schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
+                            schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
                         }
                     }
 

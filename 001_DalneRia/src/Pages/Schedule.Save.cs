@@ -299,10 +299,10 @@ namespace DalneRia.Pages
         /// Turns a negative result code from the server into a message and replaces whatever the
         /// panel showed before. An unknown code leaves an empty message in the panel.
         /// </summary>
-        private void DisplayResult(int Id)
+        private void DisplayResult(int resultCode)
         {
             string strMessage = "";
-            switch (Id)
+            switch (resultCode)
             {
                 case -100: strMessage = "There has been a scheduling conflict, please check and try again..."; break;
                 case -200: strMessage = "You have exceeded the Max Number of Days in Advance to Schedule, please check and try again..."; break;

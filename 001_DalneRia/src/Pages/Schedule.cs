@@ -12,7 +12,7 @@ namespace DalneRia.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Schedule : ContentPage
     {
-        private string scheduleDescriptor = "";
+        private string schedulerDescriptor = "";
         public ScheduleRootObject scheduleList;
         public DispatchRootObject dispatchList;
         public List<string> listTimes = new List<string>();
@@ -26,10 +26,10 @@ namespace DalneRia.Pages
         public int SchedulerPartyID { get; set; }
         public string SchedulerDescriptor
         {
-            get { return scheduleDescriptor; }
+            get { return schedulerDescriptor; }
             set
             {
-                scheduleDescriptor = value;
+                schedulerDescriptor = value;
                 // Setting this property also writes the search box, which passes through
                 // txtSearch_TextChanged; that handler ignores text equal to the loaded schedule's
                 // descriptor.

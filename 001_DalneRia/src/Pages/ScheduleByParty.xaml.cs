@@ -29,9 +29,9 @@ namespace DalneRia.Pages
             var StartDate = DateTime.Now.AddDays(-10);
             for (int i = 0; i < 31; i++)
             {
-                ScheduleDate temp = new ScheduleDate();
-                temp._Date = StartDate.AddDays(i);
-                colDates.Add(temp);
+                ScheduleDate date = new ScheduleDate();
+                date._Date = StartDate.AddDays(i);
+                colDates.Add(date);
             }
             cvDate.ItemsSource = colDates;
             scheduleDate.Date = colDates[10]._Date;
@@ -60,9 +60,9 @@ namespace DalneRia.Pages
                 var StartDate = scheduleDate.Date.AddDays(-10);
                 for (int i = 0; i < 31; i++)
                 {
-                    ScheduleDate temp = new ScheduleDate();
-                    temp._Date = StartDate.AddDays(i);
-                    colDates.Add(temp);
+                    ScheduleDate date = new ScheduleDate();
+                    date._Date = StartDate.AddDays(i);
+                    colDates.Add(date);
                 }
                 cvDate.ItemsSource = colDates;
                 cvDate.SelectedItem = colDates[10];
@@ -90,12 +90,12 @@ namespace DalneRia.Pages
 
         void OnCollectionViewRemainingItemsThresholdReached(object sender, EventArgs e)
         {
-            var StartDate = colDates[colDates.Count - 1]._Date;
+            var lastDate = colDates[colDates.Count - 1]._Date;
             for (int i = 0; i < 20; i++)
             {
-                ScheduleDate temp = new ScheduleDate();
-                temp._Date = StartDate.AddDays(i + 1);
-                colDates.Add(temp);
+                ScheduleDate date = new ScheduleDate();
+                date._Date = lastDate.AddDays(i + 1);
+                colDates.Add(date);
             }
         }
         private void LoadSchedulePage(string data)

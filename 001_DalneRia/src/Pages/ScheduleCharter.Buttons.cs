@@ -12,10 +12,10 @@ namespace DalneRia.Pages
 		/// Turns a negative server result code into a message in lblMessage. An unknown code,
 		/// including zero, leaves the text empty but still shows the message area.
 		/// </summary>
-		void DisplayResult(int Id)
+		void DisplayResult(int resultCode)
 		{
 			string text = "";
-			switch (Id)
+			switch (resultCode)
 			{
                 case -200: //{0}:  You have exceeded the Max Number of Days in Advance to Schedule, please check and try again...
 					text = "You have exceeded the Max Number of Days in Advance to Schedule, please check and try again...";
@@ -230,13 +230,13 @@ namespace DalneRia.Pages
 					// The server answers with a number as text: positive means success, zero or
 					// negative is a refusal code shown by DisplayResult. postData never answers
 					// null.
-					string message = await DalneRia.Controllers.Schedule.SaveSchedule(schedule);
-					if (message != null)
+					string strResult = await DalneRia.Controllers.Schedule.SaveSchedule(schedule);
+					if (strResult != null)
 					{
 						// A non-numeric answer throws here and ends in the error alert, which puts
 						// the lists and buttons back.
-						int Id = (int)(System.Convert.ToInt32(message));
-						if (Id > 0)
+						int intResult = (int)(System.Convert.ToInt32(strResult));
+						if (intResult > 0)
 						{
 							// A record was added...
 							App.RefreshSelf = true;
@@ -254,7 +254,7 @@ namespace DalneRia.Pages
 							schedule.CancellationList = cancellationList;
 							// A refusal re-enables both buttons so the user can correct the input
 							// and retry.
-							DisplayResult(Id);
+							DisplayResult(intResult);
 							btnSave.IsEnabled = true;
 							btnDelete.IsEnabled = true;
 							schedule.IsBusy = false;
@@ -317,13 +317,13 @@ namespace DalneRia.Pages
 					if (schedule.ScheduleTypeID == 5 && schedule.SchedulerPartyID == schedule.ScheduledPartyID)
 						offBlock = true;
 
-					string message = await DalneRia.Controllers.Schedule.DeleteSchedule2(schedule.ScheduleID.Value, offBlock, cancellationId, schedule.Notes, schedule.WebUserID );
-					if (message != null)
+					string strResult = await DalneRia.Controllers.Schedule.DeleteSchedule2(schedule.ScheduleID.Value, offBlock, cancellationId, schedule.Notes, schedule.WebUserID );
+					if (strResult != null)
 					{
-						int Id = (int)(System.Convert.ToInt32(message));
+						int intResult = (int)(System.Convert.ToInt32(strResult));
 
 						// Records were deleted...
-						if (Id > 0)
+						if (intResult > 0)
 						{
 							App.RefreshSelf = true;
 							schedule.IsBusy = false;
@@ -338,7 +338,7 @@ namespace DalneRia.Pages
 							schedule.CancellationList = cancellationList;
 							// Unlike save, a refused delete leaves both buttons disabled and the
 							// page's own IsBusy unchanged.
-							DisplayResult(Id);
+							DisplayResult(intResult);
 							schedule.IsBusy = false;
 						}
 					}

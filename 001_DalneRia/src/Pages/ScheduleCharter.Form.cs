@@ -21,7 +21,7 @@ namespace DalneRia.Pages
             string InstructorDescriptor = "Instructor";
             string ResourceDescriptor = "Aircraft";
             string ClientDescriptor = "Pilot";
-            string PilotSubject = "a(n)";
+            string AorAn = "a(n)";
 
             try
             {
@@ -36,7 +36,7 @@ namespace DalneRia.Pages
                     InstructorDescriptor = App.webUser.InstructorDescriptor;
                     ResourceDescriptor = App.webUser.ResourceDescriptor;
                     ClientDescriptor = App.webUser.ClientDescriptor;
-                    PilotSubject = "a(n)";
+                    AorAn = "a(n)";
                 }
 
                 // If the logged in user has made this a blocked schedule for themselves, they must choose a type
@@ -145,7 +145,7 @@ namespace DalneRia.Pages
                 {
                     if (schedule.SelectedResource == null && schedule.SelectedInstructor == null)
                     {
-                        lblMessage.Children.Add(new Label { Text = "You must Schedule " + PilotSubject + " " + ResourceDescriptor + " or " + PilotSubject + " " + InstructorDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
+                        lblMessage.Children.Add(new Label { Text = "You must Schedule " + AorAn + " " + ResourceDescriptor + " or " + AorAn + " " + InstructorDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
                         bIsValid = false;
                         if (bHasTimeErrors == false)
                             bHasTimeErrors = true;
@@ -162,7 +162,7 @@ namespace DalneRia.Pages
                         {
                             if (schedule.SchedulerPartyID == 0 && schedule.SelectedInstructor == null && (schedule.SelectedScheduledFunction == null || schedule.SelectedScheduledFunction.ID != -2))
                             {
-                                lblMessage.Children.Add(new Label { Text = "You must Schedule " + PilotSubject + " " + ResourceDescriptor + " with either " + PilotSubject + " " + ClientDescriptor + " or " + InstructorDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
+                                lblMessage.Children.Add(new Label { Text = "You must Schedule " + AorAn + " " + ResourceDescriptor + " with either " + AorAn + " " + ClientDescriptor + " or " + InstructorDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
                                 bIsValid = false;
                                 if (bHasTimeErrors == false)
                                     bHasTimeErrors = true;
@@ -172,7 +172,7 @@ namespace DalneRia.Pages
                         {
                             if (schedule.SchedulerPartyID == 0 && schedule.SelectedResource == null && (schedule.SelectedScheduledFunction == null || schedule.SelectedScheduledFunction.ID != -1))
                             {
-                                lblMessage.Children.Add(new Label { Text = "You must Schedule " + PilotSubject + " " + InstructorDescriptor + " with either " + PilotSubject + " " + ClientDescriptor + " or " + ResourceDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
+                                lblMessage.Children.Add(new Label { Text = "You must Schedule " + AorAn + " " + InstructorDescriptor + " with either " + AorAn + " " + ClientDescriptor + " or " + ResourceDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
                                 bIsValid = false;
                                 if (bHasTimeErrors == false)
                                     bHasTimeErrors = true;
@@ -182,7 +182,7 @@ namespace DalneRia.Pages
                         {
                             if (schedule.SchedulerPartyID != 0 && schedule.SelectedInstructor == null && schedule.SelectedResource == null)
                             {
-                                lblMessage.Children.Add(new Label { Text = "You must Schedule " + PilotSubject + " " + ClientDescriptor + " with either " + PilotSubject + " " + InstructorDescriptor + " or " + ResourceDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
+                                lblMessage.Children.Add(new Label { Text = "You must Schedule " + AorAn + " " + ClientDescriptor + " with either " + AorAn + " " + InstructorDescriptor + " or " + ResourceDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
                                 bIsValid = false;
                                 if (bHasTimeErrors == false)
                                     bHasTimeErrors = true;
@@ -195,7 +195,7 @@ namespace DalneRia.Pages
                         {
                             if (schedule.ScheduleTypeID != -2)
                             {
-                                lblMessage.Children.Add(new Label { Text = "You must Schedule " + PilotSubject + " " + InstructorDescriptor + " with " + PilotSubject + " " + ClientDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
+                                lblMessage.Children.Add(new Label { Text = "You must Schedule " + AorAn + " " + InstructorDescriptor + " with " + AorAn + " " + ClientDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
                                 bIsValid = false;
                                 if (bHasTimeErrors == false)
                                     bHasTimeErrors = true;
@@ -208,7 +208,7 @@ namespace DalneRia.Pages
                         {
                             if (schedule.ScheduleTypeID != 4)
                             {
-                                lblMessage.Children.Add(new Label { Text = "You must Schedule " + PilotSubject + " " + ResourceDescriptor + " with " + PilotSubject + " " + ClientDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
+                                lblMessage.Children.Add(new Label { Text = "You must Schedule " + AorAn + " " + ResourceDescriptor + " with " + AorAn + " " + ClientDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
                                 bIsValid = false;
                                 if (bHasTimeErrors == false)
                                     bHasTimeErrors = true;

@@ -170,46 +170,46 @@ namespace DalneRia.Pages
                         // fill the resource, pilot types fill the first or second instructor and
                         // carry their own times into the second time pair. If several entries
                         // match the same slot, the last one wins.
-                        foreach (var tmp in scheduleList.schedules)
+                        foreach (var row in scheduleList.schedules)
                         {
-                            if (tmp.ScheduleTypeID != null)
+                            if (row.ScheduleTypeID != null)
                             {
-                                switch (tmp.ScheduleTypeID)
+                                switch (row.ScheduleTypeID)
                                 {
                                     case 1:
-                                        schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
+                                        schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
                                         break;
                                     case 8:
-                                        schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
+                                        schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
                                         break;
                                     case 3:
-                                        schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
+                                        schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
                                         break;
                                     case 4:
-                                        schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
+                                        schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
                                         break;
                                     case 2:
-                                        schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
-                                        schedule.StartDateTime2 = tmp.StartDateTime;
-                                        schedule.EndDateTime2 = tmp.EndDateTime;
+                                        schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
+                                        schedule.StartDateTime2 = row.StartDateTime;
+                                        schedule.EndDateTime2 = row.EndDateTime;
                                         break;
                                     case 9:
-                                        schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
-                                        schedule.StartDateTime2 = tmp.StartDateTime;
-                                        schedule.EndDateTime2 = tmp.EndDateTime;
+                                        schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
+                                        schedule.StartDateTime2 = row.StartDateTime;
+                                        schedule.EndDateTime2 = row.EndDateTime;
                                         break;
                                     case 10:
-                                        schedule.SelectedInstructor2 = schedule.PilotList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
-                                        schedule.StartDateTime2 = tmp.StartDateTime;
-                                        schedule.EndDateTime2 = tmp.EndDateTime;
+                                        schedule.SelectedInstructor2 = schedule.PilotList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
+                                        schedule.StartDateTime2 = row.StartDateTime;
+                                        schedule.EndDateTime2 = row.EndDateTime;
                                         break;
                                     case 5:
-                                        schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
-                                        schedule.StartDateTime2 = tmp.StartDateTime;
-                                        schedule.EndDateTime2 = tmp.EndDateTime;
+                                        schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
+                                        schedule.StartDateTime2 = row.StartDateTime;
+                                        schedule.EndDateTime2 = row.EndDateTime;
                                         break;
                                     case 6:
-                                        schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
+                                        schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
                                         // Type 6 copies the booking's own times into the second
                                         // pair instead of the entry's times.
                                         schedule.StartDateTime2 = schedule.StartDateTime;
@@ -218,15 +218,15 @@ namespace DalneRia.Pages
                                     // An unknown or missing type is tried against both lists,
                                     // since the party ID alone decides which one matches.
                                     default:
-                                        schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
-                                        schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
+                                        schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
+                                        schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
                                         break;
                                 }
                             }
                             else
                             {
-                                schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
-                                schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == tmp.ScheduledPartyID.ToString());
+                                schedule.SelectedResource = schedule.ResourceList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
+                                schedule.SelectedInstructor = schedule.PilotList.Find(x => x.PartyID == row.ScheduledPartyID.ToString());
                             }
                         }
                         schedule.SelectedCancellation = schedule.CancellationList.Find(x => x.ID == schedule.CancellationID);

@@ -208,8 +208,8 @@ namespace DalneRia.Pages
                 // schedule.IsBusy is cleared whatever comes back, so a later search can run.
                 if (data != null)
                 {
-                    var stuff = JsonConvert.DeserializeObject<RootObject>(data);
-                    listCustomers.ItemsSource = stuff.customers;
+                    var root = JsonConvert.DeserializeObject<RootObject>(data);
+                    listCustomers.ItemsSource = root.customers;
                 }
                 schedule.IsBusy = false;
             }

@@ -43,23 +43,23 @@ namespace DalneRia.Pages
         {
             try
             { 
-                dynamic mresult = await Controllers.Resource.GetSquawks(planeId, App.webUser.ID);
-                List<Squawk> mrequestlist = new List<Squawk>();
+                dynamic response = await Controllers.Resource.GetSquawks(planeId, App.webUser.ID);
+                List<Squawk> squawks = new List<Squawk>();
                 // When the response is null, the list stays empty and IsBusy stays true, so the
                 // loading indicator keeps showing.
-                if (mresult != null)
+                if (response != null)
                 {
-                    RootObject mjsonresponse = JsonConvert.DeserializeObject<RootObject>(mresult);
-                    foreach (Squawk item in mjsonresponse.squawks)
+                    RootObject rootObject = JsonConvert.DeserializeObject<RootObject>(response);
+                    foreach (Squawk item in rootObject.squawks)
                     {
                         // Only the date and description are copied, which are the two fields the
                         // list cells bind to.
-                        Squawk mrequest = new Squawk();
-                        mrequest.SquawkDate = item.SquawkDate;
-                        mrequest.Description = item.Description;
-                        mrequestlist.Add(mrequest);
+                        Squawk squawk = new Squawk();
+                        squawk.SquawkDate = item.SquawkDate;
+                        squawk.Description = item.Description;
+                        squawks.Add(squawk);
                     }
-                    listSquawks.ItemsSource = mrequestlist;
+                    listSquawks.ItemsSource = squawks;
                     base.IsBusy = false;
                 }
             }

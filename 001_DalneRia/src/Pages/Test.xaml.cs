@@ -54,11 +54,11 @@ namespace DalneRia.Pages
             var startDay = DateTime.Now.AddDays(-14);
             for (var i = 0; i < 10; i++)
             {
-                var scheduleDate = new ScheduleDate();
+                var date = new ScheduleDate();
                 // Items keep the time of day from DateTime.Now, which is why comparisons elsewhere
                 // use .Date.
-                scheduleDate._Date = startDay.AddDays(i * 7);
-                this.colDates.Add(scheduleDate);
+                date._Date = startDay.AddDays(i * 7);
+                this.colDates.Add(date);
             }
             this.cvDate.ItemsSource = this.colDates;
 
@@ -122,9 +122,9 @@ namespace DalneRia.Pages
                 var startDay = this.scheduleDate.Date.AddDays(-14);
                 for (var i = 0; i < 10; i++)
                 {
-                    var scheduleDate = new ScheduleDate();
-                    scheduleDate._Date = startDay.AddDays(i * 7);
-                    this.colDates.Add(scheduleDate);
+                    var date = new ScheduleDate();
+                    date._Date = startDay.AddDays(i * 7);
+                    this.colDates.Add(date);
                 }
                 this.cvDate.ItemsSource = this.colDates;
                 // Index 2 is the picked date itself, because the strip starts 14 days (two weeks)
@@ -151,9 +151,9 @@ namespace DalneRia.Pages
                     var startDay = this.scheduleDate.Date.AddDays(-14);
                     for (var i = 0; i < 10; i++)
                     {
-                        var scheduleDate = new ScheduleDate();
-                        scheduleDate._Date = startDay.AddDays(i * 7);
-                        this.colDates.Add(scheduleDate);
+                        var date = new ScheduleDate();
+                        date._Date = startDay.AddDays(i * 7);
+                        this.colDates.Add(date);
                     }
                     this.cvDate.ItemsSource = this.colDates;
                     this.cvDate.SelectedItem = this.colDates[2];
@@ -176,9 +176,9 @@ namespace DalneRia.Pages
             var startDay = this.colDates[this.colDates.Count - 1]._Date;
             for (var i = 0; i < 20; i++)
             {
-                var scheduleDate = new ScheduleDate();
-                scheduleDate._Date = startDay.AddDays(i);
-                this.colDates.Add(scheduleDate);
+                var date = new ScheduleDate();
+                date._Date = startDay.AddDays(i);
+                this.colDates.Add(date);
             }
         }
 

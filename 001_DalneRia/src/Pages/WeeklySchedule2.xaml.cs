@@ -177,9 +177,9 @@ namespace DalneRia.Pages
 
 		void view_Clicked(object sender, EventArgs args)
 		{
-			var controleToPass = new ResourceSelect();
-			controleToPass.Title = "Views";
-			Navigation.PushAsync(controleToPass);
+			var selectResources = new ResourceSelect();
+			selectResources.Title = "Views";
+			Navigation.PushAsync(selectResources);
 
 		}
 
@@ -195,9 +195,9 @@ namespace DalneRia.Pages
 				{
 					if (int.TryParse(data, out schedID))
 					{
-						var controleToPass = new Schedule(data);
-						controleToPass.Title = "Edit Schedule";
-						Navigation.PushAsync(controleToPass);
+						var schedulePage = new Schedule(data);
+						schedulePage.Title = "Edit Schedule";
+						Navigation.PushAsync(schedulePage);
 					}
 					else
 					{
@@ -225,9 +225,9 @@ namespace DalneRia.Pages
 						data = string.Join("|", d);
 
 
-						var controleToPass = new Schedule(data);
-						controleToPass.Title = "Add Schedule";
-						Navigation.PushAsync(controleToPass);
+						var schedulePage = new Schedule(data);
+						schedulePage.Title = "Add Schedule";
+						Navigation.PushAsync(schedulePage);
 					}
 				});
 			}
@@ -237,9 +237,9 @@ namespace DalneRia.Pages
 				{
 					if (int.TryParse(data, out schedID))
 					{
-						var controleToPass = new ScheduleCharter(data);
-						controleToPass.Title = "Edit Schedule";
-						Navigation.PushAsync(controleToPass);
+						var scheduleCharterPage = new ScheduleCharter(data);
+						scheduleCharterPage.Title = "Edit Schedule";
+						Navigation.PushAsync(scheduleCharterPage);
 					}
 					else
 					{
@@ -261,9 +261,9 @@ namespace DalneRia.Pages
 						d[1] = partyId.ToString();
 						data = string.Join("|", d);
 
-						var controleToPass = new ScheduleCharter(data);
-						controleToPass.Title = "Add Schedule";
-						Navigation.PushAsync(controleToPass);
+						var scheduleCharterPage = new ScheduleCharter(data);
+						scheduleCharterPage.Title = "Add Schedule";
+						Navigation.PushAsync(scheduleCharterPage);
 					}
 				});
 			}
@@ -276,15 +276,15 @@ namespace DalneRia.Pages
 			// selected date.
 			if (App.webUser.AppTypeID == 3)
 			{
-				var controleToPass = new ScheduleCharter(-1);
-				controleToPass.Title = "Add Schedule";
-				Navigation.PushAsync(controleToPass);
+				var scheduleCharterPage = new ScheduleCharter(-1);
+				scheduleCharterPage.Title = "Add Schedule";
+				Navigation.PushAsync(scheduleCharterPage);
 			}
 			else
 			{
-				var controleToPass = new Schedule(scheduleDate.Date.ToString("MM/dd/yyyy"));
-				controleToPass.Title = "Add Schedule";
-				Navigation.PushAsync(controleToPass);
+				var schedulePage = new Schedule(scheduleDate.Date.ToString("MM/dd/yyyy"));
+				schedulePage.Title = "Add Schedule";
+				Navigation.PushAsync(schedulePage);
 			}
 		}
 
