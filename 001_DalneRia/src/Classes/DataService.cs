@@ -24,9 +24,7 @@ namespace DalneRia.Classes
         {
             try
             {
-                var baseAddress = BaseAddress;
-
-                var httpClient = new HttpClient { BaseAddress = baseAddress };
+                var httpClient = new HttpClient { BaseAddress = BaseAddress };
 
                 var response = await httpClient.GetAsync(queryString);
 
@@ -65,9 +63,7 @@ namespace DalneRia.Classes
         {
             try
             {
-                var baseAddress = BaseAddress;
-
-                var httpClient = new HttpClient { BaseAddress = baseAddress };
+                var httpClient = new HttpClient { BaseAddress = BaseAddress };
 
                 var response = await httpClient.PostAsync(queryString, content);
                 // The body is read before the status is checked, but it is only used on success.
@@ -95,9 +91,7 @@ namespace DalneRia.Classes
         {
             try
             {
-                var baseAddress = BaseAddress;
-
-                var httpClient = new HttpClient { BaseAddress = baseAddress };
+                var httpClient = new HttpClient { BaseAddress = BaseAddress };
 
                 var response = await httpClient.DeleteAsync(queryString);
                 string responseString = await response.Content.ReadAsStringAsync();

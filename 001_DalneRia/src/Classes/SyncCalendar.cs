@@ -21,9 +21,7 @@ namespace DalneRia.Classes
                 // All existing events are removed first. If the fetch later fails, the calendar
                 // stays empty.
                 DependencyService.Get<ISyncCalendar>().DeleteEvents();
-                dynamic obj = null;
-
-                obj = await Controllers.Schedule.GetSchedules(partyID.ToString(), App.webUser.ID);
+                dynamic obj = await Controllers.Schedule.GetSchedules(partyID.ToString(), App.webUser.ID);
                 if (obj != null)
                 {
                     ActivityRootObject aro = JsonConvert.DeserializeObject<ActivityRootObject>(obj);

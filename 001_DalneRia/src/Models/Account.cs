@@ -32,7 +32,7 @@ namespace DalneRia.Models
         {
             get
             {
-                if (Convert.ToDecimal(Balance) >= 0)
+                if (Balance >= 0)
                    return "Black";
                 else
                    return "Red";

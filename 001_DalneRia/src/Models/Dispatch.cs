@@ -287,9 +287,7 @@ namespace DalneRia.Models
                 {
                     // The result is never null. Totals built from this property can add it without
                     // null checks.
-                    decimal total;
-                    total = 0;
-                    return total;
+                    return 0;
                 }
             }
         }
@@ -309,9 +307,7 @@ namespace DalneRia.Models
                 }
                 else
                 {
-                    decimal Total;
-                    Total = 0;
-                    return Total;
+                    return 0;
                 }
             }
         }

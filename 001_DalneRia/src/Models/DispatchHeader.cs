@@ -172,8 +172,7 @@ namespace DalneRia.Models
                     var d = Convert.ToDateTime(picBeginDuty);
                     // Seconds are set to zero so the value matches what an hour and minute picker
                     // can show.
-                    var t = new TimeSpan(d.Hour, d.Minute, 0);
-                    return t;
+                    return new TimeSpan(d.Hour, d.Minute, 0);
                 }
                 else
                 {
@@ -231,8 +230,7 @@ namespace DalneRia.Models
                 {
                     //Picker hour + minute
                     var d = Convert.ToDateTime(picEndDuty);
-                    var t = new TimeSpan(d.Hour, d.Minute, 0);
-                    return t;
+                    return new TimeSpan(d.Hour, d.Minute, 0);
                 }
                 else
                 {
@@ -289,8 +287,7 @@ namespace DalneRia.Models
                 {
                     //Picker hour + minute
                     var d = Convert.ToDateTime(sicBeginDuty);
-                    var t = new TimeSpan(d.Hour, d.Minute, 0);
-                    return t;
+                    return new TimeSpan(d.Hour, d.Minute, 0);
                 }
                 else
                 {
@@ -346,8 +343,7 @@ namespace DalneRia.Models
                 {
                     //Picker hour + minute
                     var d = Convert.ToDateTime(sicEndDuty);
-                    var t = new TimeSpan(d.Hour, d.Minute, 0);
-                    return t;
+                    return new TimeSpan(d.Hour, d.Minute, 0);
                 }
                 else
                 {

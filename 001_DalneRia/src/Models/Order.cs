@@ -134,7 +134,7 @@ namespace DalneRia.Models
         public string TextColor {
             get {
                 // Zero or above shows black; any negative balance shows red.
-                if (Convert.ToDecimal(AccountBalance) >= 0)
+                if (AccountBalance >= 0)
                 {
                     return "Black";
                 }

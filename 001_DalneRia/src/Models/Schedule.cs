@@ -29,8 +29,7 @@ namespace DalneRia.Models
         {
             get
             {
-                // Same as returning the field directly; null stays null.
-                return selectedResource != null ? selectedResource : null;
+                return selectedResource;
             }
             set
             {
@@ -46,7 +45,7 @@ namespace DalneRia.Models
         {
             get
             {
-                return selectedInstructor != null ? selectedInstructor : null;
+                return selectedInstructor;
             }
             set
             {
@@ -62,7 +61,7 @@ namespace DalneRia.Models
         {
             get
             {
-                return selectedInstructor2 != null ? selectedInstructor2 : null;
+                return selectedInstructor2;
             }
             set
             {
@@ -77,7 +76,7 @@ namespace DalneRia.Models
         {
             get
             {
-                return selectedScheduledFunction != null ? selectedScheduledFunction : null;
+                return selectedScheduledFunction;
             }
             set
             {
@@ -93,7 +92,7 @@ namespace DalneRia.Models
         {
             get
             {
-                return selectedCancellation != null ? selectedCancellation : null;
+                return selectedCancellation;
             }
             set
             {

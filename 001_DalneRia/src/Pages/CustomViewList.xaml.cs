@@ -42,22 +42,20 @@ namespace DalneRia.Pages
                 List<CustomView> customView = new List<CustomView>();
                 if (json != null)
                 {
+                    // The server wraps the rows in a "Table" array, which RootObject maps; a
+                    // payload without it leaves the list null and the loop throws.
+                    var cv = JsonConvert.DeserializeObject<RootObject>(json).customViews;
+                    foreach (var c in cv)
                     {
-                        // The server wraps the rows in a "Table" array, which RootObject maps; a
-                        // payload without it leaves the list null and the loop throws.
-                        var cv = JsonConvert.DeserializeObject<RootObject>(json).customViews;
-                        foreach (var c in cv)
-                        {
-                            CustomView view = new CustomView();
-                            view.ID = Convert.ToInt32(c.ID);
-                            view.Description = c.Description;
-                            customView.Add(view);
-                        }
-                        listViews.ItemsSource = customView;
-                        // IsBusy clears on success or an exception; a null response leaves the
-                        // page busy.
-                        this.IsBusy = false;
+                        CustomView view = new CustomView();
+                        view.ID = Convert.ToInt32(c.ID);
+                        view.Description = c.Description;
+                        customView.Add(view);
                     }
+                    listViews.ItemsSource = customView;
+                    // IsBusy clears on success or an exception; a null response leaves the
+                    // page busy.
+                    this.IsBusy = false;
                 }
 
 

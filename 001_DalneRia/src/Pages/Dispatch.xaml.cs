@@ -37,7 +37,7 @@ namespace DalneRia.Pages
                     IsBusy = true,
                 };
 
-                if (addNew == true)
+                if (addNew)
                 {
                     // -1 marks a record that has not been saved yet, while the id argument is used
                     // only to load schedule data.
@@ -276,7 +276,7 @@ namespace DalneRia.Pages
                 }
 
                 // Check For Instructor Flight Time
-                if (Closed.IsToggled == true && lstInstructors.SelectedItem != null)
+                if (Closed.IsToggled && lstInstructors.SelectedItem != null)
                 {
                     // Only the literal strings "0", "0.0" and "0.00" count as zero. Other forms,
                     // such as "0.000" or an empty string, are not caught by this check.
@@ -293,7 +293,7 @@ namespace DalneRia.Pages
                 }
 
                 // Show Label For Errors
-                if (result == false)
+                if (!result)
                 {
                     lblMessage.IsVisible = true;
                 }

@@ -158,7 +158,7 @@ namespace DalneRia.Pages
             {
                 // Nothing changes unless the user confirms.
                 var answer = await DisplayAlert("Confirm", "Delete Record", "OK", "Cancel");
-                if (answer == true)
+                if (answer)
                 {
                     btnSave.IsEnabled = false;
                     btnDelete.IsEnabled = false;

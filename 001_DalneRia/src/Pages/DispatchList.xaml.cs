@@ -143,7 +143,7 @@ namespace DalneRia.Pages
                 IsBusy = true;
                 // CommandParameter is bound to the row's Dispatch, so the sender's parameter is
                 // the item to delete; ID must have a value.
-                await Controllers.Dispatch.DeleteDispatch((((Models.Dispatch)((MenuItem)sender).CommandParameter)).ID.Value, App.webUser.CompanyID, App.webUser.ID);
+                await Controllers.Dispatch.DeleteDispatch(((Models.Dispatch)((MenuItem)sender).CommandParameter).ID.Value, App.webUser.CompanyID, App.webUser.ID);
                 // LoadData is not awaited, so the success alert can appear before the list
                 // reloads.
                 LoadData();

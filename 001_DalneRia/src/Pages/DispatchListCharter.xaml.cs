@@ -18,15 +18,15 @@ namespace DalneRia.Pages
                 this.InitializeComponent();
                 // The page is its own binding context, so the loading overlay's IsBusy bindings
                 // follow the page's IsBusy property.
-                base.BindingContext = this;
-                base.IsBusy = true;
+                BindingContext = this;
+                IsBusy = true;
                 // LoadData is not awaited here, so the pull-to-refresh spinner is cleared as soon
                 // as the request starts, not when the list arrives.
                 this.listDispatch.RefreshCommand = new Command(() => {
                     this.LoadData();
                     this.listDispatch.IsRefreshing = false;
                 });
-                this.listDispatch.ItemTapped += new EventHandler<ItemTappedEventArgs>(this.ListView_ItemSelected);
+                this.listDispatch.ItemTapped += this.ListView_ItemSelected;
                 this.LoadData();
             }
             catch (Exception exception)
@@ -63,12 +63,12 @@ namespace DalneRia.Pages
                     this.listDispatch.ItemsSource = list.dispatchHeaders;
                     // The overlay is hidden only when data came back. A null response leaves it
                     // showing.
-                    base.IsBusy = false;
+                    IsBusy = false;
                 }
             }
             catch (Exception exception)
             {
-                base.IsBusy = false;
+                IsBusy = false;
                 await DisplayAlert("Error", exception.Message, "OK");
             }
         }
@@ -82,21 +82,21 @@ namespace DalneRia.Pages
                 DispatchCharter page = new DispatchCharter(-1) {
                     Title = "Add Dispatch"
                 };
-                base.Navigation.PushAsync(page);
+                Navigation.PushAsync(page);
             }
         }
 
         private async void ListView_Delete(object sender, EventArgs e)
         {
-            if (await base.DisplayAlert("Confirm", "Delete Record", "OK", "Cancel"))
+            if (await DisplayAlert("Confirm", "Delete Record", "OK", "Cancel"))
             {
-                base.IsBusy = true;
+                IsBusy = true;
                 // CommandParameter is bound to the row item itself, so it casts to DispatchHeader.
                 // ID.Value throws if the ID is null.
                 await Controllers.DispatchHeader.DeleteDispatch(((Models.DispatchHeader) ((MenuItem) sender).CommandParameter).ID.Value, App.webUser.CompanyID, App.webUser.ID);
                 // Not awaited, so the success alert can appear before the list has reloaded.
                 this.LoadData();
-                await base.DisplayAlert("Success", "Deleted Record", "OK");
+                await DisplayAlert("Success", "Deleted Record", "OK");
             }
         }
 
@@ -108,7 +108,7 @@ namespace DalneRia.Pages
                 DispatchCharter page = new DispatchCharter((int) header.ID.Value) {
                     Title = "Dispatch"
                 };
-                base.Navigation.PushAsync(page);
+                Navigation.PushAsync(page);
             }
         }
 
@@ -116,7 +116,7 @@ namespace DalneRia.Pages
         {
             if (App.RefreshSelf)
             {
-                base.IsBusy = true;
+                IsBusy = true;
                 this.LoadData();
                 // The flag is reset after the reload starts, so each request refreshes only once.
                 App.RefreshSelf = false;

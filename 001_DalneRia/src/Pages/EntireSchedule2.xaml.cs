@@ -39,8 +39,6 @@ namespace DalneRia.Pages
 
             var tap = new TapGestureRecognizer();
 
-            tap = new TapGestureRecognizer();
-
             tap.Tapped += (s, e) =>
             {
                 Date_Clicked();
@@ -234,7 +232,7 @@ namespace DalneRia.Pages
         {
             // RefreshSelf lets another page ask for the schedule to be reloaded when this page
             // shows again. The flag is cleared after that one reload.
-            if (App.RefreshSelf == true)
+            if (App.RefreshSelf)
             {
                 IsBusy = true;
 

@@ -87,7 +87,7 @@ namespace DalneRia.Pages
                     IsBusy = false;
 
                     // Only the first message is checked, and only if it is active.
-                    if (messageList.messages.Count > 0 && messageList.messages[0].Active == true)
+                    if (messageList.messages.Count > 0 && messageList.messages[0].Active)
                     {
                         IsBusy = true;
                         // The short delay comes before pushing the modal page on top of the home

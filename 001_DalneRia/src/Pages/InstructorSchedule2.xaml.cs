@@ -29,7 +29,6 @@ namespace DalneRia.Pages
 			this.Title = "Instructor Schedule";
 
 			var imgSelectDateTap = new TapGestureRecognizer();
-			imgSelectDateTap = new TapGestureRecognizer();
 			imgSelectDateTap.Tapped += (s, e) => {
 				Date_Clicked();
 			};

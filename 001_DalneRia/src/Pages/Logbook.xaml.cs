@@ -103,7 +103,6 @@ namespace DalneRia.Pages
                     logbook.PilotID = PilotID;
                     lblPilotDesc.IsVisible = false;
                     lblPilot.IsVisible = false;
-                    logbook.IsBusy = false;
                     BindingContext = logbook;
                 }
             }

@@ -40,7 +40,7 @@ namespace DalneRia.Pages
 
             // Staff first pick a pilot through the search box; pilots go straight to their own
             // entries.
-            if (App.webUser.IsFrontDeskOrAbove() == true)
+            if (App.webUser.IsFrontDeskOrAbove())
             {
                 //autocomplete control
                 PilotID = 0;
@@ -49,8 +49,8 @@ namespace DalneRia.Pages
                 listLogbook.IsVisible = false;
                 IsBusy = false;
 
-                txtSearch.TextChanged += new EventHandler<TextChangedEventArgs>(txtSearch_TextChanged);
-                listPilots.ItemSelected += new EventHandler<SelectedItemChangedEventArgs>(listPilots_ItemSelected);
+                txtSearch.TextChanged += txtSearch_TextChanged;
+                listPilots.ItemSelected += listPilots_ItemSelected;
             }
             else
             {
@@ -84,13 +84,13 @@ namespace DalneRia.Pages
                 // Clearing the search box hides the logbook list, so the next search of 3 or more
                 // characters may run again; while it is shown, further typing starts no new
                 // search.
-                if (txtSearch.Text.Length == 0 && listLogbook.IsVisible == true)
+                if (txtSearch.Text.Length == 0 && listLogbook.IsVisible)
                 {
                     listLogbook.IsVisible = false;
                 }
 
                 //min characters, load list and not busy already
-                if (txtSearch.Text.Length > 2 && listLogbook.IsVisible == false && IsBusy == false)
+                if (txtSearch.Text.Length > 2 && !listLogbook.IsVisible && !IsBusy)
                 {
                     IsBusy = true;
 
@@ -117,7 +117,6 @@ namespace DalneRia.Pages
 
 
                 dynamic json = await Controllers.Pilot.GetPilotsBySearchString(txtSearch.Text, App.webUser.ID);
-                var modelList = new List<Models.Pilot>();
 
                 if (json != null)
                 {

@@ -21,7 +21,6 @@ namespace DalneRia.Pages
             try
             {
                 InitializeComponent();
-                Models.Message message = new Models.Message();
                 // A placeholder with IsBusy set shows the loading overlay until LoadData replaces
                 // the binding context with the fetched message.
                 BindingContext = new Models.Message { IsBusy = true };
@@ -48,8 +47,7 @@ namespace DalneRia.Pages
                         // Only the first entry is used; an empty "Message" list throws here, and
                         // that exception is shown as an error.
                         this.message = result.messages[0];
-                        // The cast throws if AgreeToTerm is null.
-                        if((bool)message.AgreeToTerm)
+                        if(message.AgreeToTerm)
                         {
                             this.btnDismiss.Text = "I Agree";
                         }

@@ -109,8 +109,7 @@ namespace DalneRia.Pages
                     return;
                 }
                 dynamic items = await Controllers.Pilot.GetPilotsBySearchString(this.txtSearch.Text, App.webUser.ID);
-                var itemsResult = items;
-                if (itemsResult != null)
+                if (items != null)
                 {
                     RootObject root = JsonConvert.DeserializeObject<RootObject>(items);
 
@@ -137,8 +136,7 @@ namespace DalneRia.Pages
 			{
 				dynamic items = await Controllers.Schedule.GetSchedules(PartyID.ToString(), App.webUser.ID);
 				var activityList = new List<Activity> ();
-				var itemsResult = items;
-				if (itemsResult != null)
+				if (items != null)
 				{
 					ActivityRootObject root = JsonConvert.DeserializeObject<ActivityRootObject>(items);
 

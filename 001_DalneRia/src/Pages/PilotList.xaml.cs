@@ -115,7 +115,7 @@ namespace DalneRia.Pages
                         dispatchInstructorPage.PilotID = Convert.ToInt32(item.ID);
                         dispatchInstructorPage.PilotName = item.LastName + ", " + item.FirstName;
                     }
-                    else if ((navPage.Navigation.NavigationStack[0]).GetType() == typeof(MySchedule))
+                    else if (navPage.Navigation.NavigationStack[0].GetType() == typeof(MySchedule))
                     {
                         var mySchedulePage = (MySchedule)navPage.Navigation.NavigationStack[0];
 

@@ -1,7 +1,6 @@
 using DalneRia.Controllers;
 using DalneRia.Models;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -45,8 +44,8 @@ namespace DalneRia.Pages {
                     // The pickers read the lists cached on App, not myResponse, and are filled
                     // only when those lists are flagged as loaded.
                     if (App.IsPartysLoaded) {
-                        listInstructors.ItemsSource = (IList)App.pilotList.pilots;
-                        listResources.ItemsSource = (IList)App.resourceList.resources;
+                        listInstructors.ItemsSource = App.pilotList.pilots;
+                        listResources.ItemsSource = App.resourceList.resources;
                     }
                     IsBusy = false;
                     IsLoaded = true;

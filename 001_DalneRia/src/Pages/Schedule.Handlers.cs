@@ -67,12 +67,10 @@ namespace DalneRia.Pages
                             if (returnValueInt > 0)
                             {
 
-                                IDictionary<string, object> properties = Application.Current.Properties;
-
                                 // The calendar entry is removed only when syncing is switched on
                                 // and access is granted. The stored value must be exactly the
                                 // lowercase string "true".
-                                if (properties.ContainsKey("synccalender") &&
+                                if (Application.Current.Properties.ContainsKey("synccalender") &&
                                     Application.Current.Properties["synccalender"].ToString() == "true" &&
                                     DependencyService.Get<ISyncCalendar>().AccessGranted())
                                 {
@@ -284,7 +282,7 @@ namespace DalneRia.Pages
         {
             // Data is reloaded only when another page has set the flag. It is cleared afterwards
             // so going back again does not reload twice.
-            if (App.RefreshSelf == true)
+            if (App.RefreshSelf)
             {
                 BindingContext = new Models.Schedule
                 {

@@ -124,7 +124,7 @@ namespace DalneRia.Pages
                     }
 
 
-                    if(blnAddNew == false) {
+                    if(!blnAddNew) {
                         txtSearch.Text = schedule.SchedulerDescriptor;
                     }
                     else

@@ -106,7 +106,7 @@ namespace DalneRia.Pages
                             lblMessage.Children.Add(new Label { Text = strResourceLabel + " End Date Time must come after Start Date Time.", Style = (Style)Xamarin.Forms.Application.Current.Resources["labelError"] });
                             blnValid = false; if (!blnFocus) { blnFocus = true; }
                         }
-                    };
+                    }
                     
                 }
 
@@ -203,7 +203,7 @@ namespace DalneRia.Pages
             // The lists are trimmed only when adding a new booking. An existing booking keeps its
             // full lists, so an entry already chosen still shows even if the user could not pick
             // it now.
-            if(blnAddNew == true && !App.webUser.IsFrontDeskOrAbove())
+            if(blnAddNew && !App.webUser.IsFrontDeskOrAbove())
             {
                  // Lets remove all resources that the user cannot see from the list //
                  if(resourceList.Count > 0)  
@@ -407,7 +407,7 @@ namespace DalneRia.Pages
                     {
                         // For maintenance, the resource becomes the scheduling party and the type
                         // is forced to 4. IsValid makes sure a resource is selected.
-                        if (schedule.SelectedScheduledFunction.ID < 0 && schedule.SelectedScheduledFunction.ID == -2) // Maintenance time.
+                        if (schedule.SelectedScheduledFunction.ID == -2) // Maintenance time.
                         {
                             SchedulerPartyID = Convert.ToInt32(schedule.SelectedResource.PartyID);
                             schedule.SchedulerPartyID = SchedulerPartyID;
@@ -430,7 +430,7 @@ namespace DalneRia.Pages
                         
                         if (intResult > 0)
                         {
-                            schedule.ID = (long)intResult; 
+                            schedule.ID = intResult; 
 
                             // The device calendar is updated only when the user turned syncing on
                             // and the platform has granted calendar access.

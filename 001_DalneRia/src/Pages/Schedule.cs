@@ -45,7 +45,7 @@ namespace DalneRia.Pages
         public Schedule(int Id)
         {
             InitializeComponent();
-            InitializeForm(Convert.ToInt32(Id));
+            InitializeForm(Id);
         }
 
         public Schedule(string val)

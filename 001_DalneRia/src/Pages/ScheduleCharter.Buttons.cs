@@ -211,7 +211,7 @@ namespace DalneRia.Pages
 							if (schedule.SelectedScheduledFunction.ID == -2)
 							{
 								// This is a Time off
-								SchedulerPartyID = (int)(System.Convert.ToInt32(schedule.SelectedResource.PartyID));
+								SchedulerPartyID = System.Convert.ToInt32(schedule.SelectedResource.PartyID);
 								schedule.SchedulerPartyID = SchedulerPartyID;
 								schedule.ScheduleTypeID = 4;
 							}
@@ -235,7 +235,7 @@ namespace DalneRia.Pages
 					{
 						// A non-numeric answer throws here and ends in the error alert, which puts
 						// the lists and buttons back.
-						int intResult = (int)(System.Convert.ToInt32(strResult));
+						int intResult = System.Convert.ToInt32(strResult);
 						if (intResult > 0)
 						{
 							// A record was added...
@@ -303,7 +303,7 @@ namespace DalneRia.Pages
 				var action = await this.DisplayAlert("Confirm", "Delete Record", "OK", "Cancel");
 				// The confirmation is asked before validation, so a confirmed but invalid delete
 				// does nothing further.
-				if (action == true && IsValidDelete())
+				if (action && IsValidDelete())
 				{
 					btnSave.IsEnabled = false;
 					btnDelete.IsEnabled = false;
@@ -320,7 +320,7 @@ namespace DalneRia.Pages
 					string strResult = await DalneRia.Controllers.Schedule.DeleteSchedule2(schedule.ScheduleID.Value, offBlock, cancellationId, schedule.Notes, schedule.WebUserID );
 					if (strResult != null)
 					{
-						int intResult = (int)(System.Convert.ToInt32(strResult));
+						int intResult = System.Convert.ToInt32(strResult);
 
 						// Records were deleted...
 						if (intResult > 0)

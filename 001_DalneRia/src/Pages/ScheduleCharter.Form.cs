@@ -92,7 +92,7 @@ namespace DalneRia.Pages
                     {
                         lblMessage.Children.Add(new Label { Text = "You must enter Instructor Start and End Times", Style = (Style)Application.Current.Resources["labelError"] });
                         bIsValid = false;
-                        if (bHasTimeErrors == false)
+                        if (!bHasTimeErrors)
                             bHasTimeErrors = true;
                     }
                     else
@@ -108,7 +108,7 @@ namespace DalneRia.Pages
                         {
                             lblMessage.Children.Add(new Label { Text = "Instructcor End Date Time must come after Start Date Time.", Style = (Style)Application.Current.Resources["labelError"] });
                             bIsValid = false;
-                            if (bHasTimeErrors == false)
+                            if (!bHasTimeErrors)
                                 bHasTimeErrors = true;                        
                         }
                     }
@@ -120,7 +120,7 @@ namespace DalneRia.Pages
                     {
                         lblMessage.Children.Add(new Label { Text = "You must enter Aircraft Start and End Times", Style = (Style)Application.Current.Resources["labelError"] });
                         bIsValid = false;
-                        if (bHasTimeErrors == false)
+                        if (!bHasTimeErrors)
                             bHasTimeErrors = true;
                     }
                     else
@@ -132,7 +132,7 @@ namespace DalneRia.Pages
                         {
                             lblMessage.Children.Add(new Label { Text = "Aircraft End Date Time must come after Start Date Time.", Style = (Style)Application.Current.Resources["labelError"] });
                             bIsValid = false;
-                            if (bHasTimeErrors == false)
+                            if (!bHasTimeErrors)
                                 bHasTimeErrors = true;
                         }
                     }
@@ -147,7 +147,7 @@ namespace DalneRia.Pages
                     {
                         lblMessage.Children.Add(new Label { Text = "You must Schedule " + AorAn + " " + ResourceDescriptor + " or " + AorAn + " " + InstructorDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
                         bIsValid = false;
-                        if (bHasTimeErrors == false)
+                        if (!bHasTimeErrors)
                             bHasTimeErrors = true;
                     }
                 }
@@ -164,7 +164,7 @@ namespace DalneRia.Pages
                             {
                                 lblMessage.Children.Add(new Label { Text = "You must Schedule " + AorAn + " " + ResourceDescriptor + " with either " + AorAn + " " + ClientDescriptor + " or " + InstructorDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
                                 bIsValid = false;
-                                if (bHasTimeErrors == false)
+                                if (!bHasTimeErrors)
                                     bHasTimeErrors = true;
                             }
                         }
@@ -174,7 +174,7 @@ namespace DalneRia.Pages
                             {
                                 lblMessage.Children.Add(new Label { Text = "You must Schedule " + AorAn + " " + InstructorDescriptor + " with either " + AorAn + " " + ClientDescriptor + " or " + ResourceDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
                                 bIsValid = false;
-                                if (bHasTimeErrors == false)
+                                if (!bHasTimeErrors)
                                     bHasTimeErrors = true;
                             }
                         }
@@ -184,7 +184,7 @@ namespace DalneRia.Pages
                             {
                                 lblMessage.Children.Add(new Label { Text = "You must Schedule " + AorAn + " " + ClientDescriptor + " with either " + AorAn + " " + InstructorDescriptor + " or " + ResourceDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
                                 bIsValid = false;
-                                if (bHasTimeErrors == false)
+                                if (!bHasTimeErrors)
                                     bHasTimeErrors = true;
                             }
                         }
@@ -197,7 +197,7 @@ namespace DalneRia.Pages
                             {
                                 lblMessage.Children.Add(new Label { Text = "You must Schedule " + AorAn + " " + InstructorDescriptor + " with " + AorAn + " " + ClientDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
                                 bIsValid = false;
-                                if (bHasTimeErrors == false)
+                                if (!bHasTimeErrors)
                                     bHasTimeErrors = true;
                             }
                         }
@@ -210,7 +210,7 @@ namespace DalneRia.Pages
                             {
                                 lblMessage.Children.Add(new Label { Text = "You must Schedule " + AorAn + " " + ResourceDescriptor + " with " + AorAn + " " + ClientDescriptor, Style = (Style)Application.Current.Resources["labelError"] });
                                 bIsValid = false;
-                                if (bHasTimeErrors == false)
+                                if (!bHasTimeErrors)
                                     bHasTimeErrors = true;
                             }
                         }
@@ -227,7 +227,7 @@ namespace DalneRia.Pages
                         {
                             lblMessage.Children.Add(new Label { Text = "You must enter in Estimated Flight Hours", Style = (Style)Application.Current.Resources["labelError"] });
                             bIsValid = false;
-                            if (bHasTimeErrors == false)
+                            if (!bHasTimeErrors)
                                 bHasTimeErrors = true;
                         }
                 }
@@ -238,12 +238,12 @@ namespace DalneRia.Pages
                     {
                         lblMessage.Children.Add(new Label { Text = "You must enter Schedule Type", Style = (Style)Application.Current.Resources["labelError"] });
                         bIsValid = false;
-                        if (bHasTimeErrors == false)
+                        if (!bHasTimeErrors)
                             bHasTimeErrors = true;
                     }
                 }
 
-                if (bIsValid == false)
+                if (!bIsValid)
                     lblMessage.IsVisible = true;
 
                 return bIsValid;
@@ -274,7 +274,7 @@ namespace DalneRia.Pages
 
             blnIsInstructor = Convert.ToBoolean(App.webUser.Instructor);
 
-            if (blnAddNew == true)
+            if (blnAddNew)
             {
                 if (!App.webUser.IsFrontDeskOrAbove())
                 {
@@ -425,7 +425,7 @@ namespace DalneRia.Pages
 
                 // When the lists are not yet loaded, the page keeps its existing lists. SecureForm
                 // then prunes whatever these fields hold.
-                if (App.IsPartysLoaded == true)
+                if (App.IsPartysLoaded)
                 {
                     resourceList = new List<Models.Resource>(App.resourceList.resources);
                     pilotList = new List<Models.Pilot>(App.pilotList.pilots);

@@ -39,7 +39,7 @@ namespace DalneRia.Pages
             try
             {
                 InitializeComponent();
-                InitializeForm(Convert.ToInt32(Id));
+                InitializeForm(Id);
             }
             catch (Exception ex)
             {
@@ -181,7 +181,7 @@ namespace DalneRia.Pages
                 if (txtSearch.Text.Length == 0) { listCustomers.IsVisible = true; }
                 // A search starts only at three or more characters, and only when no search is
                 // already running. The busy flag blocks overlapping requests until results arrive.
-                if (txtSearch.Text.Length > 2 && schedule.IsBusy == false)
+                if (txtSearch.Text.Length > 2 && !schedule.IsBusy)
                 {
                     schedule.IsBusy = true;
                     GetCustomersBySearchString();

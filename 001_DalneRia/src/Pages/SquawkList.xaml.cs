@@ -27,7 +27,7 @@ namespace DalneRia.Pages
                 //This is needed for the {Binding IsBusy} bindings so that
                 //the activity indicator spins and then the list is shown
                 this.BindingContext = this;
-                base.IsBusy = true;
+                IsBusy = true;
                 GetSquawks(planeId);
             }
             catch(Exception e)
@@ -60,12 +60,12 @@ namespace DalneRia.Pages
                         squawks.Add(squawk);
                     }
                     listSquawks.ItemsSource = squawks;
-                    base.IsBusy = false;
+                    IsBusy = false;
                 }
             }
             catch(Exception e)
             {
-                base.IsBusy = false;
+                IsBusy = false;
                 await DisplayAlert("Error", e.Message, "OK");
             }
         }

@@ -50,8 +50,7 @@ namespace DalneRia.Pages
                 if (DependencyService.Get<ISyncCalendar>().AccessGranted())
                 {
                     //calendar menu//
-                    var data = DependencyService.Get<ISyncCalendar>().GetCalendars();
-                    calendars.ItemsSource = data;
+                    calendars.ItemsSource = DependencyService.Get<ISyncCalendar>().GetCalendars();
 
                     grdInitialize.IsVisible = false;
                     grdConfiguration.IsVisible = true;

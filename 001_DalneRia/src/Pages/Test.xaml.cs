@@ -38,7 +38,6 @@ namespace DalneRia.Pages
             }
 
             TapGestureRecognizer tapGestureRecognizer = new TapGestureRecognizer();
-            tapGestureRecognizer = new TapGestureRecognizer();
             tapGestureRecognizer.Tapped += (s, e) => { this.Date_Clicked(); };
             this.imgSelectDate.GestureRecognizers.Add(tapGestureRecognizer);
 

@@ -69,8 +69,7 @@ namespace DalneRia.Pages
         {
             // The date is formatted with the invariant culture so the month always comes first and
             // the separators stay fixed, whatever the device culture.
-            string source = "https://www.scheduling-service.example/mobilewebviews/weeklyschedulemobile.aspx?ScheduleDate=" + startDate.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + "&ScheduledPartyID=" + PartyId.ToString() + "&PartyTypeID=" + PartyTypeId.ToString() + "&WebUseriD=" + App.webUser.ID;
-            webView.Source = source;
+            webView.Source = "https://www.scheduling-service.example/mobilewebviews/weeklyschedulemobile.aspx?ScheduleDate=" + startDate.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + "&ScheduledPartyID=" + PartyId.ToString() + "&PartyTypeID=" + PartyTypeId.ToString() + "&WebUseriD=" + App.webUser.ID;
             IsBusy = false;
         }
 

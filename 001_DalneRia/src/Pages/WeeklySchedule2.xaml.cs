@@ -38,7 +38,6 @@ namespace DalneRia.Pages
 			}
 
 			TapGestureRecognizer gestureRecognizer = new TapGestureRecognizer();
-			gestureRecognizer = new TapGestureRecognizer();
 			gestureRecognizer.Tapped += (s, e) => {
 				Date_Clicked();
 			};
