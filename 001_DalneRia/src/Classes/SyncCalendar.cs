@@ -54,7 +54,7 @@ namespace DalneRia.Classes
                                 act.Notes = aro.activitys[ind].Notes;
                                 // With AppTypeID 3, the row's DisplayName is shown as the
                                 // instructor name.
-                                if (App.webUser.AppTypeID == 3)
+                                if (App.webUser.AppTypeID == (int)enumAppTypeID.eCharter)
                                 {
                                     act.InstructorName = aro.activitys[ind].DisplayName;
                                 }

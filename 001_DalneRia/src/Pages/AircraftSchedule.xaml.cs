@@ -98,7 +98,7 @@ namespace DalneRia.Pages
         void addSchedule_Clicked()
         {
             // Users with AppTypeID 3 get the charter form; everyone else gets the standard one.
-            if (App.webUser.AppTypeID == 3)
+            if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eCharter)
             {
                 ScheduleCharter scheduleCharterPage = new ScheduleCharter(-1);
                 scheduleCharterPage.Title = "Add Schedule";

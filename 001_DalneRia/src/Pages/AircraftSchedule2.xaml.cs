@@ -107,7 +107,7 @@ namespace DalneRia.Pages {
         private void LoadSchedulePage(string data) {
             // Account types 1 and 2 get the Schedule form; any other type gets the ScheduleCharter
             // form.
-            if (App.webUser.AppTypeID == 1 || App.webUser.AppTypeID == 2) {
+            if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eFlightSchool || App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eResource) {
                 // The web view's callback may run off the UI thread, so page creation and
                 // navigation are posted to the main thread.
                 Device.BeginInvokeOnMainThread(() => {

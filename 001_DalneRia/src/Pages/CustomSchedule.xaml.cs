@@ -123,7 +123,7 @@ namespace DalneRia.Pages
 
         private void addSchedule_Clicked()
         {
-            if (App.webUser.AppTypeID == 3)
+            if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eCharter)
             {
                 ScheduleCharter SchedulePage = new ScheduleCharter(-1) { Title = "Add Schedule" };
                 Navigation.PushAsync(SchedulePage);

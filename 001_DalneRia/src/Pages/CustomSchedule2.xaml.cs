@@ -141,7 +141,7 @@ namespace DalneRia.Pages
         private void LoadSchedulePage(string data)
         {
             int schId = 0;
-            if (App.webUser.AppTypeID == 1 || App.webUser.AppTypeID == 2)
+            if (App.webUser.AppTypeID == (int)enumAppTypeID.eFlightSchool || App.webUser.AppTypeID == (int)enumAppTypeID.eResource)
             {
                 // The web view callback may arrive off the UI thread, so navigation is marshalled
                 // to the main thread.
@@ -181,7 +181,7 @@ namespace DalneRia.Pages
 
         void addSchedule_Clicked()
         {
-            if (App.webUser.AppTypeID == 3)
+            if (App.webUser.AppTypeID == (int)enumAppTypeID.eCharter)
             {
                 // Account type 3 uses the charter form, which starts from -1 instead of a date
                 // string.

@@ -76,7 +76,7 @@ namespace DalneRia.Pages
         private void addDispatch_Clicked(object sender, EventArgs args)
         {
             // Only account type 3 can add dispatches. For any other type the button does nothing.
-            if (App.webUser.AppTypeID == 3)
+            if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eCharter)
             {
                 // -1 is passed in place of an existing dispatch ID.
                 DispatchCharter page = new DispatchCharter(-1) {

@@ -107,7 +107,7 @@ namespace DalneRia.Pages
         private void addSchedule_Clicked()
         {
             // App type 3 gets the charter form; every other type gets the standard form.
-            if (App.webUser.AppTypeID == 3)
+            if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eCharter)
             {
                 ScheduleCharter charterPage = new ScheduleCharter(-1);
                 charterPage.Title = "Add Schedule";

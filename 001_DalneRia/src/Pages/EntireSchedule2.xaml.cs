@@ -160,7 +160,7 @@ namespace DalneRia.Pages
             int scheduleID = 0;
 
             // App types 1 and 2 use the Schedule form; any other type uses ScheduleCharter.
-            if (App.webUser.AppTypeID == 1 || App.webUser.AppTypeID == 2)
+            if (App.webUser.AppTypeID == (int)enumAppTypeID.eFlightSchool || App.webUser.AppTypeID == (int)enumAppTypeID.eResource)
             {
                 // The web view callback may arrive off the UI thread, so navigation is marshalled
                 // to the main thread.
@@ -200,7 +200,7 @@ namespace DalneRia.Pages
 
         private void addSchedule_Clicked()
         {
-            if (App.webUser.AppTypeID != 3)
+            if (App.webUser.AppTypeID != (int)enumAppTypeID.eCharter)
             {
                 var view = new Schedule(scheduleDate.Date.ToString("MM/dd/yyyy"));
                 view.Title = "Add Schedule";

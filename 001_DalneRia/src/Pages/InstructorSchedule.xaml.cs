@@ -112,7 +112,7 @@ namespace DalneRia.Pages
         {
             // Account type 3 gets the charter form; all others get the standard form. Both open
             // with -1.
-            if (App.webUser.AppTypeID == 3)
+            if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eCharter)
             {
                 var page = new ScheduleCharter(-1);
                 page.Title = "Add Schedule";

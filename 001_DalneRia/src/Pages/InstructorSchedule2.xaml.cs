@@ -135,7 +135,7 @@ namespace DalneRia.Pages
 
 			// App types 1 and 2 use the standard booking page; any other type gets the charter
 			// page.
-			if (App.webUser.AppTypeID == 1 || App.webUser.AppTypeID == 2)
+			if (App.webUser.AppTypeID == (int)enumAppTypeID.eFlightSchool || App.webUser.AppTypeID == (int)enumAppTypeID.eResource)
             {
                 // The web view callback may arrive off the UI thread, so navigation is marshalled
                 // to the main thread.
@@ -171,7 +171,7 @@ namespace DalneRia.Pages
 
 		private void addSchedule_Clicked()
 		{
-			if (App.webUser.AppTypeID == 3)
+			if (App.webUser.AppTypeID == (int)enumAppTypeID.eCharter)
 			{
 				ScheduleCharter schedule = new ScheduleCharter(-1);
 				schedule.Title = "Add Schedule";

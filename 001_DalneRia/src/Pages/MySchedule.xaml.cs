@@ -28,14 +28,14 @@ namespace DalneRia.Pages
                 IsBusy = true;
 
                 // App type 2 relabels the search field using the client's own description.
-                if (App.webUser.AppTypeID == 2)
+                if (App.webUser.AppTypeID == (int)enumAppTypeID.eResource)
                 {
                     lblPilot.Text = App.ClientDesc;
                 }
 
                 // Staff start with no pilot chosen. PartyID stays 0 and the schedule list stays
                 // hidden until a pilot is picked from the search results.
-                if (App.webUser.IsFrontDeskOrAbove() || App.webUser.CheckPermission(1))
+                if (App.webUser.IsFrontDeskOrAbove() || App.webUser.CheckPermission((int)enumPermissions.eSchedule))
                 {
                     PartyID = 0;
                     GridPilot.IsVisible = true;
@@ -160,7 +160,7 @@ namespace DalneRia.Pages
                                 // For app type 3 the display name fills the instructor line. A
                                 // folded partner row below overwrites it with that row's
                                 // instructor name.
-                                if (App.webUser.AppTypeID == 3)
+                                if (App.webUser.AppTypeID == (int)enumAppTypeID.eCharter)
                                 {
                                     activity.InstructorName = root.activitys[i].DisplayName;
                                 }
@@ -300,7 +300,7 @@ namespace DalneRia.Pages
 
 		void addSchedule_Clicked(object sender, EventArgs args)
 		{
-			if (App.webUser.AppTypeID == 3)
+			if (App.webUser.AppTypeID == (int)enumAppTypeID.eCharter)
 			{
 				// -1 opens the page in add mode. App type 3 uses the charter page and the others
 				// use the standard schedule page.
@@ -362,7 +362,7 @@ namespace DalneRia.Pages
 			if (item == null)
 				return;
 
-			if (App.webUser.AppTypeID == 3)
+			if (App.webUser.AppTypeID == (int)enumAppTypeID.eCharter)
 			{
 				var scheduleCharter = new ScheduleCharter(Convert.ToInt32(item.ID));
 				scheduleCharter.Title = "Edit Schedule";
@@ -478,7 +478,7 @@ namespace DalneRia.Pages
                     break;
 
 				case -800:
-					if (App.webUser.AppTypeID == 2)
+					if (App.webUser.AppTypeID == (int)enumAppTypeID.eResource)
 					{
 					    desc = "You cannot schedule a(n) " + App.webUser.InstructorDescriptor + " this close to the actual start time, please check and try again...";
 					}
@@ -489,7 +489,7 @@ namespace DalneRia.Pages
 					break;
 
 				case -900:
-					if (App.webUser.AppTypeID == 2)
+					if (App.webUser.AppTypeID == (int)enumAppTypeID.eResource)
 					{
 					    desc = "You have exceeded the maximum number of hours this " + App.webUser.ResourceDescriptor + " can be scheduled, please check and try again...";
 					}

@@ -189,7 +189,7 @@ namespace DalneRia.Pages
 
 
                 // check for regular user; only Instructors and CSRs have full access.
-                if (partyTypeID == 1 && !editSecurity)
+                if (partyTypeID == (int)Classes.EnumPartyType.ePilot && !editSecurity)
                 {
                     // protect tabular information from regular users
                     if (App.webUser.ValidateMedical == 1)
@@ -229,7 +229,7 @@ namespace DalneRia.Pages
         {
             // default to pilot layout
             // Flight school's do not require these fields
-            if (App.webUser.AppTypeID == 2)
+            if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eResource)
             {
                 lblLicense.IsVisible = false;
                 grdLicense.IsVisible = false;

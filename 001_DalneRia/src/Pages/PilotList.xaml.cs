@@ -20,7 +20,7 @@ namespace DalneRia.Pages
 
             // AppTypeID 2 relabels the search field with the client's term. This constructor reads
             // App.ClientDesc, while the pick-mode constructor reads webUser.ClientDescriptor.
-            if (App.webUser.AppTypeID == 2)
+            if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eResource)
             {
                 lblPilot.Text = App.ClientDesc;
             }
@@ -37,7 +37,7 @@ namespace DalneRia.Pages
             InitializeComponent();
             IsSelectOnly = isSelectOnly;
 
-            if (App.webUser.AppTypeID == 2)
+            if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eResource)
             {
                 lblPilot.Text = App.webUser.ClientDescriptor;
             }

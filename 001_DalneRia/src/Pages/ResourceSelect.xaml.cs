@@ -25,7 +25,7 @@ namespace DalneRia.Pages {
         private void LoadForm() {
             // For app type 2 with no aircraft label text, the aircraft row is hidden and only
             // instructors can be picked.
-            if (App.webUser.AppTypeID == 2 && App.ResourceDesc == "")
+            if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eResource && App.ResourceDesc == "")
             {
                 lblAircraft.IsVisible = false;
                 grdAircraft.IsVisible = false;
@@ -81,11 +81,11 @@ namespace DalneRia.Pages {
                 // The switch must be on before a choice is made, because picking one navigates
                 // away at once.
                 if (defaultPartyId.IsToggled) {
-                    SetDefaultPartyID(Convert.ToInt32(r.ID), 2, r.TailNumber);
+                    SetDefaultPartyID(Convert.ToInt32(r.ID), (int)Classes.EnumPartyType.ePlane, r.TailNumber);
                 }
 
                 App.WeeklyPartyID = Convert.ToInt32(r.ID);
-                App.WeeklyPartyTypeID = 2;//Aircraft Type
+                App.WeeklyPartyTypeID = (int)Classes.EnumPartyType.ePlane;//Aircraft Type
                 App.WeeklyPartyDesc = r.TailNumber;
 
                 var navigationPage = (NavigationPage)Parent;
@@ -105,11 +105,11 @@ namespace DalneRia.Pages {
                 return;
 
             if (defaultPartyId.IsToggled) {
-                SetDefaultPartyID(Convert.ToInt32(p.ID), 1, p.LastName + ", " + p.FirstName);
+                SetDefaultPartyID(Convert.ToInt32(p.ID), (int)Classes.EnumPartyType.ePilot, p.LastName + ", " + p.FirstName);
             }
 
             App.WeeklyPartyID = Convert.ToInt32(p.ID);
-            App.WeeklyPartyTypeID = 1; // Instructor Type
+            App.WeeklyPartyTypeID = (int)Classes.EnumPartyType.ePilot; // Instructor Type
             App.WeeklyPartyDesc = p.LastName + ", " + p.FirstName;
 
             App.RefreshSelf = true;

@@ -21,7 +21,7 @@ namespace DalneRia.Pages
 
             try
             {
-                if (App.webUser.AppTypeID == 2)
+                if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eResource)
                 {
                     lblPilot.Text = App.ClientDesc;
                     if (App.ResourceDesc == "")
@@ -92,11 +92,11 @@ namespace DalneRia.Pages
                                 // resourceList decides it: a party found there is treated as type
                                 // 2, any other as type 1.
                                 if(resourceList.Find(x => x.PartyID == passedInPartyID.ToString()) == null) {
-                                    passedInPartyTypeID = 1;
+                                    passedInPartyTypeID = (int)Classes.EnumPartyType.ePilot;
                                 }
                                 else
                                 {
-                                    passedInPartyTypeID = 2;
+                                    passedInPartyTypeID = (int)Classes.EnumPartyType.ePlane;
                                 }
                             }
 
@@ -105,7 +105,7 @@ namespace DalneRia.Pages
                             // Party type 1 books schedule type 2 and every other party type books
                             // schedule type 1, so a type 1 party gets an instructor slot and
                             // others get a resource slot.
-                            if(passedInPartyTypeID == 1)
+                            if(passedInPartyTypeID == (int)Classes.EnumPartyType.ePilot)
                             {
                                 schedule.ScheduleTypeID = 2;
                             }
@@ -144,7 +144,7 @@ namespace DalneRia.Pages
                     {
                         // Users without permission 1 can only book for themselves, so their own
                         // party replaces any scheduler set just above.
-                        if(!App.webUser.CheckPermission(1))
+                        if(!App.webUser.CheckPermission((int)Classes.enumPermissions.eSchedule))
                         {
                             schedule.SchedulerPartyID = (int)App.webUser.PartyID;
                         }

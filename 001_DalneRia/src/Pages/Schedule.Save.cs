@@ -26,7 +26,7 @@ namespace DalneRia.Pages
                 lblMessage.Children.Add(new Label { Text = "Please Correct the Following Errors:", Style = (Style)Xamarin.Forms.Application.Current.Resources["labelError"] });
                 // App type 2 uses the account's own names for instructor, resource and client, so
                 // every message below reads in that account's terms.
-                if (App.webUser.AppTypeID == 2) { strInstructorLabel = App.webUser.InstructorDescriptor; strResourceLabel = App.webUser.ResourceDescriptor; strPilotLabel = App.webUser.ClientDescriptor; strAorAn = "a(n)"; }
+                if (App.webUser.AppTypeID == (int)enumAppTypeID.eResource) { strInstructorLabel = App.webUser.InstructorDescriptor; strResourceLabel = App.webUser.ResourceDescriptor; strPilotLabel = App.webUser.ClientDescriptor; strAorAn = "a(n)"; }
                 // Function ID -2 is maintenance scheduling, which needs no scheduling party, so
                 // the missing-party error is skipped for it.
                 if (schedule.SchedulerPartyID == 0 && (schedule.SelectedScheduledFunction == null || schedule.SelectedScheduledFunction.ID != -2))
@@ -278,7 +278,7 @@ namespace DalneRia.Pages
                {
                    // A dispatch-enabled account still hides the button from users below front
                    // desk, unless users may dispatch or the user holds permission 2.
-                   if (App.webUser.UsersCanDispatch != 1 && !App.webUser.CheckPermission(2))
+                   if (App.webUser.UsersCanDispatch != 1 && !App.webUser.CheckPermission((int)enumPermissions.eDispatch))
                    {
                        btnDispatch.IsVisible = false;
                    }
@@ -319,7 +319,7 @@ namespace DalneRia.Pages
                         string strResourceLabel;
                         string strInstructorLabel;
                         string strClientLabel;
-                        if(App.webUser.AppTypeID == 2) { strResourceLabel = App.webUser.ResourceDescriptor; strInstructorLabel = App.webUser.InstructorDescriptor; strClientLabel = App.webUser.ClientDescriptor; }
+                        if(App.webUser.AppTypeID == (int)enumAppTypeID.eResource) { strResourceLabel = App.webUser.ResourceDescriptor; strInstructorLabel = App.webUser.InstructorDescriptor; strClientLabel = App.webUser.ClientDescriptor; }
                         else { strResourceLabel = "Aircraft"; strInstructorLabel = "Instructor"; strClientLabel = "Pilot"; }
                         if(App.webUser.IsFrontDeskOrAbove())
                         {
@@ -335,8 +335,8 @@ namespace DalneRia.Pages
                     }
                     break;
                 case -701: strMessage = "You can not Delete this Instructor Reservation because it is linked to an Aircraft Reservation in which you are not checked out in the Aircraft."; break;
-                case -800: { if(App.webUser.AppTypeID == 2) { strMessage = "You cannot schedule a(n) " + App.webUser.InstructorDescriptor + " this close to the actual start time, please check and try again..."; } else { strMessage = "You cannot schedule an Instructor this close to the actual start time, please check and try again..."; } } break;
-                case -900: { if (App.webUser.AppTypeID == 2) { strMessage = "You have exceeded the maximum number of hours this " + App.webUser.ResourceDescriptor + " can be scheduled, please check and try again..."; } else { strMessage = "You have exceeded the maximum number of hours this aircraft can be scheduled, please check and try again..."; } } break;
+                case -800: { if(App.webUser.AppTypeID == (int)enumAppTypeID.eResource) { strMessage = "You cannot schedule a(n) " + App.webUser.InstructorDescriptor + " this close to the actual start time, please check and try again..."; } else { strMessage = "You cannot schedule an Instructor this close to the actual start time, please check and try again..."; } } break;
+                case -900: { if (App.webUser.AppTypeID == (int)enumAppTypeID.eResource) { strMessage = "You have exceeded the maximum number of hours this " + App.webUser.ResourceDescriptor + " can be scheduled, please check and try again..."; } else { strMessage = "You have exceeded the maximum number of hours this aircraft can be scheduled, please check and try again..."; } } break;
                 case -1000: strMessage = "The schedule has been locked down for the time you're scheduling, please check and try again..."; break;
                 case -1100: strMessage = "The schedule has been locked down for the time you're scheduling, please check and try again..."; break;
                 case -1200: strMessage = "The schedule has been locked down for the time you're scheduling, please check and try again..."; break;

@@ -76,7 +76,7 @@ namespace DalneRia.Pages
             id = Id;
             // Front desk and above, managers and instructors may book for any pilot, so the pilot
             // search grid is shown; everyone else is always booked as themselves.
-            if (App.webUser.IsFrontDeskOrAbove() || App.webUser.CheckPermission(1) || App.webUser.Instructor == 1)
+            if (App.webUser.IsFrontDeskOrAbove() || App.webUser.CheckPermission((int)Classes.enumPermissions.eSchedule) || App.webUser.Instructor == 1)
             {
                 GridPilot.IsVisible = true;
             }

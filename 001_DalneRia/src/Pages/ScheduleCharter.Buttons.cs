@@ -62,7 +62,7 @@ namespace DalneRia.Pages
 					string clientText;
 					// AppTypeID 2 uses the account's own names for resource, instructor and
 					// client; other types use aviation wording.
-					if (App.webUser.AppTypeID == 2)
+					if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eResource)
 					{
 						resourceText = App.webUser.ResourceDescriptor;
 						instructorText = App.webUser.InstructorDescriptor;
@@ -98,13 +98,13 @@ namespace DalneRia.Pages
 					text = "You can not Delete this Instructor Reservation because it is linked to an Aircraft Reservation in which you are not checked out in the Aircraft.";
 					break;
 				case -800:
-					if (App.webUser.AppTypeID == 2)
+					if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eResource)
 						text = "You cannot schedule a(n) " + App.webUser.InstructorDescriptor + " this close to the actual start time, please check and try again...";
 					else
 						text = "You cannot schedule an Instructor this close to the actual start time, please check and try again...";
 					break;
 				case -900:
-					if (App.webUser.AppTypeID == 2)
+					if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eResource)
 						text = "You have exceeded the maximum number of hours this " + App.webUser.ResourceDescriptor + " can be scheduled, please check and try again...";
 					else
 						text = "You have exceeded the maximum number of hours this aircraft can be scheduled, please check and try again...";

@@ -31,7 +31,7 @@ namespace DalneRia.Pages
                 lblMessage.Children.Add(new Label { Text = "Please Correct the Following Errors:", Style = (Style)Application.Current.Resources["labelError"] });
 
                 // Use different descriptors if a charter
-                if (App.webUser.AppTypeID == 2)
+                if (App.webUser.AppTypeID == (int)enumAppTypeID.eResource)
                 {
                     InstructorDescriptor = App.webUser.InstructorDescriptor;
                     ResourceDescriptor = App.webUser.ResourceDescriptor;
@@ -336,7 +336,7 @@ namespace DalneRia.Pages
             else
             {
                 if (!App.webUser.IsFrontDeskOrAbove() && App.webUser.UsersCanDispatch != 1)
-                    if (!App.webUser.CheckPermission(2))
+                    if (!App.webUser.CheckPermission((int)enumPermissions.eDispatch))
                     {
                         btnDispatch.IsVisible = false;
                     }

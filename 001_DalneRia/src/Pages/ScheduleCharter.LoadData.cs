@@ -65,7 +65,7 @@ namespace DalneRia.Pages
                                 // A party type of 1 books the passed party as type 9, which the
                                 // loop below reads as a pilot; any other type books it as type 8,
                                 // which the loop reads as an aircraft.
-                                if (passedInPartyTypeID == 1)
+                                if (passedInPartyTypeID == (int)Classes.EnumPartyType.ePilot)
                                     schedule.ScheduleTypeID = 9;
                                 else
                                     schedule.ScheduleTypeID = 8;

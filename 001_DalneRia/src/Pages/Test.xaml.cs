@@ -192,7 +192,7 @@ namespace DalneRia.Pages
         {
             int i = 0;
             // AppTypeID 1 opens Schedule; every other value opens ScheduleCharter.
-            if (App.webUser.AppTypeID == 1)
+            if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eFlightSchool)
             {
                 // The callback can arrive off the UI thread, so page creation and navigation are
                 // moved to the main thread.
@@ -213,7 +213,7 @@ namespace DalneRia.Pages
                             var id = Convert.ToInt32(arr[1]);
                             var partyTypeId = Convert.ToInt32(arr[2]);
                             int partyId;
-                            if (App.resourceList.resources.Find(x => x.ID == id.ToString()) != null && partyTypeId == 2)
+                            if (App.resourceList.resources.Find(x => x.ID == id.ToString()) != null && partyTypeId == (int)Classes.EnumPartyType.ePlane)
                             {
                                 partyId = Convert.ToInt32(App.resourceList.resources.Find(x => x.ID == id.ToString()).PartyID);
                             }
@@ -247,7 +247,7 @@ namespace DalneRia.Pages
                             var id = Convert.ToInt32(arr[1]);
                             var partyTypeId = Convert.ToInt32(arr[2]);
                             int partyId;
-                            if (App.resourceList.resources.Find(x => x.ID == id.ToString()) != null && partyTypeId == 2)
+                            if (App.resourceList.resources.Find(x => x.ID == id.ToString()) != null && partyTypeId == (int)Classes.EnumPartyType.ePlane)
                             {
                                 partyId = Convert.ToInt32(App.resourceList.resources.Find(x => x.ID == id.ToString()).PartyID);
                             }
@@ -268,7 +268,7 @@ namespace DalneRia.Pages
         private void addSchedule_Clicked()
         {
             // Here AppTypeID 3 selects the charter page, with -1 passed in place of a date.
-            if (App.webUser.AppTypeID == 3)
+            if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eCharter)
             {
                 var page = new ScheduleCharter(-1);
                 page.Title = "Add Schedule";

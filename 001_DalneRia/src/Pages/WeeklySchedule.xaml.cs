@@ -103,7 +103,7 @@ namespace DalneRia.Pages
         void addSchedule_Clicked()
         {
             // AppTypeID 3 gets the charter form; every other type gets the standard form.
-            if (App.webUser.AppTypeID == 3)
+            if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eCharter)
             {
                 ScheduleCharter scheduleCharterPage = new ScheduleCharter(-1);
                 scheduleCharterPage.Title = "Add Schedule";

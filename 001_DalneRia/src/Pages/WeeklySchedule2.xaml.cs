@@ -186,7 +186,7 @@ namespace DalneRia.Pages
 		{
 			int schedID = 0;
 
-			if (App.webUser.AppTypeID == 1 || App.webUser.AppTypeID == 2)
+			if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eFlightSchool || App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eResource)
 			{
 				// The callback from the web view can arrive off the UI thread, so navigation is
 				// marshalled to the main thread.
@@ -211,7 +211,7 @@ namespace DalneRia.Pages
 
 						// Party type 2 resolves the id through the resource list; anything else,
 						// or an id missing from that list, is resolved through the pilot list.
-						if (App.resourceList.resources.Find(x => x.ID == resourceId.ToString()) != null && partyTypeId == 2)
+						if (App.resourceList.resources.Find(x => x.ID == resourceId.ToString()) != null && partyTypeId == (int)Classes.EnumPartyType.ePlane)
 						{
 							partyId = Convert.ToInt32(App.resourceList.resources.Find(x => x.ID == resourceId.ToString()).PartyID);
 						}
@@ -248,7 +248,7 @@ namespace DalneRia.Pages
 						int partyTypeId = Convert.ToInt32(d[2]);
 						int partyId;
 
-						if (App.resourceList.resources.Find(x => x.ID == resourceId.ToString()) != null && partyTypeId == 2)
+						if (App.resourceList.resources.Find(x => x.ID == resourceId.ToString()) != null && partyTypeId == (int)Classes.EnumPartyType.ePlane)
 						{
 							partyId = Convert.ToInt32(App.resourceList.resources.Find(x => x.ID == resourceId.ToString()).PartyID);
 						}
@@ -273,7 +273,7 @@ namespace DalneRia.Pages
 		{
 			// App type 3 opens the charter add page with no date; every other type passes the
 			// selected date.
-			if (App.webUser.AppTypeID == 3)
+			if (App.webUser.AppTypeID == (int)Classes.enumAppTypeID.eCharter)
 			{
 				var scheduleCharterPage = new ScheduleCharter(-1);
 				scheduleCharterPage.Title = "Add Schedule";
