@@ -1,5 +1,5 @@
 // Stand-in of the DalneRia app's REST server (stubs/Api): the /mobileapi/api/... endpoints that the
-// app's controllers (001_DalneRia/src/Controllers) call, answered from the in-memory tables of
+// app's controllers (DalneRia/Controllers) call, answered from the in-memory tables of
 // Store. GET bodies are JSON strings holding JSON (the app's double encoding), saves and deletes
 // answer bare integers, and an unknown {webId} answers the "There is no row at position 0." error
 // the app reads as a timed-out session.
