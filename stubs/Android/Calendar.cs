@@ -1,5 +1,5 @@
 // Stand-in (stubs/Android) of the Android calendar provider and what DalneRia.Droid's
-// SycnCalendarImplementation uses with it: ContentResolver, CursorLoader, cursors, ContentValues,
+// SyncCalendarImplementation uses with it: ContentResolver, CursorLoader, cursors, ContentValues,
 // CalendarContract, runtime permissions (CheckSelfPermission, ActivityCompat.RequestPermissions)
 // and Java.Util.Calendar. The device's calendars, events and granted permissions are kept in a
 // file beside the Properties file, so they outlive the app as on a phone.

@@ -149,7 +149,7 @@ namespace DalneRia.Tests
         [Fact]
         public void GetDateTimeMSReadsTheFieldsAsUtcWithJavaMonths()
         {
-            var sync = new DalneRia.Droid.SycnCalendarImplementation();
+            var sync = new DalneRia.Droid.SyncCalendarImplementation();
             var ms = (long)sync.GetType().GetMethod("GetDateTimeMS", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(sync, new object[] { 2026, 12, 31, 23, 45 });
             Assert.InRange(ms - new DateTimeOffset(2026, 12, 31, 23, 45, 0, TimeSpan.Zero).ToUnixTimeMilliseconds(), 0, 59999);

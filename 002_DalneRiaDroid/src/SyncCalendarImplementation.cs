@@ -10,7 +10,7 @@ using Java.Util;
 using DalneRia.Models;
 using AndroidX.Core.App;
 
-[assembly: Xamarin.Forms.Dependency(typeof(DalneRia.Droid.SycnCalendarImplementation))]
+[assembly: Xamarin.Forms.Dependency(typeof(DalneRia.Droid.SyncCalendarImplementation))]
 
 namespace DalneRia.Droid
 {
@@ -18,7 +18,7 @@ namespace DalneRia.Droid
     /// Bridges ISyncCalendar to the device calendar. GetCalendars must run before SetCalendar, and
     /// SetCalendar before adding or deleting events; calId stays 0 until a name matches.
     /// </summary>
-    public class SycnCalendarImplementation : Java.Lang.Object, ISyncCalendar
+    public class SyncCalendarImplementation : Java.Lang.Object, ISyncCalendar
     {
         private Context context = global::Android.App.Application.Context;
         private global::Android.App.Activity activity = new global::Android.App.Activity();
